@@ -1,0 +1,9 @@
+using UnityEngine;
+
+namespace JALVETRO
+{
+    /// <summary>
+    /// Touch event handler.
+    /// </summary>
+    public delegate void TouchEventHandler(TouchEventArgs args);
+}
