@@ -1,0 +1,86 @@
+// Stands in for the Unity engine (UnityEngine.EventSystems). There is no UI raycast: a test or the
+// host hands a pointer event to an object through ExecuteEvents, as the EventSystem does once its
+// raycast has found the object.
+using System.Collections.Generic;
+
+namespace UnityEngine.EventSystems
+{
+	public class EventSystem : MonoBehaviour
+	{
+		public static EventSystem current { get; set; }
+		// The pointer is over a UI object from the pointer-down that ExecuteEvents hands to one until
+		// the pointer-up.
+		public bool IsPointerOverGameObject() { return ExecuteEvents.s_pointerOnUI; }
+		public bool IsPointerOverGameObject(int pointerId) { return ExecuteEvents.s_pointerOnUI; }
+	}
+
+	public class BaseEventData
+	{
+		public BaseEventData(EventSystem eventSystem) { }
+	}
+
+	public class PointerEventData : BaseEventData
+	{
+		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
+		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
+		public Vector2 position { get; set; }
+		public Vector2 pressPosition { get; set; }
+		public Vector2 delta { get; set; }
+		public bool dragging { get; set; }
+		public int pointerId { get; set; }
+		public InputButton button { get; set; }
+		public GameObject pointerPress { get; set; }
+		public GameObject pointerDrag { get; set; }
+		public Camera pressEventCamera { get; set; }
+		public Camera enterEventCamera { get; set; }
+	}
+
+	public interface IEventSystemHandler { }
+	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
+	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
+	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
+	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
+	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
+	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
+	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
+	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
+
+	public static class ExecuteEvents
+	{
+		public delegate void EventFunction<T1>(T1 handler, BaseEventData eventData);
+		internal static bool s_pointerOnUI;
+
+		public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => { s_pointerOnUI = true; h.OnPointerDown((PointerEventData)e); };
+		public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => { s_pointerOnUI = false; h.OnPointerUp((PointerEventData)e); };
+		public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
+		public static EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, e) => h.OnPointerEnter((PointerEventData)e);
+		public static EventFunction<IPointerExitHandler> pointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
+		public static EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
+		public static EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
+		public static EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
+
+		// Every enabled handler of T on the object receives the event, as in Unity.
+		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			if (target == null || !target.activeInHierarchy) return false;
+			var handlers = new List<T>();
+			foreach (Component c in target.m_components)
+			{
+				var b = c as Behaviour;
+				if (c is T && !c.m_destroyed && (b == null || b.isActiveAndEnabled)) handlers.Add((T)(object)c);
+			}
+			foreach (T h in handlers) functor(h, eventData);
+			return handlers.Count > 0;
+		}
+
+		// The handler nearest the object, walking up its parents, receives the event.
+		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
+		{
+			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
+			{
+				if (Execute(t.gameObject, eventData, functor)) return t.gameObject;
+			}
+			return null;
+		}
+	}
+}

@@ -1,0 +1,107 @@
+// Stands in for the Unity engine (UnityEngine.UI and the canvas types in UnityEngine): graphics keep
+// their values; nothing is drawn and no layout runs.
+using UnityEngine.EventSystems;
+
+namespace UnityEngine
+{
+	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
+
+	public sealed class Canvas : Behaviour
+	{
+		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceCamera;
+		public Camera worldCamera { get; set; }
+		public int sortingOrder { get; set; }
+		public string sortingLayerName { get; set; } = "Default";
+		public bool overrideSorting { get; set; }
+	}
+
+	public sealed class CanvasGroup : Behaviour
+	{
+		public float alpha { get; set; } = 1;
+		public bool interactable { get; set; } = true;
+		public bool blocksRaycasts { get; set; } = true;
+	}
+
+	public interface ICanvasRaycastFilter
+	{
+		bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera);
+	}
+}
+
+namespace UnityEngine.UI
+{
+	public class CanvasScaler : MonoBehaviour
+	{
+		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
+	}
+
+	public abstract class Graphic : MonoBehaviour
+	{
+		public virtual Color color { get; set; } = Color.white;
+		public bool raycastTarget { get; set; } = true;
+		public virtual Material material { get; set; }
+		public RectTransform rectTransform { get { return transform as RectTransform; } }
+		public virtual void SetNativeSize() { }
+	}
+
+	public abstract class MaskableGraphic : Graphic { }
+
+	public class Image : MaskableGraphic
+	{
+		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
+		public Sprite sprite { get; set; }
+		public Type type { get; set; }
+		public float fillAmount { get; set; } = 1;
+		public override void SetNativeSize()
+		{
+			if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size * (100f / sprite.pixelsPerUnit);
+		}
+	}
+
+	public class Text : MaskableGraphic
+	{
+		public string text { get; set; } = "";
+		public int fontSize { get; set; } = 14;
+	}
+
+	public class Mask : MonoBehaviour { }
+
+	public class RectOffset
+	{
+		public int left { get; set; }
+		public int right { get; set; }
+		public int top { get; set; }
+		public int bottom { get; set; }
+	}
+
+	public class GridLayoutGroup : MonoBehaviour
+	{
+		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
+		public Vector2 spacing { get; set; }
+		public RectOffset padding { get; set; } = new RectOffset();
+	}
+
+	public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
+	{
+		public RectTransform content { get; set; }
+		public RectTransform viewport { get; set; }
+		public bool horizontal { get; set; } = true;
+		public bool vertical { get; set; } = true;
+
+		public virtual void OnBeginDrag(PointerEventData eventData) { }
+		// The content follows the pointer along the enabled axes, in the canvas's units.
+		public virtual void OnDrag(PointerEventData eventData)
+		{
+			if (content == null || !IsActive()) return;
+			Vector3 before = Camera.main.ScreenToWorldPoint(eventData.position - eventData.delta);
+			Vector3 now = Camera.main.ScreenToWorldPoint(eventData.position);
+			Transform parent = content.parent;
+			Vector2 delta = parent != null ? (Vector2)(parent.InverseTransformPoint(now) - parent.InverseTransformPoint(before)) : (Vector2)(now - before);
+			if (!horizontal) delta.x = 0;
+			if (!vertical) delta.y = 0;
+			content.anchoredPosition += delta;
+		}
+		public virtual void OnEndDrag(PointerEventData eventData) { }
+		public bool IsActive() { return isActiveAndEnabled; }
+	}
+}
