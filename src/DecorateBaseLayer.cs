@@ -1,5 +1,4 @@
 using UnityEngine;
-using XUI;
 using System.Linq;
 using DG.Tweening;
 

@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using XUI;
 using DG.Tweening;
 
 namespace JALVETRO

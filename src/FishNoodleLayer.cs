@@ -1,10 +1,6 @@
 using UnityEngine;
 using UnityEngine.UI;
-using Wing;
-using SimpleFramework.UI.SpritePlayer;
 using DG.Tweening;
-using SimpleFramework.Utils;
-using Wing.UI.UIGuideMove;
 
 namespace JALVETRO
 {

@@ -10,19 +10,21 @@ namespace UnityEngine
 	public sealed class AudioSource : Behaviour
 	{
 		bool m_playing;
+		float m_startTime;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
 		public bool loop { get; set; }
 		public bool playOnAwake { get; set; } = true;
-		public bool isPlaying { get { return m_playing && isActiveAndEnabled; } }
+		// A clip plays for its length unless it loops.
+		public bool isPlaying
+		{
+			get { return m_playing && isActiveAndEnabled && (loop || clip == null || Time.realtimeSinceStartup - m_startTime < clip.length); }
+		}
 		public void Play()
 		{
 			m_playing = true;
+			m_startTime = Time.realtimeSinceStartup;
 			Headless.Log("Play: " + (clip ? clip.name : "(no clip)") + (loop ? " (loop)" : ""));
-		}
-		public void PlayOneShot(AudioClip clip, float volumeScale)
-		{
-			Headless.Log("Play: " + (clip ? clip.name : "(no clip)"));
 		}
 		public void Pause() { m_playing = false; }
 		public void Stop() { m_playing = false; }

@@ -73,15 +73,39 @@ namespace UnityEngine
 		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public Component AddComponent(Type type)
 		{
+			if (typeof(Transform).IsAssignableFrom(type))
+			{
+				if (type == typeof(RectTransform) && !(m_transform is RectTransform)) ReplaceTransform(new RectTransform());
+				return m_transform;
+			}
 			foreach (RequireComponent r in type.GetCustomAttributes(typeof(RequireComponent), true))
 			{
 				if (GetComponent(r.m_Type0) == null) AddComponent(r.m_Type0);
 			}
 			var c = (Component)Activator.CreateInstance(type, true);
+			Object.InitSerialized(c);
 			c.Attach(this);
 			m_components.Add(c);
 			Headless.ComponentAdded(c);
 			return c;
+		}
+
+		// A RectTransform takes the place of the plain Transform, as in Unity.
+		void ReplaceTransform(RectTransform t)
+		{
+			Transform old = m_transform;
+			t.Attach(this);
+			t.CopyFrom(old);
+			t.m_parent = old.m_parent;
+			if (old.m_parent != null) old.m_parent.m_children[old.m_parent.m_children.IndexOf(old)] = t;
+			foreach (Transform c in old.m_children)
+			{
+				c.m_parent = t;
+				t.m_children.Add(c);
+			}
+			m_components[m_components.IndexOf(old)] = t;
+			m_transform = t;
+			old.m_destroyed = true;
 		}
 
 		internal GameObject CopyHierarchy(Dictionary<Object, Object> map)

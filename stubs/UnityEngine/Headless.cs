@@ -59,6 +59,8 @@ namespace UnityEngine
 			AudioListener.Reset();
 			Camera.ResetMain();
 			SceneManager.ClearHandlers();
+			Sdk.NativeSdk.Reset();
+			EventSystems.ExecuteEvents.s_pointerOnUI = false;
 		}
 
 		public static void AddTag(string tag) { s_tags.Add(tag); }
@@ -90,6 +92,7 @@ namespace UnityEngine
 			{
 				Time.Advance(FrameStep);
 				Input.BeginFrame();
+				Sdk.NativeSdk.Deliver();
 				var loads = s_pendingLoads.ToList();
 				s_pendingLoads.Clear();
 				foreach (Action load in loads) load();

@@ -100,6 +100,23 @@ namespace UnityEngine
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
+		// The serializer gives a new component empty arrays and lists and new serializable objects
+		// (UnityEvent among them) where its fields hold none.
+		internal static void InitSerialized(Component c)
+		{
+			for (Type t = c.GetType(); t != null && t != typeof(Component); t = t.BaseType)
+			{
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					if (!Serialized(f) || f.GetValue(c) != null) continue;
+					Type ft = f.FieldType;
+					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
+					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
+					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
+				}
+			}
+		}
+
 		static object CopyValue(object v, Dictionary<Object, Object> map)
 		{
 			if (v == null) return null;

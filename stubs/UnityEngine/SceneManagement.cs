@@ -28,6 +28,7 @@ namespace UnityEngine.SceneManagement
 		public static Scene GetActiveScene() { return Headless.ActiveScene; }
 		public static Scene GetSceneAt(int index) { return Headless.SceneAt(index); }
 		public static Scene GetSceneByName(string name) { return Headless.SceneByName(name); }
+		public static void LoadScene(int sceneBuildIndex) { Headless.LoadScene(null, sceneBuildIndex, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName) { Headless.LoadScene(sceneName, -1, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Headless.LoadScene(sceneName, -1, mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Headless.LoadScene(sceneName, -1, LoadSceneMode.Single); }

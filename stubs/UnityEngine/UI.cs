@@ -35,6 +35,7 @@ namespace UnityEngine.UI
 		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 	}
 
+	[RequireComponent(typeof(RectTransform))]
 	public abstract class Graphic : MonoBehaviour
 	{
 		public virtual Color color { get; set; } = Color.white;

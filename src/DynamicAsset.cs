@@ -1,0 +1,41 @@
+using UnityEngine;
+using UnityEngine.UI;
+
+namespace JALVETRO
+{
+	/// <summary>
+	/// Shows the picture at url (under StreamingAssets) on this object's SpriteRenderer or Image,
+	/// once ResManager has loaded it.
+	/// </summary>
+	public class DynamicAsset : MonoBehaviour
+	{
+		private string m_url;
+
+		public string url
+		{
+			get { return m_url; }
+			set
+			{
+				m_url = value;
+				string requested = value;
+				ResManager.Instance.LoadAsset(new ResManager.Asset(value), delegate (ResManager.Asset asset)
+				{
+					if (this == null || m_url != requested)
+					{
+						return;
+					}
+					SpriteRenderer sprite = GetComponent<SpriteRenderer>();
+					if (sprite != null)
+					{
+						sprite.sprite = asset.sprite;
+					}
+					Image image = GetComponent<Image>();
+					if (image != null)
+					{
+						image.sprite = asset.sprite;
+					}
+				});
+			}
+		}
+	}
+}
