@@ -39,8 +39,8 @@ public class LaunchTests
 		Assert.NotNull(GameObject.Find("/[Guide]"));
 		Assert.Equal(0f, AudioListener.volume);
 		World.Run(1.5f);
-		Assert.Equal(2, World.Count("Play: JALVETRO/make/loading_decoration"));
-		Assert.True(World.Logged("Play: JALVETRO/make/loading_1"));
+		Assert.Equal(2, World.Count("Play: loading_decoration"));
+		Assert.True(World.Logged("Play: loading_1"));
 		Assert.True(World.Logged("SDK: InternalSDK.checkNetwork()"));
 		Assert.False(PluginManager.netAvailable);
 

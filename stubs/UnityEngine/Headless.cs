@@ -156,7 +156,7 @@ namespace UnityEngine
 				{
 					foreach (SceneData s in s_scenes.ToList())
 					{
-						if (s != s_dontDestroy && s.loaded) Unload(s);
+						if (s != s_dontDestroy && s.loaded) Unload(s, false);
 					}
 				}
 				SceneData scene = NewScene(sceneName, index);
@@ -177,16 +177,16 @@ namespace UnityEngine
 			SceneData s = s_scenes.FirstOrDefault(x => x.name == name && x.loaded && x != s_dontDestroy);
 			if (s == null) return null;
 			var op = new AsyncOperation();
-			s_pendingLoads.Add(() => { Unload(s); op.Finish(); });
+			s_pendingLoads.Add(() => { Unload(s, true); op.Finish(); });
 			return op;
 		}
 
-		static void Unload(SceneData s)
+		static void Unload(SceneData s, bool keepActive)
 		{
 			foreach (GameObject go in s.roots.ToList()) DestroyNow(go);
 			s.loaded = false;
 			s_scenes.Remove(s);
-			if (s_active == s) s_active = s_scenes.FirstOrDefault(x => x != s_dontDestroy && x.loaded) ?? NewScene("", -1);
+			if (s_active == s && keepActive) s_active = s_scenes.FirstOrDefault(x => x != s_dontDestroy && x.loaded) ?? NewScene("", -1);
 			SceneManager.RaiseSceneUnloaded(new Scene(s));
 		}
 

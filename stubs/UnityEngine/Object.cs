@@ -112,7 +112,7 @@ namespace UnityEngine
 					Type ft = f.FieldType;
 					if (ft.IsArray) f.SetValue(c, Array.CreateInstance(ft.GetElementType(), 0));
 					else if (ft.IsGenericType && ft.GetGenericTypeDefinition() == typeof(List<>)) f.SetValue(c, Activator.CreateInstance(ft));
-					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsSerializable && !typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
+					else if (ft.IsClass && !ft.IsAbstract && ft != typeof(string) && ft.IsDefined(typeof(SerializableAttribute), false) && !typeof(Object).IsAssignableFrom(ft)) f.SetValue(c, Activator.CreateInstance(ft, true));
 				}
 			}
 		}
@@ -140,7 +140,7 @@ namespace UnityEngine
 				foreach (var e in (IList)v) list.Add(CopyValue(e, map));
 				return list;
 			}
-			if (t.IsClass && t != typeof(string) && t.IsSerializable && !(v is Events.UnityEventBase))
+			if (t.IsClass && t != typeof(string) && t.IsDefined(typeof(SerializableAttribute), false) && !(v is Events.UnityEventBase))
 			{
 				object copy = Activator.CreateInstance(t, true);
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))

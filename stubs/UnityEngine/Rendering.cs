@@ -186,6 +186,7 @@ namespace UnityEngine
 	{
 		public Sprite sprite { get; set; }
 		public Color color { get; set; } = Color.white;
+		public Vector2 size { get { return sprite != null ? (Vector2)sprite.bounds.size : Vector2.zero; } }
 		public bool flipX { get; set; }
 		public bool flipY { get; set; }
 		public override Bounds bounds
