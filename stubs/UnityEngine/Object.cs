@@ -158,7 +158,8 @@ namespace UnityEngine
 		{
 			if (IsAlive(obj)) Headless.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj)
+		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
+		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (IsAlive(obj)) Headless.DestroyNow(obj);
 		}

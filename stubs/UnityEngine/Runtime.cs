@@ -150,6 +150,7 @@ namespace UnityEngine
 		static Camera s_main;
 		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5;
+		public float nearClipPlane { get; set; } = 0.3f;
 		public int pixelWidth { get { return Screen.width; } }
 		public int pixelHeight { get { return Screen.height; } }
 
