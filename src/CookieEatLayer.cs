@@ -35,6 +35,7 @@ public class CookieEatLayer :BaseLayer{
 			RenderTexturePainter texPainter=m_food.GetComponent<EatUnit>().m_painterList[0];
 			texPainter.sourceTexture = asset.sprite.texture;
 			texPainter.Init();
+			m_food.GetComponent<EatUnit>().SetCheckerTexture(asset.sprite.texture);
 
 		});
 

@@ -32,6 +32,7 @@ namespace JALVETRO
                 RenderTexturePainter p = m_food.GetComponent<EatUnit>().m_painterList[0];
                 p.sourceTexture = asset.sprite.texture;
                 p.Init();
+                m_food.GetComponent<EatUnit>().SetCheckerTexture(asset.sprite.texture);
             }, null);
             RenderTexturePainter p1 = m_food.GetComponent<EatUnit>().m_painterList[1];
             // Shrinks the second painter to 80 percent of its height.
