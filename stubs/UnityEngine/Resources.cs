@@ -107,13 +107,27 @@ namespace UnityEngine
 			return e.TryGetProperty(key, out v) ? v.GetString() : fallback;
 		}
 
+		// Unity loads every script assembly at start; here the player's assemblies beside this one
+		// are loaded on the first miss.
 		internal static Type FindType(string name)
 		{
-			Type found = AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => SafeTypes(a))
-				.Where(t => t.FullName == name || t.Name == name)
-				.OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault();
+			Type found = Search(name);
+			if (found == null)
+			{
+				foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
+				{
+					try { Assembly.Load(AssemblyName.GetAssemblyName(dll)); } catch (BadImageFormatException) { }
+				}
+				found = Search(name);
+			}
 			if (found == null) throw new ArgumentException("No component type " + name);
 			return found;
+		}
+		static Type Search(string name)
+		{
+			return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => SafeTypes(a))
+				.Where(t => t.FullName == name || t.Name == name)
+				.OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault();
 		}
 		static IEnumerable<Type> SafeTypes(Assembly a)
 		{
