@@ -18,6 +18,8 @@ static class Program
 	{
 		Headless.onLog += message => Console.WriteLine("[{0,6:F2}s] {1}", Time.time, message);
 		Headless.Reset(BuildScenes);
+		Headless.AddTag("Canvas");
+		Headless.AddTag("Dialog");
 		SceneManager.sceneLoaded += (scene, mode) =>
 		{
 			if (scene.name == "EmptyScene")

@@ -91,6 +91,7 @@ namespace JALVETRO {
             } else {
                 m_instance = this;
                 DontDestroyOnLoad(gameObject);
+                Init();
             }
         }
         /// <summary>

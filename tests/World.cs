@@ -27,6 +27,8 @@ static class World
 	public static void Fresh()
 	{
 		Headless.Reset(BuildScenes);
+		Headless.AddTag("Canvas");
+		Headless.AddTag("Dialog");
 		Log.Clear();
 		Messenger.Cleanup();
 		UnlockManager.instance.Init();

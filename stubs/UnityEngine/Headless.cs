@@ -34,7 +34,8 @@ namespace UnityEngine
 		static readonly List<Coroutine> s_coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> s_toDestroy = new List<KeyValuePair<Object, float>>();
 		static readonly List<Action> s_pendingLoads = new List<Action>();
-		static readonly HashSet<string> s_tags = new HashSet<string> { "Untagged", "MainCamera", "Player", "Finish", "Respawn", "EditorOnly", "GameController" };
+		static readonly string[] s_builtinTags = { "Untagged", "Respawn", "Finish", "EditorOnly", "MainCamera", "Player", "GameController" };
+		static readonly HashSet<string> s_tags = new HashSet<string>();
 		static readonly Dictionary<string, MethodInfo> s_messages = new Dictionary<string, MethodInfo>();
 		static int s_frameDepth;
 
@@ -49,6 +50,8 @@ namespace UnityEngine
 			s_toDestroy.Clear();
 			s_pendingLoads.Clear();
 			s_buildScenes = buildScenes;
+			s_tags.Clear();
+			s_tags.UnionWith(s_builtinTags);
 			s_active = NewScene("", -1);
 			s_dontDestroy = null;
 			s_creating = null;
@@ -63,6 +66,7 @@ namespace UnityEngine
 			EventSystems.ExecuteEvents.s_pointerOnUI = false;
 		}
 
+		// The project's own tags, as its tag settings list them.
 		public static void AddTag(string tag) { s_tags.Add(tag); }
 
 		public static void SetPointer(Vector2 screenPosition, bool pressed) { Input.SetPointer(screenPosition, pressed); }

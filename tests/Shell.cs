@@ -1,0 +1,70 @@
+using JALVETRO;
+using UnityEngine;
+using UnityEngine.UI;
+
+// The scene shell that the controllers and step layers look up, as a scene holds it: "/Canvas" with
+// "GameUILayer" (GameUIManager and its buttons) and "/GameLayer" with the scene's controller.
+static class Shell
+{
+	public static readonly string[] Buttons =
+	{
+		GameUIManager.sHomeStart, GameUIManager.sHomeShop, GameUIManager.sHomeRate, GameUIManager.sHomePolicy,
+		GameUIManager.sNext, GameUIManager.sBack, GameUIManager.sReset, GameUIManager.sHome, GameUIManager.sPhoto,
+		GameUIManager.sShareHome, GameUIManager.sEatAgain, GameUIManager.sDrinkAgain, GameUIManager.sMore
+	};
+
+	public static GameObject Canvas;
+	public static GameUIManager UI;
+	public static GameObject GameLayer;
+
+	// Loads the scene and builds /Canvas with GameUILayer and its buttons (hidden, as a scene keeps
+	// them until a controller shows them) and an empty /GameLayer.
+	public static void Build(string scene)
+	{
+		World.Load(scene);
+		Canvas = UIObject("Canvas", null);
+		Canvas.tag = "Canvas";
+		Canvas.AddComponent<Canvas>().worldCamera = Camera.main;
+		Canvas.AddComponent<CanvasScaler>();
+		Canvas.transform.localScale = Vector3.one * 0.01f;
+		((RectTransform)Canvas.transform).sizeDelta = new Vector2(Screen.width, Screen.height);
+		GameObject layer = UIObject("GameUILayer", Canvas.transform);
+		foreach (string name in Buttons)
+		{
+			UIObject(name, layer.transform).AddComponent<Image>();
+			layer.transform.Find(name).gameObject.SetActive(false);
+		}
+		UI = layer.AddComponent<GameUIManager>();
+		GameLayer = new GameObject("GameLayer");
+	}
+
+	// The scene's controller on /GameLayer with its step layers, each an inactive child holding T
+	// until the controller shows it.
+	public static T Controller<T>(string nextScene, params GameObject[] layers) where T : BasePageManager
+	{
+		GameLayer.SetActive(false);
+		T controller = GameLayer.AddComponent<T>();
+		controller.m_nextScene = nextScene;
+		controller.m_nextStepLayer = layers;
+		GameLayer.SetActive(true);
+		return controller;
+	}
+
+	public static GameObject Layer(string name)
+	{
+		var layer = new GameObject(name);
+		layer.transform.SetParent(GameLayer.transform, false);
+		layer.SetActive(false);
+		return layer;
+	}
+
+	public static GameObject UIObject(string name, Transform parent)
+	{
+		var go = new GameObject(name);
+		go.AddComponent<RectTransform>();
+		if (parent != null) go.transform.SetParent(parent, false);
+		return go;
+	}
+
+	public static GameObject Button(string name) { return UI.GetButton(name); }
+}
