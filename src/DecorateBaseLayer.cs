@@ -25,7 +25,7 @@ namespace JALVETRO
         /// Set to -1 when a decoration type is picked, so nothing is placed until an item in that
         /// type is chosen.
         /// </summary>
-        private int m_curIndex;
+        private int m_curIndex = -1;
         /// <summary>
         /// One flag per decoration kind whose tap guide has been shown; slots 0 to 2 are candy,
         /// sprinkle and fruit. Reset clears them, so the guides show again.

@@ -184,6 +184,7 @@ namespace JALVETRO
                     // left at its current height with the old flavour's "_h" image, and back
                     // switches to the new flavour.
                     Transform objTemp = m_juice.transform.Find("back");
+                    int oldFlavorIndex = m_flavorIndex;
                     GameObject objFront = Instantiate(Resources.Load(AppConfigs.RootPath + "Prefab/SpriteDynamic")) as GameObject;
                     objFront.name =  "juice" + m_juiceCount;
                     objFront.GetComponent<SpriteRenderer>().material = m_cupMat;
@@ -192,9 +193,7 @@ namespace JALVETRO
                     objFront.GetComponent<SpriteRenderer>().sortingOrder = 99 - m_juiceCount;
                     ResManager.Instance.LoadAsset(new ResManager.Asset(m_pathPre + "juice" + (flavorIndex + 1) + ".png"), asset =>
                     {
-                        // m_flavorIndex is read when the load finishes; by then it is already the
-                        // new flavour.
-                        objFront.GetComponent<DynamicAsset>().url = m_pathPre + "juice" + (m_flavorIndex + 1) + "_h.png";
+                        objFront.GetComponent<DynamicAsset>().url = m_pathPre + "juice" + (oldFlavorIndex + 1) + "_h.png";
                         StartCoroutine("UpdateJuice");
                     });
                     objTemp.GetComponent<DynamicAsset>().url = m_pathPre + "juice" + (flavorIndex + 1) + ".png";

@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (UnityEngine): RectTransform, with Unity's anchor arithmetic
-// (anchoredPosition, sizeDelta, anchors, pivot, rect) and no automatic layout.
+// (anchoredPosition, sizeDelta, anchors, pivot, rect); only a GridLayoutGroup lays out its children.
 namespace UnityEngine
 {
 	public sealed class RectTransform : Transform

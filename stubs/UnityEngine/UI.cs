@@ -1,5 +1,5 @@
 // Stands in for the Unity engine (UnityEngine.UI and the canvas types in UnityEngine): graphics keep
-// their values; nothing is drawn and no layout runs.
+// their values; nothing is drawn. A GridLayoutGroup lays out its children as Unity's layout pass does.
 using UnityEngine.EventSystems;
 
 namespace UnityEngine
@@ -80,6 +80,33 @@ namespace UnityEngine.UI
 		public Vector2 cellSize { get; set; } = new Vector2(100, 100);
 		public Vector2 spacing { get; set; }
 		public RectOffset padding { get; set; } = new RectOffset();
+
+		string m_laidOut;
+
+		// Before the canvas is drawn, once its children or size have changed: cells from the upper
+		// left, row by row, as many to a row as the width holds (the default corner, axis and
+		// constraint).
+		void LateUpdate()
+		{
+			var rt = transform as RectTransform;
+			var cells = new System.Collections.Generic.List<RectTransform>();
+			foreach (Transform child in transform)
+			{
+				if (child is RectTransform && child.gameObject.activeSelf) cells.Add((RectTransform)child);
+			}
+			string state = cells.Count + " " + rt.rect.size + " " + cellSize + " " + spacing;
+			if (state == m_laidOut) return;
+			m_laidOut = state;
+			int columns = Mathf.Max(1, Mathf.FloorToInt((rt.rect.width - padding.left - padding.right + spacing.x + 0.001f) / (cellSize.x + spacing.x)));
+			for (int i = 0; i < cells.Count; i++)
+			{
+				RectTransform c = cells[i];
+				c.anchorMin = c.anchorMax = new Vector2(0, 1);
+				c.sizeDelta = cellSize;
+				c.anchoredPosition = new Vector2(padding.left + i % columns * (cellSize.x + spacing.x) + cellSize.x * c.pivot.x,
+					-(padding.top + i / columns * (cellSize.y + spacing.y) + cellSize.y * (1 - c.pivot.y)));
+			}
+		}
 	}
 
 	public class ScrollRect : MonoBehaviour, IBeginDragHandler, IDragHandler, IEndDragHandler
