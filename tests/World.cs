@@ -31,6 +31,7 @@ static class World
 		Headless.AddTag("Dialog");
 		Log.Clear();
 		Messenger.Cleanup();
+		PluginManager.netAvailable = false;
 		UnlockManager.instance.Init();
 	}
 
