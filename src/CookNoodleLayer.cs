@@ -109,6 +109,7 @@ namespace JALVETRO{
 			});
 
 			AudioManager.Instance.PlayMusic(SoundConifgs.Sound_fire_loop);
+			m_stove.GetComponent<Stove>().SwitchEnable = true;
 			m_stove.GetComponent<Stove>().OnSwitchClick();
 
 			// Smoke at 3 and 6 seconds, boiling at 9 seconds with the pot contents shaking

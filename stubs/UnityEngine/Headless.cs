@@ -490,9 +490,14 @@ namespace UnityEngine
 			if (go != null)
 			{
 				var before = ActiveStates(go);
+				// As in Unity, the whole hierarchy is turned off before any of it is destroyed.
+				foreach (GameObject g in before.Keys)
+				{
+					foreach (Component c in g.m_components.ToList()) DisableComponent(c, before[g]);
+				}
 				foreach (GameObject g in Subtree(go).Reverse())
 				{
-					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, before[g]);
+					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, false);
 					g.m_destroyed = true;
 				}
 				if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
@@ -507,13 +512,19 @@ namespace UnityEngine
 			else obj.m_destroyed = true;
 		}
 
+		static void DisableComponent(Component c, bool wasActive)
+		{
+			var b = c as MonoBehaviour;
+			if (b != null && !b.m_destroyed && wasActive && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
+		}
+
 		static void DestroyComponent(Component c, bool wasActive)
 		{
 			if (c.m_destroyed) return;
 			var b = c as MonoBehaviour;
 			if (b != null)
 			{
-				if (wasActive && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
+				DisableComponent(b, wasActive);
 				StopCoroutines(b);
 				if (b.m_awoken) Call(b, "OnDestroy");
 				s_behaviours.Remove(b);
