@@ -9,8 +9,8 @@ namespace UnityEngine
 
 	public sealed class AudioSource : Behaviour
 	{
-		bool m_playing;
-		float m_startTime;
+		[System.NonSerialized] bool m_playing;
+		[System.NonSerialized] float m_startTime;
 		public AudioClip clip { get; set; }
 		public float volume { get; set; } = 1;
 		public bool loop { get; set; }

@@ -85,9 +85,11 @@ namespace UnityEngine
 		{
 			for (Type t = from.GetType(); t != null && t != typeof(Component); t = t.BaseType)
 			{
+				// The engine's own components keep their whole state (a renderer's sprite, a collider's size).
+				bool engine = t.Assembly == typeof(Object).Assembly && t != typeof(MonoBehaviour) && t != typeof(Behaviour);
 				foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 				{
-					if (!Serialized(f)) continue;
+					if (engine ? f.IsDefined(typeof(NonSerializedAttribute), false) : !Serialized(f)) continue;
 					f.SetValue(to, CopyValue(f.GetValue(from), map));
 				}
 			}

@@ -178,7 +178,7 @@ namespace UnityEngine
 			}
 			set { m_material = value; m_ownMaterial = false; }
 		}
-		bool m_ownMaterial;
+		[System.NonSerialized] bool m_ownMaterial;
 		public virtual Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 

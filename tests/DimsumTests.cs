@@ -1,0 +1,527 @@
+using System;
+using System.Linq;
+using JALVETRO;
+using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
+using Xunit;
+
+// The dim sum scene: DimsumScene on /GameLayer with its step layers, each built as the scene holds it.
+public class DimsumTests
+{
+	// An object under parent at a world position, with the components added after it is placed.
+	static GameObject Make(string name, GameObject parent, float x, float y, params Type[] components)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent.transform, false);
+		go.transform.position = new Vector3(x, y);
+		foreach (Type t in components) go.AddComponent(t);
+		return go;
+	}
+
+	static T Get<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
+
+	static SpriteTouchEvent Touch(GameObject go)
+	{
+		var touch = go.AddComponent<SpriteTouchEvent>();
+		touch.layerMask = -1;
+		return touch;
+	}
+
+	// The step layer with its component, and the inactive layer after it.
+	static T Step<T>(out GameObject next) where T : BaseLayer
+	{
+		Shell.Build("DimSumScene");
+		T layer = Shell.Layer(typeof(T).Name).AddComponent<T>();
+		next = Shell.Layer("Next");
+		return layer;
+	}
+
+	// DimsumScene shows the first layer once its preloads have answered.
+	static void Play(GameObject first, GameObject next)
+	{
+		Shell.Controller<DimsumScene>("ChooseScene", first, next);
+		World.Run(0.2f);
+		Assert.True(first.activeSelf);
+	}
+
+	static string[] Urls(GameObject container)
+	{
+		return Get<Container>(container).foodRoot.GetComponentsInChildren<DynamicAsset>(true).Select(d => d.url).ToArray();
+	}
+
+	// A UI drag as the EventSystem hands it to the item, from where it is to a world position.
+	static void UiDrag(GameObject item, Vector3 to)
+	{
+		Vector3 from = item.transform.position;
+		var data = new PointerEventData(null) { position = World.Screen(from) };
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
+		for (int i = 1; i <= 10; i++)
+		{
+			data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
+			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
+			Headless.Frame();
+		}
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
+		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
+		Headless.Frame();
+	}
+
+	[Fact]
+	public void DimsumSceneShowsItsFirstLayerOnceEveryPreloadHasAnswered()
+	{
+		World.Fresh();
+		Shell.Build("DimSumScene");
+		GameObject first = Shell.Layer("First"), second = Shell.Layer("Second");
+		Shell.Controller<DimsumScene>("ChooseScene", first, second);
+
+		Headless.Frame();
+		Assert.False(first.activeSelf);
+		World.Run(0.1f);
+		Assert.True(first.activeSelf);
+		Assert.False(second.activeSelf);
+		foreach (string path in new[] { "dimsum/1/color6_bottle2.png", "dimsum/1/wrapper0.png", "dimsum/3/dumpling6_5.png", "decoration/sauce/sauce_plate1.png" })
+		{
+			Assert.NotNull(ResManager.Instance.GetAsset(AppConfigs.RootPath + path, ResManager.AssetPath.StreamingAssets));
+		}
+	}
+
+	// The wrapper step: the machine with its button and wrapper, the board, the dough, the bottle that
+	// pours and the flavour list whose bottles drop onto the machine.
+	static MakeDimsumWrapperLayer WrapperStep(out GameObject next, out DragItemScrollViewController view)
+	{
+		var layer = Step<MakeDimsumWrapperLayer>(out next);
+		GameObject L = layer.gameObject;
+		GameObject machine = Make("Machine", L, 0, 0.5f, typeof(BoxCollider2D), typeof(Container), typeof(UIEffect), typeof(WrapperMachine));
+		Get<BoxCollider2D>(machine).size = new Vector2(3, 3);
+		var wm = layer.m_machine = Get<WrapperMachine>(machine);
+		wm.m_button = Make("Button", machine, 2, -0.5f, typeof(BoxCollider2D));
+		Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
+		wm.m_wrapper = Make("Wrapper", machine, 0, -1, typeof(SpriteRenderer), typeof(DynamicAsset));
+		wm.m_wrapper.SetActive(false);
+		wm.m_maskMat = new Material(Shader.Find("Mask"));
+		layer.m_board = Make("Board", L, 2, -2.5f, typeof(Container));
+		layer.m_dough = Make("Dough", L, 0, 0.8f, typeof(SpriteRenderer), typeof(UIEffect));
+		GameObject bottle = layer.m_flavorBottle = Make("Bottle", L, -0.5f, 2, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(PourIngredient));
+		Touch(bottle);
+		Get<PourIngredient>(bottle).target = machine;
+		Get<PourIngredient>(bottle).destoryAffterDisppear = false;
+		bottle.SetActive(false);
+		GameObject list = layer.m_flavorScrollView = Shell.UIObject("FlavorList", Shell.Canvas.transform);
+		list.SetActive(false);
+		list.AddComponent<ScrollRect>();
+		view = list.AddComponent<DragItemScrollViewController>();
+		view.m_content = Shell.UIObject("Content", list.transform);
+		view.m_prefab = Shell.UIObject("Bottle", null);
+		view.m_prefab.transform.position = new Vector3(50, 0);
+		foreach (Type t in new[] { typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool) }) view.m_prefab.AddComponent(t);
+		view.m_actionTarget = machine;
+		view.m_decType = "dimsum_flavor";
+		view.m_pathPre = "dimsum/1/color";
+		view.m_pathSuf = "_bottle1";
+		view.m_cellSize = new Vector2(100, 100);
+		view.m_autoLoad = true;
+		return layer;
+	}
+
+	static void Press(MakeDimsumWrapperLayer layer, float seconds = 4.5f)
+	{
+		World.Tap(layer.m_machine.m_button.transform.position);
+		World.Run(seconds);
+	}
+
+	static void Tilt()
+	{
+		Headless.acceleration = new Vector3(-0.5f, 0, 0);
+		Headless.Frame();
+		Headless.acceleration = Vector3.zero;
+		World.Run(6f);
+	}
+
+	[Fact]
+	public void WrapperMachinePressesFourWrappersOnePlainThenThreeColouredFromTheList()
+	{
+		World.Fresh();
+		GameObject next;
+		DragItemScrollViewController view;
+		var layer = WrapperStep(out next, out view);
+		GameObject machine = layer.m_machine.gameObject;
+		Play(layer.gameObject, next);
+
+		World.Run(1.5f);
+		Assert.True(layer.m_flavorScrollView.activeSelf);
+		Press(layer, 6.5f);
+		UiDrag(view.GetItem(2), machine.transform.position);
+		Assert.True(layer.m_flavorBottle.activeSelf);
+		Tilt();
+		Assert.Contains(AppConfigs.RootPath + "dimsum/1/dough3.png", Urls(machine));
+		for (int i = 0; i < 3; i++) Press(layer);
+		World.Run(1.5f);
+
+		Assert.True(next.activeSelf);
+		Assert.False(layer.gameObject.activeSelf);
+		Assert.Equal(new[] { -1, 2, 2, 2 }, GameDatas.Instance.m_flavorsIndex);
+		Assert.Equal(new[] { "wrapper0", "wrapper3", "wrapper3", "wrapper3" }.Select(n => AppConfigs.RootPath + "dimsum/1/" + n + ".png"), Urls(layer.m_board));
+	}
+
+	[Fact]
+	public void WrapperBottleDroppedWhileTheMachinePressesGoesBackAndAnotherPickReturnsTheFirst()
+	{
+		World.Fresh();
+		GameObject next;
+		DragItemScrollViewController view;
+		var layer = WrapperStep(out next, out view);
+		Vector3 machine = layer.m_machine.transform.position;
+		Play(layer.gameObject, next);
+		World.Run(7.5f);
+
+		Press(layer, 1f);
+		GameObject first = view.GetItem(1);
+		Vector3 slot = first.transform.position;
+		UiDrag(first, machine);
+		World.Run(3.5f);
+		Assert.False(layer.m_flavorBottle.activeSelf);
+		Assert.Equal(slot, first.transform.position);
+		Assert.Single(Urls(layer.m_board));
+
+		UiDrag(first, machine);
+		Assert.False(first.activeSelf);
+		UiDrag(view.GetItem(4), machine);
+		World.Run(0.6f);
+		Assert.True(first.activeSelf);
+		Assert.Equal(slot, first.transform.position);
+		Assert.Equal(AppConfigs.RootPath + "dimsum/1/color5_bottle2.png", Get<DynamicAsset>(layer.m_flavorBottle).url);
+		Tilt();
+		Press(layer);
+		Assert.Equal(new[] { -1, 4, 0, 0 }, GameDatas.Instance.m_flavorsIndex);
+	}
+
+	// The filling step, with the board the wrapper step left holding the wrappers it pressed.
+	static MakeDimsumLayer MakeStep(out GameObject next, params int[] pressed)
+	{
+		var layer = Step<MakeDimsumLayer>(out next);
+		GameObject L = layer.gameObject;
+		layer.m_grayTrans = Make("Gray", L, 0, 0);
+		layer.m_grayTrans.SetActive(false);
+		layer.m_board = Make("Board", null, 2, -2.5f, typeof(Container));
+		foreach (int f in pressed) Get<Container>(layer.m_board).AddFood(AppConfigs.RootPath + "dimsum/1/wrapper" + (f + 1) + ".png");
+		layer.m_bowl = Make("Bowl", L, -4, -1, typeof(BoxCollider2D));
+		layer.m_plate = Make("Plate", L, 3, -1);
+		layer.m_plate.SetActive(false);
+		GameObject spoon = layer.m_spoon = Make("Spoon", L, 4, 1.5f, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
+		Get<CollisionSpriteTool>(spoon).collidersContainer = layer.m_bowl.transform;
+		spoon.SetActive(false);
+		GameObject wrapper = layer.m_wrapper = Make("Wrapper", L, 0, 1.5f, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(BoxCollider2D));
+		Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
+		Get<SpriteTouchEvent>(wrapper).enabled = false;
+		wrapper.SetActive(false);
+		layer.m_starParticle = Make("Star", L, 0, 0, typeof(Particle2DSystem));
+		Play(L, next);
+		World.Run(4.5f);
+		return layer;
+	}
+
+	[Fact]
+	public void MakeDimsumFillsAndFoldsEveryWrapperOntoThePlate()
+	{
+		World.Fresh();
+		GameObject next;
+		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
+		var layer = MakeStep(out next, 0, 1, 2, 3);
+		GameObject spoon = layer.m_spoon, bowl = layer.m_bowl, wrapper = layer.m_wrapper;
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.True(wrapper.activeSelf);
+			World.Drag(spoon.transform.position, bowl.transform.position);
+			World.Run(2f);
+			World.Drag(spoon.transform.position, wrapper.transform.position);
+			World.Run(3.5f);
+			for (int tap = 0; tap < 3; tap++) World.Tap(Vector3.zero);
+			World.Run(1.5f);
+		}
+		World.Run(2.5f);
+
+		Assert.True(next.activeSelf);
+		Assert.Equal(new[] { "dumpling4_4", "dumpling3_4", "dumpling2_4", "dumpling1_4" },
+			layer.m_plate.GetComponentsInChildren<SpriteRenderer>(true).Select(r => r.sprite.texture.name));
+	}
+
+	[Fact]
+	public void MakeDimsumRebuildsFourWrappersFromTheFlavoursWhenTheBoardComesEmptyAndShowsTheLastFirst()
+	{
+		World.Fresh();
+		GameObject next;
+		GameDatas.Instance.m_flavorsIndex = new[] { -1, 5, 2, 0 };
+		var layer = MakeStep(out next);
+
+		Assert.Equal(new[] { 0, 6, 3, 1 }.Select(n => AppConfigs.RootPath + "dimsum/1/wrapper" + n + ".png"), Urls(layer.m_board));
+		Assert.True(layer.m_wrapper.activeSelf);
+		Assert.Equal(AppConfigs.RootPath + "dimsum/1/wrapper1.png", Get<DynamicAsset>(layer.m_wrapper).url);
+	}
+
+	static PositionDimsumLayer PositionStep(out GameObject next)
+	{
+		var layer = Step<PositionDimsumLayer>(out next);
+		GameObject L = layer.gameObject;
+		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
+		layer.m_steamer = Make("Steamer", L, -2.5f, 0, typeof(BoxCollider2D), typeof(UIEffect));
+		Get<BoxCollider2D>(layer.m_steamer).size = new Vector2(3, 2);
+		layer.m_steamerCover = Make("Cover", L, -2.5f, 0);
+		layer.m_steamerCover.SetActive(false);
+		layer.m_plate = Make("Plate", L, 3, -1, typeof(UIEffect));
+		Play(L, next);
+		World.Run(1.5f);
+		return layer;
+	}
+
+	[Fact]
+	public void PositionDimsumTakesTheFourDumplingsIntoTheSteamerAndKeepsTheirFlavoursInDropOrder()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = PositionStep(out next);
+		GameObject steamer = layer.m_steamer, plate = layer.m_plate, L = layer.gameObject;
+
+		Assert.Equal(4, plate.transform.childCount);
+		for (int i = 3; i >= 0; i--)
+		{
+			World.Drag(plate.transform.GetChild(i).position + new Vector3(0, 0.2f), steamer.transform.position);
+			World.Run(0.6f);
+		}
+		Assert.Equal(4, steamer.transform.childCount);
+		Assert.True(layer.m_steamerCover.activeSelf);
+		World.Run(2.5f);
+
+		Assert.True(next.activeSelf);
+		Assert.Equal(new[] { 3, 2, 1, 0 }, GameDatas.Instance.m_flavorsIndex);
+	}
+
+	[Fact]
+	public void PositionDimsumSendsADumplingDroppedBesideTheSteamerBackToThePlate()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = PositionStep(out next);
+		Transform dumpling = layer.m_plate.transform.GetChild(3);
+		Vector3 place = dumpling.position;
+
+		World.Drag(place + new Vector3(0, 0.2f), new Vector3(0, 3));
+		World.Run(0.6f);
+		Assert.Equal(place, dumpling.position);
+		Assert.Equal(layer.m_plate.transform, dumpling.parent);
+		Assert.Equal(new[] { 0, 1, 2, 3 }, GameDatas.Instance.m_flavorsIndex);
+		World.Drag(place + new Vector3(0, 0.2f), layer.m_steamer.transform.position);
+		Assert.Equal(layer.m_steamer.transform, dumpling.parent);
+		Assert.Equal(new[] { 0, 1, 2, 0 }, GameDatas.Instance.m_flavorsIndex);
+	}
+
+	// Rubs over a world point with the pointer held, one move a frame, and lets go.
+	static void Rub(Vector3 at, int moves)
+	{
+		for (int i = 0; i <= moves; i++)
+		{
+			Headless.SetPointer(World.Screen(at + new Vector3(i % 2 == 0 ? -0.4f : 0.4f, 0)), true);
+			Headless.Frame();
+		}
+		Headless.SetPointer(World.Screen(at), false);
+		Headless.Frame();
+	}
+
+	[Fact]
+	public void SteamDimsumRunsTheSteamingOnceTheTimerIsWoundAndReleased()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = Step<SteamDimsumLayer>(out next);
+		GameObject L = layer.gameObject;
+		GameObject frame = Make("TimeFrame", L, 4, 3, typeof(SpriteRenderer), typeof(TimeFrame));
+		frame.transform.localScale = Vector3.one * 0.5f;
+		var timer = layer.m_timeFrame = Get<TimeFrame>(frame);
+		timer.m_time = Make("Time", frame, 4, 3, typeof(SpriteRenderer), typeof(BoxCollider2D));
+		timer.m_timePoint = Make("Point", timer.m_time, 4, 3, typeof(SpriteRenderer));
+		var smokes = new GameObject[3];
+		for (int i = 0; i < 3; i++)
+		{
+			smokes[i] = Make("Smoke" + i, L, -2, 1, typeof(Particle2DSystem));
+			smokes[i].SetActive(false);
+		}
+		layer.m_smoke0 = Get<Particle2DSystem>(smokes[0]);
+		layer.m_smoke1 = Get<Particle2DSystem>(smokes[1]);
+		layer.m_smoke2 = Get<Particle2DSystem>(smokes[2]);
+		layer.m_steamerCover = Make("Cover", L, -2, 0);
+		Play(L, next);
+
+		World.Run(2.2f);
+		Assert.Equal(Vector3.zero, frame.transform.position);
+		Rub(Vector3.zero, 30);
+		World.Run(3f);
+		Assert.False(smokes[0].activeSelf);
+		Rub(Vector3.zero, 20);
+		Assert.Equal(-32f, timer.m_timePoint.transform.localEulerAngles.z - 360, 3);
+		World.Run(4.1f);
+		Assert.True(smokes.All(s => s.activeSelf));
+		Assert.NotEqual(new Vector3(-2, 0), layer.m_steamerCover.transform.position);
+		World.Run(11f);
+
+		Assert.True(next.activeSelf);
+		Assert.False(L.activeSelf);
+	}
+
+	static bool Shown(string button) { return Shell.Button(button).activeSelf; }
+
+	[Fact]
+	public void DecorateDimsumKeepsTheTappedSauceHidesItOnResetAndGoesOnWithNext()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = Step<DecorateDimsumLayer>(out next);
+		GameObject L = layer.gameObject;
+		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
+		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		layer.m_steamer.SetActive(false);
+		layer.m_steamerFront = Make("Front", L, -2.5f, 0);
+		layer.m_saucePlate = Make("SaucePlate", L, 2, -2);
+		layer.m_saucePlate.SetActive(false);
+		layer.m_sauce = Make("Sauce", layer.m_saucePlate, 2, -2, typeof(SpriteRenderer), typeof(DynamicAsset));
+		GameObject list = layer.m_sauceScrollView = Shell.UIObject("SauceList", Shell.Canvas.transform);
+		list.SetActive(false);
+		list.AddComponent<ScrollRect>();
+		var view = list.AddComponent<ScrollViewController>();
+		view.m_content = Shell.UIObject("Content", list.transform);
+		view.m_content.AddComponent<GridLayoutGroup>();
+		view.m_decType = "dimsum_saucedec";
+		GameObject cell = view.m_itemPrefab = Shell.UIObject("Cell", null);
+		var itemCell = cell.AddComponent<ItemCell>();
+		itemCell.m_Bg = Shell.UIObject("Bg", cell.transform);
+		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform);
+		itemCell.m_Btn.AddComponent<Image>();
+		itemCell.m_Btn.AddComponent<DynamicAsset>();
+		Play(L, next);
+
+		World.Run(1f);
+		Assert.Equal(AppConfigs.RootPath + "dimsum/3/dumpling4_5.png", layer.m_steamer.transform.Find("Dimsum0").GetComponent<DynamicAsset>().url);
+		World.Click(view.ItemsList[2]);
+		Assert.Equal(2, GameDatas.Instance.m_sauceIndex);
+		Assert.Equal(AppConfigs.RootPath + "decoration/sauce/3.png", Get<DynamicAsset>(layer.m_sauce).url);
+		Assert.True(layer.m_saucePlate.activeSelf && Shown("Btn_Next") && Shown("Btn_Reset"));
+		World.Run(0.6f);
+		World.Click(Shell.Button("Btn_Reset"));
+		Assert.False(layer.m_saucePlate.activeSelf || Shown("Btn_Next") || Shown("Btn_Reset"));
+		World.Click(view.ItemsList[4]);
+		World.Run(0.6f);
+		World.Click(Shell.Button("Btn_Next"));
+		World.Run(1.5f);
+
+		Assert.True(next.activeSelf);
+		Assert.False(list.activeSelf);
+		Assert.Equal(4, GameDatas.Instance.m_sauceIndex);
+		Assert.Equal(AppConfigs.RootPath + "decoration/sauce/5.png", Get<DynamicAsset>(layer.m_sauce).url);
+	}
+
+	// The eat layer with the steamed dumplings "Dimsum0" to "Dimsum3" the sauce step left, the sauce
+	// cup and the recipe card.
+	static DimsumEatLayer EatStep(out GameObject next)
+	{
+		var layer = Step<DimsumEatLayer>(out next);
+		GameObject L = layer.gameObject;
+		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		for (int i = 0; i < 4; i++)
+		{
+			Make("Dimsum" + i, layer.m_steamer, -2.5f + 1 - 1.4f * (i % 2) - 0.2f * (i / 2), 0.5f - 0.5f * (i / 2), typeof(SpriteRenderer), typeof(DynamicAsset));
+		}
+		layer.m_foods = new System.Collections.Generic.List<GameObject> { null, null, null, null };
+		layer.m_sauceCup = Make("SauceCup", null, 3, -1, typeof(BoxCollider2D), typeof(Container));
+		Get<BoxCollider2D>(layer.m_sauceCup).size = new Vector2(1.5f, 1.5f);
+		GameObject recipe = layer.m_recipy = Shell.UIObject("Recipe", Shell.Canvas.transform);
+		recipe.SetActive(false);
+		var effect = recipe.AddComponent<UIEffect>();
+		effect.autoShow = effect.showScreen = false;
+		effect.appearDirection = UIEffect.AppearDirection.Up;
+		effect.appearOffset = 10;
+		var card = recipe.AddComponent<RecipeLayer>();
+		card.m_btnNext = Shell.UIObject("Next", recipe.transform);
+		card.m_btnPhoto = Shell.UIObject("Photo", recipe.transform);
+		card.m_food = Shell.UIObject("Food", recipe.transform);
+		card.m_food.AddComponent<Image>();
+		card.m_foodFrame = Make("Frame", recipe, 0, 0, typeof(DynamicAsset));
+		card.m_mask = Shell.UIObject("Mask", recipe.transform);
+		layer.m_tapEat = Make("TapEat", L, 0, -3);
+		layer.m_tapEat.SetActive(false);
+		return layer;
+	}
+
+	static void DragOntoCup(DimsumEatLayer layer, int dumpling)
+	{
+		Transform food = layer.m_steamer.transform.Find("Dimsum" + dumpling);
+		World.Drag(food.position + new Vector3(0, 0.4f), layer.m_sauceCup.transform.position);
+	}
+
+	[Fact]
+	public void DimsumEatDipsAndEatsAllFourThenNextShowsTheRecipeAndLoadsChooseScene()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = EatStep(out next);
+		GameDatas.Instance.m_sauceIndex = 2;
+		Play(layer.gameObject, next);
+
+		World.Run(0.5f);
+		Assert.True(layer.m_tapEat.activeSelf);
+		Assert.Equal(new[] { AppConfigs.RootPath + "decoration/sauce/3.png" }, Urls(layer.m_sauceCup));
+		DragOntoCup(layer, 0);
+		World.Run(0.5f);
+		// A second dumpling dropped while the first is eaten goes back and can be taken again.
+		GameObject second = layer.m_foods[1];
+		Vector3 slot = second.transform.position;
+		DragOntoCup(layer, 1);
+		World.Run(3.5f);
+		Assert.False(layer.m_foods[0].activeSelf);
+		Assert.Equal(slot, second.transform.position);
+		Assert.True(Get<SpriteDrag>(second).enabled && Get<SpriteDrag>(second).canDrag);
+		for (int i = 1; i < 4; i++)
+		{
+			DragOntoCup(layer, i);
+			World.Run(4.5f);
+		}
+		Assert.True(layer.m_foods.All(f => !f.activeSelf));
+		Assert.True(Shown("Btn_EatAgain") && Shown("Btn_Next"));
+		Assert.True(World.Logged("Play: burp"));
+
+		World.Click(Shell.Button("Btn_Next"));
+		World.Run(1.3f);
+		World.Click(layer.m_recipy.GetComponent<RecipeLayer>().m_btnNext);
+		World.Run(1.5f);
+		Assert.Equal("ChooseScene", World.ActiveScene);
+	}
+
+	[Fact]
+	public void DimsumEatAgainPutsTheFourBackUndippedAndCountsTheNewRound()
+	{
+		World.Fresh();
+		GameObject next;
+		var layer = EatStep(out next);
+		Play(layer.gameObject, next);
+		World.Run(0.5f);
+		Vector3[] slots = layer.m_steamer.GetComponentsInChildren<SpriteDrag>().Select(d => d.transform.position).ToArray();
+		for (int i = 0; i < 4; i++)
+		{
+			DragOntoCup(layer, i);
+			World.Run(4.5f);
+		}
+
+		World.Click(Shell.Button("Btn_EatAgain"));
+		World.Run(0.6f);
+		Assert.False(Shown("Btn_EatAgain"));
+		Assert.Equal(slots, layer.m_foods.Select(f => f.transform.position));
+		Assert.True(layer.m_foods.All(f => f.activeSelf && f.transform.Find("Sauce").GetComponent<SpriteRenderer>().color.a == 0));
+		for (int i = 0; i < 4; i++)
+		{
+			Assert.False(Shown("Btn_EatAgain"));
+			DragOntoCup(layer, i);
+			World.Run(4.5f);
+		}
+		Assert.True(layer.m_foods.All(f => !f.activeSelf));
+		Assert.True(Shown("Btn_EatAgain"));
+	}
+}
