@@ -46,6 +46,12 @@ namespace JALVETRO
 			m_beginPos = transform.localPosition;
 		}
 
+		void OnEnable()
+		{
+			// Turned back on, the sprite can be picked again, also after a drop tool locked it.
+			canDrag = true;
+		}
+
 		void OnDisable()
 		{
 			// Turning the drag off ends it at once, without the end event.

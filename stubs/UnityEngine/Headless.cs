@@ -490,9 +490,18 @@ namespace UnityEngine
 			if (go != null)
 			{
 				var before = ActiveStates(go);
-				foreach (GameObject g in Subtree(go).Reverse())
+				var subtree = Subtree(go).Reverse().ToList();
+				// As in Unity, the whole hierarchy is disabled before any part of it is destroyed.
+				foreach (GameObject g in subtree)
 				{
-					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, before[g]);
+					foreach (MonoBehaviour b in g.m_components.OfType<MonoBehaviour>().ToList())
+					{
+						if (before[g] && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
+					}
+				}
+				foreach (GameObject g in subtree)
+				{
+					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, false);
 					g.m_destroyed = true;
 				}
 				if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
