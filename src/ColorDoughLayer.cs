@@ -44,9 +44,9 @@ namespace JALVETRO
 			};
 			m_flavorScrollView.GetComponent<DragItemScrollViewController>().m_onDragEnd += (GameObject go) =>
 			{
-				// Tilt is only re-armed if a bottle is actually showing. A drag that ends without
+				// Tilt is only re-armed if a flavour is on the bottle. A drag that ends without
 				// a selection leaves it off.
-				if (m_flavorBottle.activeSelf)
+				if (m_curBottle != null)
 				{
 					m_accEnable = true;
 					m_flavorBottle.GetComponent<SpriteTouchEvent>().enabled = true;
@@ -112,6 +112,7 @@ namespace JALVETRO
 				AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_reset, 1f, 0, true);
 				GuideManager.Instance.RemoveAllGuides();
 				m_board.GetComponent<Container>().Reset();
+				m_flavorIndex = -1;
 				m_flavorScrollView.SetActive(true);
 				m_flavorScrollView.GetComponent<DragItemScrollViewController>().ShowAnimation();
 				m_gameUI.ShowButton("Btn_Next", true);

@@ -490,9 +490,15 @@ namespace UnityEngine
 			if (go != null)
 			{
 				var before = ActiveStates(go);
-				foreach (GameObject g in Subtree(go).Reverse())
+				var all = Subtree(go).Reverse().ToList();
+				// As in Unity, the whole hierarchy is disabled before any of it is destroyed.
+				foreach (GameObject g in all)
 				{
-					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, before[g]);
+					foreach (Component c in g.m_components.ToList()) if (before[g]) Disable(c);
+				}
+				foreach (GameObject g in all)
+				{
+					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, false);
 					g.m_destroyed = true;
 				}
 				if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
@@ -513,13 +519,19 @@ namespace UnityEngine
 			var b = c as MonoBehaviour;
 			if (b != null)
 			{
-				if (wasActive && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
+				if (wasActive) Disable(b);
 				StopCoroutines(b);
 				if (b.m_awoken) Call(b, "OnDestroy");
 				s_behaviours.Remove(b);
 				s_toStart.Remove(b);
 			}
 			c.m_destroyed = true;
+		}
+
+		static void Disable(Component c)
+		{
+			var b = c as MonoBehaviour;
+			if (b != null && !b.m_destroyed && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
 		}
 
 		static void MarkDestroyed(GameObject go)
