@@ -533,6 +533,7 @@ namespace UnityEngine
 			c.m_destroyed = true;
 		}
 
+
 		static void MarkDestroyed(GameObject go)
 		{
 			foreach (Component c in go.m_components) c.m_destroyed = true;
