@@ -599,7 +599,7 @@ namespace JALVETRO
             // The circle sits at a fixed local offset under the fingertip, scaled relative to the
             // hand.
             cirlce.transform.localPosition = new Vector3(-0.2f, -0.5f);
-            CheckTexture(guide, "click");
+            CheckTexture(cirlce, "click");
             if (clean)
             {
                 m_guidesList.Add(name, guide);

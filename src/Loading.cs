@@ -300,8 +300,8 @@ namespace JALVETRO
 
 
         /// <summary>
-        /// Same as Instance; a live overlay is returned unchanged, so nextScene and delay are not
-        /// used.
+        /// Like Instance, but a new overlay loads nextScene after delay; a live overlay is
+        /// returned unchanged.
         /// </summary>
         public static Loading Create(string nextScene, float delay = 0)
         {
@@ -311,7 +311,10 @@ namespace JALVETRO
                 Debug.Log("=====================1");
                 GameObject loadingObject = Instantiate(Resources.Load(AppConfigs.RootPath + "Prefab/Loading2")) as GameObject;
                 loadingObject.name = "[Loading]";
-                return loadingObject.GetComponent<Loading>();
+                Loading loading = loadingObject.GetComponent<Loading>();
+                loading.nextScene = nextScene;
+                loading.delay = delay;
+                return loading;
             }
             else
             {

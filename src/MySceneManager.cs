@@ -161,7 +161,6 @@ namespace JALVETRO
 		{
 			yield return new WaitForSeconds(delay);
 			doReplaceScene(nextScene, showLoading);
-			EventHelper.sendEventByScene (nextScene);
 		}
 
 		private void doReplaceScene(string nextScene, bool showLoading)

@@ -201,6 +201,7 @@ public class PluginManager : MonoBehaviour, IAdsInterface, IIAPInterface, IInter
 		if (IsScreenAd(type))
 		{
 			m_screenAds++;
+			Time.timeScale = 0;
 		}
 		if (OnAdsShowHandler != null)
 		{

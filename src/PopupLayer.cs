@@ -67,8 +67,8 @@ namespace JALVETRO
 
         public void OnClickYES(GameObject go, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            // enabled is the component flag, so a disabled component ignores clicks.
-            if (enabled)
+            // Cleared by Close, so taps during the closing effect are ignored.
+            if (btnClickEnable)
             {
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_click_button, 1.0f, 0.0f, true);
                 if (OnCallBack != null)
@@ -81,7 +81,7 @@ namespace JALVETRO
 
         public void OnClickNO(GameObject go, UnityEngine.EventSystems.PointerEventData eventData)
         {
-            if (enabled)
+            if (btnClickEnable)
             {
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_click_button, 1.0f, 0.0f, true);
                 if (OnCallBack != null)
