@@ -32,6 +32,7 @@ static class World
 		Log.Clear();
 		Messenger.Cleanup();
 		PluginManager.netAvailable = false;
+		InputUtil.isOnUI = false;
 		UnlockManager.instance.Init();
 	}
 
