@@ -25,6 +25,7 @@ public class ShopTests
 	static void Connection(bool on)
 	{
 		if (GameObject.Find("/PluginManager") == null) new GameObject("PluginManager").AddComponent<PluginManager>();
+		Assert.NotNull(MyGlobalManager.Instance);
 		NativeSdk.networkAvailable = on;
 		NativeSdk.Report("OnNetworkIsReady", on ? "1" : "0");
 		Headless.Frame();
@@ -266,6 +267,7 @@ public class ShopTests
 		Assert.True(items[8].GetComponentInChildren<LockIcon>().isLocked);
 
 		NativeSdk.Report("OnRewarded", "{\"item\":\"springroll_sauce\",\"amount\":\"1\"}");
+		NativeSdk.Report("OnAdsCollapsed", "{\"ad_type\":\"2724\"}");
 		World.Run(0.5f);
 		Assert.Equal(1f, AudioManager.Instance.bgMusicVolume);
 		Assert.True(mini == null);
