@@ -9,7 +9,17 @@ namespace JALVETRO
 	/// </summary>
 	public class DynamicAsset : MonoBehaviour
 	{
+		[SerializeField]
 		private string m_url;
+
+		// A copy of an object keeps its picture's url and shows it again.
+		void Awake()
+		{
+			if (!string.IsNullOrEmpty(m_url))
+			{
+				url = m_url;
+			}
+		}
 
 		public string url
 		{

@@ -13,7 +13,7 @@ namespace UnityEngine
 		public Coroutine StartCoroutine(IEnumerator routine) { return Headless.StartCoroutine(this, routine); }
 		public Coroutine StartCoroutine(string methodName)
 		{
-			var routine = (IEnumerator)GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic).Invoke(this, null);
+			var routine = (IEnumerator)GetType().GetMethod(methodName, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic, null, System.Type.EmptyTypes, null).Invoke(this, null);
 			Coroutine co = Headless.StartCoroutine(this, routine);
 			co.methodName = methodName;
 			return co;

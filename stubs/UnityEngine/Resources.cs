@@ -109,9 +109,12 @@ namespace UnityEngine
 
 		// Unity loads every script assembly at start; here the player's assemblies beside this one
 		// are loaded on the first miss.
+		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 		internal static Type FindType(string name)
 		{
-			Type found = Search(name);
+			Type found;
+			if (s_types.TryGetValue(name, out found)) return found;
+			found = Search(name);
 			if (found == null)
 			{
 				foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
@@ -121,6 +124,7 @@ namespace UnityEngine
 				found = Search(name);
 			}
 			if (found == null) throw new ArgumentException("No component type " + name);
+			s_types[name] = found;
 			return found;
 		}
 		static Type Search(string name)
