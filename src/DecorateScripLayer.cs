@@ -22,7 +22,7 @@ namespace JALVETRO
 		private DecorationUtil m_curUtil;
 		private GameObject m_curDec;
 		private string m_curType;
-		private int m_curIndex;
+		private int m_curIndex = -1;
 		private bool m_canTouchDec;
 		private int m_step;
 		private GameObject m_curPen;
@@ -113,8 +113,8 @@ namespace JALVETRO
 			m_penScrollView.gameObject.SetActive (true);
 			m_typeScrollView.GetComponent<UIEffect> ().show ();
 			AudioManager.Instance.PlaySoundEffect (SoundConifgs.Sound_bar_in, 0.5f, 0, true);
-			// m_curIndex starts at 0, so touch is enabled at first show; a type change sets it to
-			// -1 and blocks placement until an item is picked.
+			// m_curIndex stays -1 until an item is picked, and a type change sets it back to -1,
+			// so placement waits for a pick.
 			if (m_curIndex >= 0)
 				m_canTouchDec = true;
 
@@ -354,6 +354,7 @@ namespace JALVETRO
 						GuideManager.Instance.ShowGuideTouch (m_scrip.transform.position + new Vector3 (0, -0.5f, 0), true);
 					}
 				} else if (typeName == "brush") {
+					m_curType = typeName;
 					if (!m_guidesShow [1]) {
 						m_guidesShow [1] = true;
 						GuideManager.Instance.ShowGuideMove (m_scrip.transform.position, m_scrip.transform.position + new Vector3 (0.5f, -0.5f, 0), true);

@@ -149,10 +149,6 @@ namespace JALVETRO
 		private void ShowSpoon()
 		{
 			CollisionSpriteTool col = m_spoon.GetComponent<CollisionSpriteTool>();
-			// These handlers were already set in Start with "=" and are added again here, so each
-			// hover may call them twice and mix twice as fast.
-			col.m_onHoverCollisions += OnToolHoverCollision;
-			col.m_onHoverOutCollisions += OnToolHoverOutCollision;
 			m_spoon.GetComponent<SpriteDrag>().OnEndDragAction += OnSpriteDragToolEnd;
 
 			MixMananger.Instance.Reset();

@@ -1,6 +1,8 @@
 using System;
 using JALVETRO;
 using UnityEngine;
+using UnityEngine.EventSystems;
+using UnityEngine.UI;
 using Xunit;
 
 // The fortune cookie scene: CookieScene on /GameLayer with the step under test first and a marker
@@ -138,7 +140,7 @@ public class CookieTests
 	// The objects a prefab asset holds stay outside the scene until the code clones them.
 	static GameObject Asset(string name, params Type[] types)
 	{
-		var assets = GameObject.Find("/Assets") ?? new GameObject("Assets");
+		var assets = new GameObject("Assets");
 		assets.SetActive(false);
 		return Go(assets.transform, name, 0, 0, types);
 	}
@@ -291,5 +293,321 @@ public class CookieTests
 			Assert.Equal(At(position.m_plate), At(position.m_scrip));
 		}
 		Assert.True(GoesOn(1.5f));
+	}
+
+	// A UI item dragged as the EventSystem hands the gesture on: down, begin, moves, end, up.
+	static void DragUI(GameObject item, Vector3 to)
+	{
+		Vector3 from = item.transform.position;
+		var data = new PointerEventData(null) { position = World.Screen(from) };
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
+		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
+		for (int i = 1; i <= 10; i++)
+		{
+			data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
+			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
+			Headless.Frame();
+		}
+		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
+		Headless.Frame();
+	}
+
+	static GameObject On(GameObject go)
+	{
+		go.SetActive(true);
+		return go;
+	}
+
+	// A UI object, inactive until set on: its components wake once the scene's values are set.
+	static GameObject UI(Component parent, string name, params Type[] types)
+	{
+		var go = new GameObject(name);
+		go.SetActive(false);
+		go.AddComponent<RectTransform>();
+		go.transform.SetParent(parent.transform, false);
+		foreach (Type t in types) go.AddComponent(t);
+		return go;
+	}
+
+	// A shelf of draggable items on the canvas, hidden until its step shows it; each item a copy of item.
+	static T Shelf<T>(string decType, GameObject target, GameObject item) where T : DragItemScrollViewController
+	{
+		GameObject shelf = UI(Shell.Canvas.transform, "Shelf", typeof(ScrollRect), typeof(T), typeof(UIEffect));
+		On(UI(shelf.transform, "Viewport", typeof(Mask)));
+		var view = shelf.GetComponent<T>();
+		view.m_decType = decType;
+		view.m_actionTarget = target;
+		view.m_prefab = item;
+		view.m_autoLoad = true;
+		view.m_cellSize = new Vector2(100, 100);
+		view.m_content = On(UI(shelf.transform, "Content"));
+		return view;
+	}
+
+	static GameObject DragItem(GameObject go)
+	{
+		foreach (Type t in new[] { typeof(Image), typeof(DynamicAsset), typeof(UGUIDrag), typeof(DragTool) }) go.AddComponent(t);
+		return go;
+	}
+
+	[Fact]
+	public void MakeSyrupMeltsTheChosenChocolateStirredFor1200Strokes()
+	{
+		var syrup = Begin<MakeSyrupLayer>();
+		syrup.m_pot = Go(syrup, "Pot", 1, -1.5f, typeof(SpriteRenderer), typeof(BoxCollider2D), typeof(Container));
+		syrup.m_pot.GetComponent<BoxCollider2D>().size = new Vector2(3, 2);
+		syrup.m_bowMat = new Material((Shader)null);
+		syrup.m_chocolateButton = Button(Sprite(syrup, "Chocolate", 4, 2), syrup.ChocolateClick);
+		syrup.m_chocolateButton.SetActive(false);
+		syrup.m_spoon = Tool(syrup, "Spoon", 5, -2, 2, syrup.m_pot, true);
+		syrup.m_spoon.SetActive(false);
+		syrup.m_progress = Bar(syrup);
+		GameObject item = On(UI(Asset("Items").transform, "Item", typeof(BaseObject), typeof(UIContainer), typeof(Image), typeof(DynamicAsset)));
+		var container = item.GetComponent<UIContainer>();
+		container.m_front = On(UI(item.transform, "Front", typeof(DynamicAsset)));
+		container.m_food = On(UI(item.transform, "Food", typeof(DynamicAsset)));
+		container.m_dragFood = On(DragItem(UI(item.transform, "DragFood")));
+		syrup.m_flavorScrollView = Shelf<ContainerDragScrollView>("cookie_syrup", syrup.m_pot, item).gameObject;
+		Play(syrup);
+		World.Run(6.5f);
+
+		GameObject chocolate = syrup.m_flavorScrollView.GetComponent<ContainerDragScrollView>().GetItem(2).GetComponent<UIContainer>().m_dragFood;
+		DragUI(chocolate, At(syrup.m_pot));
+		Assert.Equal(2, GameDatas.Instance.m_sauceIndex);
+		Assert.True(syrup.m_chocolateButton.activeSelf);
+		for (int i = 0; i < 4; i++)
+		{
+			World.Tap(At(syrup.m_chocolateButton));
+		}
+		Assert.Equal(16, syrup.m_pot.GetComponent<Container>().foodRoot.transform.childCount);
+		Assert.Equal("JALVETRO/cookie/syrup/cut/chocolate3_chunk.png", syrup.m_pot.GetComponent<Container>().foodRoot.transform.GetChild(15).GetComponent<DynamicAsset>().url);
+		World.Run(1.2f);
+		Assert.True(syrup.m_spoon.activeSelf);
+
+		Rub(At(syrup.m_spoon), At(syrup.m_pot), 700);
+		Assert.True(syrup.m_spoon.GetComponent<SpriteDrag>().canDrag);
+		Rub(At(syrup.m_spoon), At(syrup.m_pot), 520);
+		Assert.False(syrup.m_spoon.GetComponent<SpriteDrag>().canDrag);
+		Assert.Equal("JALVETRO/cookie/syrup/mix/chocolate3_7.png", syrup.m_pot.GetComponent<Container>().foodRoot.transform.GetChild(syrup.m_pot.GetComponent<Container>().foodRoot.transform.childCount - 1).GetComponent<DynamicAsset>().url);
+		Assert.True(GoesOn(4.5f));
+	}
+
+	// A cell of a decoration list, as the lists' item prefab holds it.
+	static GameObject Cell()
+	{
+		GameObject cell = On(UI(Asset("Cells").transform, "Cell", typeof(Image), typeof(ItemCell)));
+		var item = cell.GetComponent<ItemCell>();
+		item.m_Btn = On(UI(cell.transform, "Btn", typeof(Image), typeof(DynamicAsset)));
+		item.m_Bg = On(UI(cell.transform, "Bg", typeof(Image), typeof(DynamicAsset)));
+		item.m_Bg_h = On(UI(cell.transform, "BgH", typeof(Image), typeof(DynamicAsset)));
+		return cell;
+	}
+
+	static GameObject Grid(GameObject list)
+	{
+		return On(UI(list.transform, "Content", typeof(GridLayoutGroup)));
+	}
+
+	static GameObject Types(string package)
+	{
+		GameObject list = UI(Shell.Canvas.transform, "Types", typeof(ScrollRect), typeof(TypeScrollViewController), typeof(UIEffect));
+		var types = list.GetComponent<TypeScrollViewController>();
+		types.m_decType = package;
+		types.m_autoLoad = true;
+		types.m_content = Grid(list);
+		types.m_itemPrefab = Cell();
+		return list;
+	}
+
+	static GameObject Items(string decType)
+	{
+		GameObject list = UI(Shell.Canvas.transform, "Items", typeof(ScrollRect), typeof(ScrollViewController), typeof(UIEffect));
+		var items = list.GetComponent<ScrollViewController>();
+		items.m_decType = decType;
+		items.m_autoLoad = decType != null;
+		items.m_pathPre = "cookie/dec/";
+		items.m_content = Grid(list);
+		items.m_itemPrefab = Cell();
+		return list;
+	}
+
+	static void Pick(GameObject list, int index)
+	{
+		var types = list.GetComponent<TypeScrollViewController>();
+		World.Click(types != null ? types.m_content.transform.Find(index.ToString()).gameObject : list.GetComponent<ScrollViewController>().ItemsList[index]);
+		Headless.Frame();
+	}
+
+	static Color Pixel(RenderTexturePainter painter, int x = 150, int y = 100)
+	{
+		return painter.GetComponent<SpriteRenderer>().sprite.texture.GetPixel(x, y);
+	}
+
+	static DecorateScripLayer Slip()
+	{
+		var dec = Begin<DecorateScripLayer>();
+		dec.m_typeScrollView = Types("cookie");
+		dec.m_decorateionScrollView = Items(null);
+		dec.m_penScrollView = Items("brush");
+		dec.m_banner = UI(Shell.Canvas.transform, "Banner", typeof(UIEffect));
+		dec.m_starParticle = Go(dec, "Star", 0, 0, typeof(Particle2DSystem));
+		dec.m_scrip = Go(dec, "Slip", 0, 0.5f, typeof(SpriteRenderer), typeof(Scrip)).GetComponent<Scrip>();
+		dec.m_scrip.m_bg = Sprite(dec.m_scrip, "Bg", 0, 0.5f);
+		dec.m_scrip.m_bg.GetComponent<DynamicAsset>().url = "JALVETRO/cookie/dec/scrip/0.png";
+		dec.m_scrip.m_stickers = Go(dec.m_scrip, "Stickers", 0, 0.5f);
+		GameObject painter = Go(dec.m_scrip, "Painter", 0, 0.5f, typeof(SpriteRenderer), typeof(RenderTexturePainter));
+		painter.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(300, 200), new Rect(0, 0, 300, 200), Vector2.one * 0.5f, 100);
+		dec.m_scrip.m_painter = painter.GetComponent<RenderTexturePainter>();
+		dec.m_scrip.m_painter.penTex = new Texture2D(20, 20);
+		dec.m_painCol = Go(dec, "PaintArea", 0, 0.5f, typeof(BoxCollider2D));
+		dec.m_painCol.GetComponent<BoxCollider2D>().size = new Vector2(3, 2);
+		dec.m_shapCol = Go(dec, "SlipArea", 0, 0.5f, typeof(BoxCollider2D));
+		dec.m_shapCol.GetComponent<BoxCollider2D>().size = new Vector2(3, 2);
+		dec.m_capture = Go(dec, "scrip", 0, 0, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		Play(dec);
+		World.Run(0.5f);
+		return dec;
+	}
+
+	[Fact]
+	public void DecorateScripTakesABackgroundStickersPenAndEraserResetClearsAndNextGoesOn()
+	{
+		DecorateScripLayer dec = Slip();
+		Transform stickers = dec.m_scrip.m_stickers.transform;
+		World.Tap(new Vector3(0.5f, 0.5f));
+		Assert.Equal(0, stickers.childCount);
+
+		Pick(dec.m_typeScrollView, 0);
+		Pick(dec.m_decorateionScrollView, 3);
+		Assert.Equal("JALVETRO/cookie/dec/scrip/3.png", dec.m_scrip.m_bg.GetComponent<DynamicAsset>().url);
+		Pick(dec.m_typeScrollView, 1);
+		Pick(dec.m_decorateionScrollView, 2);
+		World.Tap(new Vector3(0.5f, 0.5f));
+		World.Tap(new Vector3(5, -3));
+		Assert.Equal("JALVETRO/cookie/dec/sticker/2.png", stickers.GetChild(0).GetComponent<DynamicAsset>().url);
+		Assert.Equal(1, stickers.childCount);
+
+		Pick(dec.m_penScrollView, 1);
+		World.Drag(new Vector3(-1, 0.5f), new Vector3(1, 0.5f));
+		Color ink = Pixel(dec.m_scrip.m_painter);
+		Assert.True(ink.r > 0.5f && ink.g < 0.1f && ink.a == 1, ink.ToString());
+		Pick(dec.m_typeScrollView, 2);
+		World.Drag(new Vector3(-1, 0.5f), new Vector3(1, 0.5f));
+		Assert.Equal(0, Pixel(dec.m_scrip.m_painter).a);
+
+		Pick(dec.m_typeScrollView, 3);
+		World.Click(ConfirmPopUpController.Instance.curDialog.btnYES.gameObject);
+		Headless.Frame();
+		Assert.Equal(0, stickers.childCount);
+		Assert.Equal(1, Pixel(dec.m_scrip.m_painter).a);
+		Assert.Equal("JALVETRO/cookie/dec/scrip/0.png", dec.m_scrip.m_bg.GetComponent<DynamicAsset>().url);
+
+		World.Click(Shell.Button("Btn_Next"));
+		Assert.True(GameDatas.Instance.m_captureDic.ContainsKey("scrip"));
+		Assert.True(GoesOn(2));
+	}
+
+	[Fact]
+	public void DecorateScripDrawsWithAPenPickedAfterTheEraser()
+	{
+		DecorateScripLayer dec = Slip();
+		Pick(dec.m_typeScrollView, 2);
+		Pick(dec.m_penScrollView, 1);
+		World.Drag(new Vector3(-1, 0.5f), new Vector3(1, 0.5f));
+		Assert.True(dec.m_starParticle.activeSelf);
+		Assert.True(Shell.Button("Btn_Next").activeSelf);
+	}
+
+	[Fact]
+	public void DecorateCookiePutsCandySprinklesAndFruitOnTheCookieResetClearsAndNextCapturesIt()
+	{
+		var dec = Begin<DecorateCookieLayer>();
+		GameDatas.Instance.m_flavorIndex = 1;
+		GameDatas.Instance.m_sauceIndex = 4;
+		dec.m_typeScrollView = Types("common");
+		dec.m_decorateionScrollView = Items(null);
+		dec.m_banner = UI(Shell.Canvas.transform, "Banner", typeof(UIEffect));
+		dec.m_cookie = Go(dec, "Cookie", 0, 0, typeof(FortuneCookie)).GetComponent<FortuneCookie>();
+		dec.m_cookie.m_cookie = Sprite(dec.m_cookie, "Cake", 0, 0);
+		dec.m_cookie.m_syrup = Sprite(dec.m_cookie, "Syrup", 0, 0);
+		dec.m_cookie.m_decoration = Go(dec.m_cookie, "Decorations", 0, 0);
+		dec.m_foodShapCol = Go(dec, "CookieArea", 0, 0, typeof(BoxCollider2D));
+		dec.m_foodShapCol.GetComponent<BoxCollider2D>().size = new Vector2(2, 2);
+		dec.m_capture = Go(dec, "cookie", 0, 0, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		Play(dec);
+		Transform pieces = dec.m_cookie.m_decoration.transform;
+		Assert.Equal("JALVETRO/cookie/cake/2.png", dec.m_cookie.m_cookie.GetComponent<DynamicAsset>().url);
+		Assert.Equal("JALVETRO/cookie/cake/syrup/5.png", dec.m_cookie.m_syrup.GetComponent<DynamicAsset>().url);
+
+		Pick(dec.m_typeScrollView, 1);
+		Pick(dec.m_decorateionScrollView, 4);
+		World.Tap(new Vector3(0.3f, 0.2f));
+		World.Tap(new Vector3(5, -3));
+		Assert.Equal(1, pieces.childCount);
+		Assert.Equal("JALVETRO/cookie/dec/sprinkle/5.png", pieces.GetChild(0).GetComponent<DynamicAsset>().url);
+		World.Click(Shell.Button("Btn_Reset"));
+		World.Tap(new Vector3(0.3f, 0.2f));
+		World.Run(0.5f);
+		Assert.Equal(0, pieces.childCount);
+
+		Pick(dec.m_typeScrollView, 0);
+		Pick(dec.m_decorateionScrollView, 0);
+		World.Tap(new Vector3(-0.3f, 0.2f));
+		Assert.Equal("JALVETRO/cookie/dec/candy/1.png", pieces.GetChild(0).GetComponent<DynamicAsset>().url);
+		World.Click(Shell.Button("Btn_Next"));
+		Assert.True(GameDatas.Instance.m_captureDic.ContainsKey("cookie"));
+		Assert.True(GoesOn(2));
+		Assert.False(pieces.gameObject.activeSelf);
+	}
+
+	[Fact]
+	public void CookieEatShowsAFortuneAt80PercentThenTheRecipeThenChooseScene()
+	{
+		var eat = Begin<CookieEatLayer>();
+		eat.m_food = Go(eat, "Cookie", 0, 0, typeof(EatUnit));
+		var unit = eat.m_food.GetComponent<EatUnit>();
+		GameObject painter = Go(eat.m_food.transform, "Painter", 0, 0, typeof(SpriteRenderer), typeof(RenderTexturePainter));
+		painter.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(128, 128), new Rect(0, 0, 128, 128), Vector2.one * 0.5f, 100);
+		painter.GetComponent<RenderTexturePainter>().penTex = new Texture2D(40, 40);
+		painter.GetComponent<RenderTexturePainter>().isErase = true;
+		unit.m_painterList = new System.Collections.Generic.List<RenderTexturePainter> { painter.GetComponent<RenderTexturePainter>() };
+		unit.m_painterChecker = Go(eat.m_food.transform, "Checker", 0, 0, typeof(PaintCompleteChecker)).GetComponent<PaintCompleteChecker>();
+		eat.m_scripList = new System.Collections.Generic.List<GameObject>();
+		for (int i = 0; i < 4; i++) eat.m_scripList.Add(Go(eat, "Fortune" + i, 0, 2));
+		eat.m_scripList.ForEach(card => card.SetActive(false));
+		eat.m_recipy = UI(Shell.Canvas.transform, "Recipe", typeof(RecipeLayer), typeof(UIEffect));
+		var recipe = eat.m_recipy.GetComponent<RecipeLayer>();
+		recipe.m_btnNext = On(UI(eat.m_recipy.transform, "Next", typeof(Image)));
+		recipe.m_btnPhoto = On(UI(eat.m_recipy.transform, "Photo", typeof(Image)));
+		recipe.m_food = On(UI(eat.m_recipy.transform, "Food", typeof(Image)));
+		recipe.m_foodFrame = On(UI(eat.m_recipy.transform, "Frame", typeof(Image), typeof(DynamicAsset)));
+		recipe.m_mask = On(UI(eat.m_recipy.transform, "Mask"));
+		var show = eat.m_recipy.GetComponent<UIEffect>();
+		show.autoShow = false;
+		show.showScreen = false;
+		show.appearDirection = UIEffect.AppearDirection.Up;
+		show.appearOffset = 10;
+		eat.m_tapEat = Go(eat, "TapToEat", 0, -3, typeof(UIEffect));
+		eat.m_tapEat.SetActive(false);
+		Play(eat);
+		World.Run(1.2f);
+		Assert.True(eat.m_tapEat.activeSelf);
+
+		for (int i = 0; i < 25 && !Shell.Button("Btn_Next").activeSelf; i++)
+		{
+			World.Tap(new Vector3(-0.5f + 0.25f * (i % 5), -0.5f + 0.25f * (i / 5)));
+		}
+		Assert.Single(eat.m_scripList.FindAll(card => card.activeSelf));
+		Assert.True(Shell.Button("Btn_EatAgain").activeSelf);
+		Assert.True(World.Logged("Play: level_win"));
+		Assert.Equal(0, Pixel(painter.GetComponent<RenderTexturePainter>(), 64, 64).a);
+
+		World.Click(Shell.Button("Btn_Next"));
+		World.Run(1.2f);
+		Assert.Equal(Vector3.zero, At(eat.m_recipy));
+		World.Click(recipe.m_btnNext);
+		World.Run(1.2f);
+		Assert.Equal("ChooseScene", World.ActiveScene);
 	}
 }

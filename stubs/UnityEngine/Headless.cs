@@ -490,9 +490,14 @@ namespace UnityEngine
 			if (go != null)
 			{
 				var before = ActiveStates(go);
+				// The whole hierarchy is disabled before any of it is destroyed.
+				foreach (GameObject g in Subtree(go).ToList())
+				{
+					foreach (Component c in g.m_components.ToList()) Disable(c, before[g]);
+				}
 				foreach (GameObject g in Subtree(go).Reverse())
 				{
-					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, before[g]);
+					foreach (Component c in g.m_components.ToList()) DestroyComponent(c, false);
 					g.m_destroyed = true;
 				}
 				if (go.transform.m_parent != null) go.transform.m_parent.m_children.Remove(go.transform);
@@ -505,6 +510,12 @@ namespace UnityEngine
 				comp.gameObject.m_components.Remove(comp);
 			}
 			else obj.m_destroyed = true;
+		}
+
+		static void Disable(Component c, bool wasActive)
+		{
+			var b = c as MonoBehaviour;
+			if (b != null && !b.m_destroyed && wasActive && b.m_awoken && b.m_enabled) Call(b, "OnDisable");
 		}
 
 		static void DestroyComponent(Component c, bool wasActive)

@@ -130,7 +130,7 @@ namespace UnityEngine
 		static Type Search(string name)
 		{
 			return AppDomain.CurrentDomain.GetAssemblies().SelectMany(a => SafeTypes(a))
-				.Where(t => t.FullName == name || t.Name == name)
+				.Where(t => (t.FullName == name || t.Name == name) && typeof(Component).IsAssignableFrom(t))
 				.OrderBy(t => t.FullName == name ? 0 : 1).FirstOrDefault();
 		}
 		static IEnumerable<Type> SafeTypes(Assembly a)
