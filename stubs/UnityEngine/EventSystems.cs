@@ -62,8 +62,6 @@ namespace UnityEngine.EventSystems
 		// Every enabled handler of T on the object receives the event, as in Unity.
 		public static bool Execute<T>(GameObject target, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
 		{
-			// A released pointer is over no UI, also when what it pressed has gone meanwhile.
-			if ((object)functor == (object)pointerUpHandler) s_pointerOnUI = false;
 			if (target == null || !target.activeInHierarchy) return false;
 			var handlers = new List<T>();
 			foreach (Component c in target.m_components)

@@ -107,9 +107,10 @@ namespace UnityEngine
 			return e.TryGetProperty(key, out v) ? v.GetString() : fallback;
 		}
 
+		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+
 		// Unity loads every script assembly at start; here the player's assemblies beside this one
 		// are loaded on the first miss.
-		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
 		internal static Type FindType(string name)
 		{
 			Type found;
