@@ -107,11 +107,15 @@ namespace UnityEngine
 			return e.TryGetProperty(key, out v) ? v.GetString() : fallback;
 		}
 
+		static readonly Dictionary<string, Type> s_types = new Dictionary<string, Type>();
+
 		// Unity loads every script assembly at start; here the player's assemblies beside this one
 		// are loaded on the first miss.
 		internal static Type FindType(string name)
 		{
-			Type found = Search(name);
+			Type found;
+			if (s_types.TryGetValue(name, out found)) return found;
+			found = Search(name);
 			if (found == null)
 			{
 				foreach (string dll in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory, "*.dll"))
@@ -121,6 +125,7 @@ namespace UnityEngine
 				found = Search(name);
 			}
 			if (found == null) throw new ArgumentException("No component type " + name);
+			s_types[name] = found;
 			return found;
 		}
 		static Type Search(string name)
