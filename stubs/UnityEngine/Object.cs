@@ -99,14 +99,7 @@ namespace UnityEngine
 		{
 			if (f.IsInitOnly || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
 			if (typeof(Delegate).IsAssignableFrom(f.FieldType)) return false;
-			return f.IsPublic || f.IsDefined(typeof(SerializeField), false) || EngineProperty(f);
-		}
-
-		// The engine's own components keep what the serializer saves in properties (a renderer's
-		// sprite and colour, a collider's size ...), and Instantiate copies them too.
-		static bool EngineProperty(FieldInfo f)
-		{
-			return f.DeclaringType.Assembly == typeof(Object).Assembly && f.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false);
+			return f.IsPublic || f.IsDefined(typeof(SerializeField), false);
 		}
 
 		// The serializer gives a new component empty arrays and lists and new serializable objects
