@@ -29,18 +29,12 @@ namespace UnityEngine.EventSystems
 		public bool dragging { get; set; }
 		public int pointerId { get; set; }
 		public InputButton button { get; set; }
-		public GameObject pointerPress { get; set; }
-		public GameObject pointerDrag { get; set; }
-		public Camera pressEventCamera { get; set; }
-		public Camera enterEventCamera { get; set; }
 	}
 
 	public interface IEventSystemHandler { }
 	public interface IPointerDownHandler : IEventSystemHandler { void OnPointerDown(PointerEventData eventData); }
 	public interface IPointerUpHandler : IEventSystemHandler { void OnPointerUp(PointerEventData eventData); }
 	public interface IPointerClickHandler : IEventSystemHandler { void OnPointerClick(PointerEventData eventData); }
-	public interface IPointerEnterHandler : IEventSystemHandler { void OnPointerEnter(PointerEventData eventData); }
-	public interface IPointerExitHandler : IEventSystemHandler { void OnPointerExit(PointerEventData eventData); }
 	public interface IBeginDragHandler : IEventSystemHandler { void OnBeginDrag(PointerEventData eventData); }
 	public interface IDragHandler : IEventSystemHandler { void OnDrag(PointerEventData eventData); }
 	public interface IEndDragHandler : IEventSystemHandler { void OnEndDrag(PointerEventData eventData); }
@@ -53,8 +47,6 @@ namespace UnityEngine.EventSystems
 		public static EventFunction<IPointerDownHandler> pointerDownHandler = (h, e) => { s_pointerOnUI = true; h.OnPointerDown((PointerEventData)e); };
 		public static EventFunction<IPointerUpHandler> pointerUpHandler = (h, e) => { s_pointerOnUI = false; h.OnPointerUp((PointerEventData)e); };
 		public static EventFunction<IPointerClickHandler> pointerClickHandler = (h, e) => h.OnPointerClick((PointerEventData)e);
-		public static EventFunction<IPointerEnterHandler> pointerEnterHandler = (h, e) => h.OnPointerEnter((PointerEventData)e);
-		public static EventFunction<IPointerExitHandler> pointerExitHandler = (h, e) => h.OnPointerExit((PointerEventData)e);
 		public static EventFunction<IBeginDragHandler> beginDragHandler = (h, e) => h.OnBeginDrag((PointerEventData)e);
 		public static EventFunction<IDragHandler> dragHandler = (h, e) => h.OnDrag((PointerEventData)e);
 		public static EventFunction<IEndDragHandler> endDragHandler = (h, e) => h.OnEndDrag((PointerEventData)e);
@@ -71,16 +63,6 @@ namespace UnityEngine.EventSystems
 			}
 			foreach (T h in handlers) functor(h, eventData);
 			return handlers.Count > 0;
-		}
-
-		// The handler nearest the object, walking up its parents, receives the event.
-		public static GameObject ExecuteHierarchy<T>(GameObject root, BaseEventData eventData, EventFunction<T> functor) where T : IEventSystemHandler
-		{
-			for (Transform t = root != null ? root.transform : null; t != null; t = t.parent)
-			{
-				if (Execute(t.gameObject, eventData, functor)) return t.gameObject;
-			}
-			return null;
 		}
 	}
 }

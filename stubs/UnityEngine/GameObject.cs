@@ -194,7 +194,6 @@ namespace UnityEngine
 		public void SendMessage(string methodName, object value) { Headless.SendMessage(this, methodName, value, true); }
 
 		public static GameObject Find(string name) { return Headless.Find(name); }
-		public static GameObject FindWithTag(string tag) { return FindGameObjectWithTag(tag); }
 		public static GameObject FindGameObjectWithTag(string tag)
 		{
 			GameObject[] all = FindGameObjectsWithTag(tag);

@@ -139,7 +139,6 @@ namespace UnityEngine
 		internal static int SceneCount { get { return s_scenes.Count(s => s != s_dontDestroy && s.loaded); } }
 		internal static Scene ActiveScene { get { return new Scene(s_active); } }
 		internal static Scene SceneAt(int i) { return new Scene(s_scenes.Where(s => s != s_dontDestroy && s.loaded).ElementAt(i)); }
-		internal static Scene SceneByName(string name) { return new Scene(s_scenes.FirstOrDefault(s => s.name == name && s.loaded && s != s_dontDestroy)); }
 		internal static Scene SceneOf(GameObject go) { return new Scene(go.transform.root.gameObject.m_scene); }
 
 		internal static AsyncOperation LoadScene(string name, int index, LoadSceneMode mode)
@@ -206,7 +205,6 @@ namespace UnityEngine
 			if (go.m_scene != null) go.m_scene.roots.Remove(go);
 			go.m_scene = null;
 		}
-		internal static int RootIndex(GameObject go) { return go.m_scene != null ? go.m_scene.roots.IndexOf(go) : 0; }
 		internal static void KeepOnLoad(GameObject root)
 		{
 			if (s_dontDestroy == null)
@@ -395,12 +393,6 @@ namespace UnityEngine
 			if (!sent) Debug.LogError("SendMessage " + name + " has no receiver!");
 		}
 
-		internal static void CallByName(MonoBehaviour b, string name)
-		{
-			MethodInfo m = FindMessage(b.GetType(), name, null, false);
-			if (m != null) Invoke(b, m, null);
-		}
-
 		// ---- coroutines ----
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
@@ -532,7 +524,6 @@ namespace UnityEngine
 			}
 			c.m_destroyed = true;
 		}
-
 
 		static void MarkDestroyed(GameObject go)
 		{

@@ -15,7 +15,6 @@ namespace UnityEngine
 		string m_name;
 
 		public virtual string name { get { return m_name; } set { m_name = value; } }
-		public int GetInstanceID() { return m_id; }
 
 		static bool IsAlive(Object o) { return !ReferenceEquals(o, null) && !o.m_destroyed; }
 		public static implicit operator bool(Object o) { return IsAlive(o); }

@@ -63,5 +63,4 @@ namespace UnityEngine
 			m_sizeDelta = d;
 		}
 	}
-
 }

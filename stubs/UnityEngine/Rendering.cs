@@ -145,11 +145,8 @@ namespace UnityEngine
 		}
 		public Shader shader { get; set; }
 		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public void SetTexture(string name, Texture value) { m_values[name] = value; }
 		public Texture GetTexture(string name) { object v; return m_values.TryGetValue(name, out v) ? v as Texture : null; }
-		public void SetFloat(string name, float value) { m_values[name] = value; }
-		public float GetFloat(string name) { object v; return m_values.TryGetValue(name, out v) && v is float ? (float)v : 0; }
 		public void SetColor(string name, Color value) { m_values[name] = value; }
 		public Color GetColor(string name) { object v; return m_values.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white; }
 		internal override Object CloneAsset()
@@ -167,7 +164,6 @@ namespace UnityEngine
 		public bool enabled { get { return m_enabled; } set { m_enabled = value; } }
 		public string sortingLayerName { get; set; } = "Default";
 		public int sortingOrder { get; set; }
-		public Material sharedMaterial { get { return m_material; } set { m_material = value; } }
 		// Reading material gives this renderer its own copy, as in Unity.
 		public Material material
 		{
@@ -188,7 +184,6 @@ namespace UnityEngine
 		public Color color { get; set; } = Color.white;
 		public Vector2 size { get { return sprite != null ? (Vector2)sprite.bounds.size : Vector2.zero; } }
 		public bool flipX { get; set; }
-		public bool flipY { get; set; }
 		public override Bounds bounds
 		{
 			get

@@ -14,8 +14,6 @@ namespace UnityEngine.SceneManagement
 		internal Scene(Headless.SceneData data) { m_data = data; }
 		public string name { get { return m_data == null ? null : m_data.name; } }
 		public int buildIndex { get { return m_data == null ? -1 : m_data.buildIndex; } }
-		public bool isLoaded { get { return m_data != null && m_data.loaded; } }
-		public bool IsValid() { return m_data != null; }
 		public GameObject[] GetRootGameObjects() { return m_data == null ? new GameObject[0] : m_data.roots.ToArray(); }
 	}
 
@@ -27,7 +25,6 @@ namespace UnityEngine.SceneManagement
 		public static int sceneCount { get { return Headless.SceneCount; } }
 		public static Scene GetActiveScene() { return Headless.ActiveScene; }
 		public static Scene GetSceneAt(int index) { return Headless.SceneAt(index); }
-		public static Scene GetSceneByName(string name) { return Headless.SceneByName(name); }
 		public static void LoadScene(int sceneBuildIndex) { Headless.LoadScene(null, sceneBuildIndex, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName) { Headless.LoadScene(sceneName, -1, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName, LoadSceneMode mode) { Headless.LoadScene(sceneName, -1, mode); }

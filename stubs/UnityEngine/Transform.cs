@@ -54,7 +54,6 @@ namespace UnityEngine
 		}
 		static float Div(float a, float b) { return b == 0 ? 0 : a / b; }
 
-		public void Translate(Vector3 v) { m_localPosition += m_localRotation * v; }
 		public void Rotate(Vector3 euler) { m_localRotation = m_localRotation * Quaternion.Euler(euler); }
 
 		public Transform parent { get { return m_parent; } set { SetParent(value, true); } }
@@ -106,18 +105,12 @@ namespace UnityEngine
 			return t;
 		}
 
-		public int GetSiblingIndex()
-		{
-			return m_parent != null ? m_parent.m_children.IndexOf(this) : Headless.RootIndex(gameObject);
-		}
 		public void SetSiblingIndex(int index)
 		{
 			if (m_parent == null) return;
 			m_parent.m_children.Remove(this);
 			m_parent.m_children.Insert(Mathf.Clamp(index, 0, m_parent.m_children.Count), this);
 		}
-		public void SetAsLastSibling() { SetSiblingIndex(int.MaxValue); }
-		public void SetAsFirstSibling() { SetSiblingIndex(0); }
 		public bool IsChildOf(Transform p)
 		{
 			for (Transform t = this; t != null; t = t.m_parent) if (t == p) return true;

@@ -4,22 +4,17 @@ using UnityEngine.EventSystems;
 
 namespace UnityEngine
 {
-	public enum RenderMode { ScreenSpaceOverlay = 0, ScreenSpaceCamera = 1, WorldSpace = 2 }
 
 	public sealed class Canvas : Behaviour
 	{
-		public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceCamera;
 		public Camera worldCamera { get; set; }
 		public int sortingOrder { get; set; }
 		public string sortingLayerName { get; set; } = "Default";
-		public bool overrideSorting { get; set; }
 	}
 
 	public sealed class CanvasGroup : Behaviour
 	{
 		public float alpha { get; set; } = 1;
-		public bool interactable { get; set; } = true;
-		public bool blocksRaycasts { get; set; } = true;
 	}
 
 	public interface ICanvasRaycastFilter
@@ -32,7 +27,6 @@ namespace UnityEngine.UI
 {
 	public class CanvasScaler : MonoBehaviour
 	{
-		public Vector2 referenceResolution { get; set; } = new Vector2(800, 600);
 	}
 
 	[RequireComponent(typeof(RectTransform))]
@@ -52,7 +46,6 @@ namespace UnityEngine.UI
 		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
 		public Sprite sprite { get; set; }
 		public Type type { get; set; }
-		public float fillAmount { get; set; } = 1;
 		public override void SetNativeSize()
 		{
 			if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size * (100f / sprite.pixelsPerUnit);
@@ -62,7 +55,6 @@ namespace UnityEngine.UI
 	public class Text : MaskableGraphic
 	{
 		public string text { get; set; } = "";
-		public int fontSize { get; set; } = 14;
 	}
 
 	public class Mask : MonoBehaviour { }
