@@ -29,7 +29,7 @@ public class AlertPopUp : SoundView
 			if(this.enabled){
 				onClose ();
 				this.enabled = false;
-				m_viewEffect.disAppear (true);
+				m_viewEffect.delayDisAppear (0);
 			}
 
 		}

@@ -19,8 +19,8 @@ namespace JALVETRO
             }
             else
             {
-                this.m_checkRect.min = new Vector2((float) (-Camera.main.pixelWidth / 200), (float) (-Camera.main.pixelHeight / 200));
-                this.m_checkRect.size = new Vector2((float) Camera.main.pixelWidth, (float) Camera.main.pixelHeight);
+                this.m_checkRect.size = new Vector2(Camera.main.pixelWidth / 100f, Camera.main.pixelHeight / 100f);
+                this.m_checkRect.min = new Vector2(-Camera.main.pixelWidth / 200f, -Camera.main.pixelHeight / 200f);
             }
         }
 
