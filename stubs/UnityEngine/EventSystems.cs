@@ -21,14 +21,11 @@ namespace UnityEngine.EventSystems
 
 	public class PointerEventData : BaseEventData
 	{
-		public enum InputButton { Left = 0, Right = 1, Middle = 2 }
 		public PointerEventData(EventSystem eventSystem) : base(eventSystem) { }
 		public Vector2 position { get; set; }
 		public Vector2 pressPosition { get; set; }
 		public Vector2 delta { get; set; }
 		public bool dragging { get; set; }
-		public int pointerId { get; set; }
-		public InputButton button { get; set; }
 	}
 
 	public interface IEventSystemHandler { }

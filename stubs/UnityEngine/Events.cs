@@ -15,8 +15,6 @@ namespace UnityEngine.Events
 	public class UnityEvent : UnityEventBase
 	{
 		readonly List<UnityAction> m_calls = new List<UnityAction>();
-		public void AddListener(UnityAction call) { m_calls.Add(call); }
-		public void RemoveListener(UnityAction call) { m_calls.Remove(call); }
 		public void Invoke() { foreach (UnityAction a in m_calls.ToArray()) a(); }
 	}
 
@@ -25,7 +23,6 @@ namespace UnityEngine.Events
 	{
 		readonly List<UnityAction<T0>> m_calls = new List<UnityAction<T0>>();
 		public void AddListener(UnityAction<T0> call) { m_calls.Add(call); }
-		public void RemoveListener(UnityAction<T0> call) { m_calls.Remove(call); }
 		public void Invoke(T0 arg0) { foreach (UnityAction<T0> a in m_calls.ToArray()) a(arg0); }
 	}
 }

@@ -14,7 +14,6 @@ namespace UnityEngine
 		Transform m_transform;
 		string m_tag = "Untagged";
 
-		public GameObject() : this("New Game Object") { }
 		public GameObject(string name) : this(name, typeof(Transform)) { }
 		public GameObject(string name, params Type[] components)
 		{
@@ -54,8 +53,6 @@ namespace UnityEngine
 		}
 		public string tag { get { return m_tag; } set { m_tag = value; } }
 		public int layer { get; set; }
-		public bool CompareTag(string t) { return m_tag == t; }
-		public SceneManagement.Scene scene { get { return Headless.SceneOf(this); } }
 
 		public void SetActive(bool value)
 		{
@@ -175,10 +172,6 @@ namespace UnityEngine
 			foreach (Transform child in go.transform.m_children) Collect(child.gameObject, type, includeInactive, list);
 		}
 		internal bool IsInScene() { return m_transform.root.gameObject.m_scene != null; }
-		public T[] GetComponents<T>()
-		{
-			return m_components.Where(c => c is T && !c.m_destroyed).Cast<object>().Select(c => (T)c).ToArray();
-		}
 		public T GetComponentInParent<T>()
 		{
 			for (Transform t = m_transform; t != null; t = t.parent)
@@ -218,16 +211,11 @@ namespace UnityEngine
 		public GameObject gameObject { get { return m_gameObject; } }
 		public Transform transform { get { return m_gameObject.transform; } }
 		public override string name { get { return m_gameObject.name; } set { m_gameObject.name = value; } }
-		public string tag { get { return m_gameObject.tag; } set { m_gameObject.tag = value; } }
-		public bool CompareTag(string t) { return m_gameObject.CompareTag(t); }
 		public Component GetComponent(Type type) { return m_gameObject.GetComponent(type); }
 		public T GetComponent<T>() { return m_gameObject.GetComponent<T>(); }
-		public Component GetComponent(string type) { return m_gameObject.GetComponent(type); }
 		public T GetComponentInChildren<T>() { return m_gameObject.GetComponentInChildren<T>(); }
-		public T GetComponentInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentInChildren<T>(includeInactive); }
 		public T[] GetComponentsInChildren<T>() { return m_gameObject.GetComponentsInChildren<T>(); }
 		public T[] GetComponentsInChildren<T>(bool includeInactive) { return m_gameObject.GetComponentsInChildren<T>(includeInactive); }
-		public T[] GetComponents<T>() { return m_gameObject.GetComponents<T>(); }
 		public T GetComponentInParent<T>() { return m_gameObject.GetComponentInParent<T>(); }
 		public void SendMessage(string methodName) { m_gameObject.SendMessage(methodName); }
 		public void SendMessage(string methodName, object value) { m_gameObject.SendMessage(methodName, value); }

@@ -139,7 +139,6 @@ namespace UnityEngine
 		internal static int SceneCount { get { return s_scenes.Count(s => s != s_dontDestroy && s.loaded); } }
 		internal static Scene ActiveScene { get { return new Scene(s_active); } }
 		internal static Scene SceneAt(int i) { return new Scene(s_scenes.Where(s => s != s_dontDestroy && s.loaded).ElementAt(i)); }
-		internal static Scene SceneOf(GameObject go) { return new Scene(go.transform.root.gameObject.m_scene); }
 
 		internal static AsyncOperation LoadScene(string name, int index, LoadSceneMode mode)
 		{
@@ -154,7 +153,6 @@ namespace UnityEngine
 			Action load = null;
 			load = () =>
 			{
-				if (!op.allowSceneActivation) { s_pendingLoads.Add(load); return; }
 				if (mode == LoadSceneMode.Single)
 				{
 					foreach (SceneData s in s_scenes.ToList())
@@ -190,7 +188,6 @@ namespace UnityEngine
 			s.loaded = false;
 			s_scenes.Remove(s);
 			if (s_active == s && keepActive) s_active = s_scenes.FirstOrDefault(x => x != s_dontDestroy && x.loaded) ?? NewScene("", -1);
-			SceneManager.RaiseSceneUnloaded(new Scene(s));
 		}
 
 		internal static void AttachToScene(GameObject go) { AttachToScene(go, s_creating ?? s_active); }

@@ -19,7 +19,6 @@ namespace UnityEngine
 			return co;
 		}
 		public void StopCoroutine(IEnumerator routine) { Headless.StopCoroutine(this, c => c.routine == routine); }
-		public void StopCoroutine(Coroutine routine) { Headless.StopCoroutine(this, c => c == routine); }
 		public void StopCoroutine(string methodName) { Headless.StopCoroutine(this, c => c.methodName == methodName); }
 		public void StopAllCoroutines() { Headless.StopCoroutine(this, c => true); }
 
@@ -97,12 +96,9 @@ namespace UnityEngine
 		bool m_done;
 		public bool isDone { get { return m_done; } }
 		public float progress { get { return m_done ? 1 : 0.9f; } }
-		public bool allowSceneActivation { get; set; } = true;
-		public event Action<AsyncOperation> completed;
 		internal void Finish()
 		{
 			m_done = true;
-			if (completed != null) completed(this);
 		}
 	}
 }

@@ -31,18 +31,7 @@ namespace UnityEngine
 
 		// ---- Instantiate ----
 		public static Object Instantiate(Object original) { return Clone(original, null, false, null); }
-		public static Object Instantiate(Object original, Transform parent) { return Clone(original, parent, false, null); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation)
-		{
-			return Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
-		}
 		public static T Instantiate<T>(T original) where T : Object { return (T)Clone(original, null, false, null); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Clone(original, parent, false, null); }
-		public static T Instantiate<T>(T original, Transform parent, bool worldPositionStays) where T : Object { return (T)Clone(original, parent, worldPositionStays, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object
-		{
-			return (T)Clone(original, null, false, t => { t.position = position; t.rotation = rotation; });
-		}
 
 		internal virtual Object CloneAsset() { return (Object)MemberwiseCloneFresh(); }
 		object MemberwiseCloneFresh()
@@ -159,7 +148,6 @@ namespace UnityEngine
 		{
 			if (IsAlive(obj)) Headless.ScheduleDestroy(obj, t);
 		}
-		public static void DestroyImmediate(Object obj) { DestroyImmediate(obj, false); }
 		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets)
 		{
 			if (IsAlive(obj)) Headless.DestroyNow(obj);

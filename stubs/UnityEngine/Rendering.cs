@@ -53,22 +53,10 @@ namespace UnityEngine
 			if (x >= 0 && y >= 0 && x < width && y < height) m_pixels[y * width + x] = c;
 		}
 		public Color[] GetPixels() { return (Color[])m_pixels.Clone(); }
-		public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
-		{
-			var block = new Color[blockWidth * blockHeight];
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) block[j * blockWidth + i] = GetPixel(x + i, y + j);
-			return block;
-		}
 		public void SetPixels(Color[] colors)
 		{
 			if (colors.Length != m_pixels.Length) throw new ArgumentException("Array size must be at least width*height");
 			Array.Copy(colors, m_pixels, colors.Length);
-		}
-		public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
-		{
-			for (int j = 0; j < blockHeight; j++)
-				for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
 		}
 		public void Apply() { }
 
@@ -136,19 +124,13 @@ namespace UnityEngine
 	public class Material : Object
 	{
 		Dictionary<string, object> m_values = new Dictionary<string, object>();
-		public Material(Shader shader) { this.shader = shader; }
+		public Material(Shader shader) { }
 		public Material(Material source)
 		{
-			shader = source.shader;
 			m_values = new Dictionary<string, object>(source.m_values);
 			name = source.name;
 		}
-		public Shader shader { get; set; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
 		public void SetTexture(string name, Texture value) { m_values[name] = value; }
-		public Texture GetTexture(string name) { object v; return m_values.TryGetValue(name, out v) ? v as Texture : null; }
-		public void SetColor(string name, Color value) { m_values[name] = value; }
-		public Color GetColor(string name) { object v; return m_values.TryGetValue(name, out v) && v is Color ? (Color)v : Color.white; }
 		internal override Object CloneAsset()
 		{
 			var copy = (Material)base.CloneAsset();

@@ -10,20 +10,18 @@ namespace UnityEngine
 		static float s_timeScale = 1;
 		public static float time { get; private set; }
 		public static float deltaTime { get; private set; }
-		public static float unscaledDeltaTime { get; private set; }
 		public static float realtimeSinceStartup { get; private set; }
 		public static int frameCount { get; private set; }
 		public static float timeScale { get { return s_timeScale; } set { s_timeScale = Math.Max(0, value); } }
 		internal static void Reset()
 		{
-			time = deltaTime = unscaledDeltaTime = realtimeSinceStartup = 0;
+			time = deltaTime = realtimeSinceStartup = 0;
 			frameCount = 0;
 			s_timeScale = 1;
 		}
 		internal static void Advance(float step)
 		{
 			frameCount++;
-			unscaledDeltaTime = step;
 			deltaTime = step * s_timeScale;
 			time += deltaTime;
 			realtimeSinceStartup += step;
@@ -66,11 +64,6 @@ namespace UnityEngine
 			return s_values.TryGetValue(key, out v) && v is int ? (int)v : defaultValue;
 		}
 		public static void SetInt(string key, int value) { s_values[key] = value; }
-		public static string GetString(string key, string defaultValue = "")
-		{
-			object v;
-			return s_values.TryGetValue(key, out v) && v is string ? (string)v : defaultValue;
-		}
 		public static void DeleteAll() { s_values.Clear(); }
 		public static void Save() { }
 	}
@@ -89,7 +82,6 @@ namespace UnityEngine
 	{
 		public int fingerId { get; set; }
 		public Vector2 position { get; set; }
-		public Vector2 deltaPosition { get; set; }
 		public TouchPhase phase { get; set; }
 	}
 
@@ -114,7 +106,7 @@ namespace UnityEngine
 			if (index != 0 || touchCount == 0) throw new ArgumentException("Index out of bounds.");
 			TouchPhase phase = s_down ? TouchPhase.Began : s_up ? TouchPhase.Ended
 				: s_pointer != s_lastPointer ? TouchPhase.Moved : TouchPhase.Stationary;
-			return new Touch { fingerId = 0, position = s_pointer, deltaPosition = s_pointer - s_lastPointer, phase = phase };
+			return new Touch { fingerId = 0, position = s_pointer, phase = phase };
 		}
 
 		internal static void Reset()
@@ -146,7 +138,6 @@ namespace UnityEngine
 	public sealed class Camera : Behaviour
 	{
 		static Camera s_main;
-		public bool orthographic { get; set; } = true;
 		public float orthographicSize { get; set; } = 5;
 		public float nearClipPlane { get; set; } = 0.3f;
 		public int pixelWidth { get { return Screen.width; } }

@@ -20,21 +20,17 @@ namespace UnityEngine.SceneManagement
 	public static class SceneManager
 	{
 		public static event UnityAction<Scene, LoadSceneMode> sceneLoaded;
-		public static event UnityAction<Scene> sceneUnloaded;
 
 		public static int sceneCount { get { return Headless.SceneCount; } }
 		public static Scene GetActiveScene() { return Headless.ActiveScene; }
 		public static Scene GetSceneAt(int index) { return Headless.SceneAt(index); }
 		public static void LoadScene(int sceneBuildIndex) { Headless.LoadScene(null, sceneBuildIndex, LoadSceneMode.Single); }
 		public static void LoadScene(string sceneName) { Headless.LoadScene(sceneName, -1, LoadSceneMode.Single); }
-		public static void LoadScene(string sceneName, LoadSceneMode mode) { Headless.LoadScene(sceneName, -1, mode); }
 		public static AsyncOperation LoadSceneAsync(string sceneName) { return Headless.LoadScene(sceneName, -1, LoadSceneMode.Single); }
 		public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { return Headless.LoadScene(sceneName, -1, mode); }
-		public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { return Headless.LoadScene(null, sceneBuildIndex, mode); }
 		public static AsyncOperation UnloadSceneAsync(string sceneName) { return Headless.UnloadScene(sceneName); }
 
-		internal static void ClearHandlers() { sceneLoaded = null; sceneUnloaded = null; }
+		internal static void ClearHandlers() { sceneLoaded = null; }
 		internal static void RaiseSceneLoaded(Scene scene, LoadSceneMode mode) { if (sceneLoaded != null) sceneLoaded(scene, mode); }
-		internal static void RaiseSceneUnloaded(Scene scene) { if (sceneUnloaded != null) sceneUnloaded(scene); }
 	}
 }

@@ -8,8 +8,6 @@ namespace UnityEngine
 	public sealed class Canvas : Behaviour
 	{
 		public Camera worldCamera { get; set; }
-		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
 	}
 
 	public sealed class CanvasGroup : Behaviour
@@ -34,7 +32,6 @@ namespace UnityEngine.UI
 	{
 		public virtual Color color { get; set; } = Color.white;
 		public bool raycastTarget { get; set; } = true;
-		public virtual Material material { get; set; }
 		public RectTransform rectTransform { get { return transform as RectTransform; } }
 		public virtual void SetNativeSize() { }
 	}
@@ -43,9 +40,7 @@ namespace UnityEngine.UI
 
 	public class Image : MaskableGraphic
 	{
-		public enum Type { Simple = 0, Sliced = 1, Tiled = 2, Filled = 3 }
 		public Sprite sprite { get; set; }
-		public Type type { get; set; }
 		public override void SetNativeSize()
 		{
 			if (sprite != null && rectTransform != null) rectTransform.sizeDelta = sprite.rect.size * (100f / sprite.pixelsPerUnit);
@@ -64,7 +59,6 @@ namespace UnityEngine.UI
 		public int left { get; set; }
 		public int right { get; set; }
 		public int top { get; set; }
-		public int bottom { get; set; }
 	}
 
 	public class GridLayoutGroup : MonoBehaviour

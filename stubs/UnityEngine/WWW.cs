@@ -19,7 +19,6 @@ namespace UnityEngine
 		public bool isDone { get { return Time.frameCount > m_frame; } }
 		public override bool keepWaiting { get { return !isDone; } }
 		public string error { get { return null; } }
-		public string url { get { return m_url; } }
 		public Texture2D texture { get { return Texture2D.Placeholder(Path.GetFileNameWithoutExtension(m_url)); } }
 	}
 }
