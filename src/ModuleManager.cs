@@ -3,7 +3,7 @@ using UnityEngine;
 namespace JALVETRO
 {
 	/// <summary>
-	/// Keeps the part of the game the player is in and reports it to analytics.
+	/// Reports the part of the game the player enters to analytics.
 	/// </summary>
 	public class ModuleManager : MonoBehaviour
 	{
@@ -20,8 +20,6 @@ namespace JALVETRO
 				return m_instance;
 			}
 		}
-
-		public string m_curModule;
 
 		void Awake()
 		{
@@ -41,7 +39,6 @@ namespace JALVETRO
 		/// </summary>
 		public void EnterModule(string moduleName, bool showAds = false)
 		{
-			m_curModule = moduleName;
 			PluginManager.Instance.analyticsPlugin.SetUserProperty("module", moduleName);
 			if (showAds)
 			{
