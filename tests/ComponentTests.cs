@@ -2,7 +2,6 @@ using System.Linq;
 using JALVETRO;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -455,29 +454,6 @@ public class ComponentTests
 
 	// ---- UGUIDragScroll on a list item ----
 
-	// A drag as the EventSystem hands it to the item: down, begin once it moves, drags, up, end.
-	static void UIDrag(GameObject target, Vector3 from, Vector3 to, int steps = 10)
-	{
-		var data = new PointerEventData(null) { position = World.Screen(from), pressPosition = World.Screen(from) };
-		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
-		for (int i = 1; i <= steps; i++)
-		{
-			Vector2 before = data.position;
-			data.position = World.Screen(Vector3.Lerp(from, to, (float)i / steps));
-			data.delta = data.position - before;
-			if (i == 1)
-			{
-				data.dragging = true;
-				ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
-			}
-			ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
-		Headless.Frame();
-	}
-
 	static GameObject DragItem(Transform parent)
 	{
 		GameObject item = Shell.UIObject("Item", parent);
@@ -500,11 +476,11 @@ public class ComponentTests
 		GameObject item = DragItem(content);
 		Headless.Frame();
 
-		UIDrag(item, Vector3.zero, new Vector3(0, 2, 0));
+		World.DragUI(item, new Vector3(0, 2, 0));
 		Assert.InRange(item.transform.position.y, 1.7f, 2f);
 		Assert.Equal(Vector2.zero, content.anchoredPosition);
 
-		UIDrag(item, item.transform.position, item.transform.position + new Vector3(-3, 0, 0));
+		World.DragUI(item, item.transform.position + new Vector3(-3, 0, 0));
 		Assert.Equal(-300f, content.anchoredPosition.x, 0);
 		Assert.Equal(0f, item.transform.localPosition.x, 2);
 	}
@@ -524,7 +500,7 @@ public class ComponentTests
 		GameObject item = DragItem(view.content.GetChild(0));
 		Headless.Frame();
 
-		UIDrag(item, Vector3.zero, new Vector3(2, 0.5f, 0));
+		World.DragUI(item, new Vector3(2, 0.5f, 0));
 		Vector3 dropped = item.transform.position;
 		Assert.InRange(dropped.x, 1.7f, 2f);
 		World.Run(0.4f);
@@ -532,7 +508,7 @@ public class ComponentTests
 		Assert.Equal(Vector2.zero, view.content.anchoredPosition);
 
 		Vector3 slot = item.transform.localPosition;
-		UIDrag(item, dropped, dropped + new Vector3(0, 2, 0));
+		World.DragUI(item, dropped + new Vector3(0, 2, 0));
 		Assert.Equal(slot, item.transform.localPosition);
 		World.Run(0.4f);
 		Assert.Equal(1, view.currentPage);

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -98,24 +97,6 @@ public class CookieTests
 			Headless.Frame();
 		}
 		Headless.SetPointer(World.Screen(to), false);
-		Headless.Frame();
-	}
-
-	// A UI item dragged as the EventSystem hands the gesture on: down, begin, moves, end, up.
-	static void DragUI(GameObject item, Vector3 to)
-	{
-		Vector3 from = item.transform.position;
-		var data = new PointerEventData(null) { position = World.Screen(from) };
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
-		for (int i = 1; i <= 10; i++)
-		{
-			data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
-			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
 		Headless.Frame();
 	}
 
@@ -347,7 +328,7 @@ public class CookieTests
 	{
 		Mix m;
 		MixCookieFlourLayer mix = MixCookieFlour(out m);
-		DragUI(mix.m_flavorScrollView.GetComponent<DragItemScrollViewController>().GetItem(2), At(m.bowl));
+		World.DragUI(mix.m_flavorScrollView.GetComponent<DragItemScrollViewController>().GetItem(2), At(m.bowl));
 		Assert.True(mix.m_flavorBottle.activeSelf);
 		Headless.acceleration = new Vector3(-0.5f, 0, -1);
 		Headless.Frame();
@@ -520,7 +501,7 @@ public class CookieTests
 		syrup.m_flavorScrollView = Shelf<ContainerDragScrollView>("cookie_syrup", syrup.m_pot, item).gameObject;
 		Play(syrup, 6.5f);
 
-		DragUI(syrup.m_flavorScrollView.GetComponent<ContainerDragScrollView>().GetItem(2).GetComponent<UIContainer>().m_dragFood, At(syrup.m_pot));
+		World.DragUI(syrup.m_flavorScrollView.GetComponent<ContainerDragScrollView>().GetItem(2).GetComponent<UIContainer>().m_dragFood, At(syrup.m_pot));
 		Assert.Equal(2, GameDatas.Instance.m_sauceIndex);
 		for (int i = 0; i < 4; i++) World.Tap(At(syrup.m_chocolateButton));
 		Assert.Equal(16, Foods(syrup.m_pot).childCount);

@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -48,24 +47,6 @@ public class DimsumTests
 	static string[] Urls(GameObject container)
 	{
 		return Get<Container>(container).foodRoot.GetComponentsInChildren<DynamicAsset>(true).Select(d => d.url).ToArray();
-	}
-
-	// A UI drag as the EventSystem hands it to the item, from where it is to a world position.
-	static void UiDrag(GameObject item, Vector3 to)
-	{
-		Vector3 from = item.transform.position;
-		var data = new PointerEventData(null) { position = World.Screen(from) };
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
-		for (int i = 1; i <= 10; i++)
-		{
-			data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
-			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
-		Headless.Frame();
 	}
 
 	[Fact]
@@ -152,7 +133,7 @@ public class DimsumTests
 		World.Run(1.5f);
 		Assert.True(layer.m_flavorScrollView.activeSelf);
 		Press(layer, 6.5f);
-		UiDrag(view.GetItem(2), machine.transform.position);
+		World.DragUI(view.GetItem(2), machine.transform.position);
 		Assert.True(layer.m_flavorBottle.activeSelf);
 		Tilt();
 		Assert.Contains(AppConfigs.RootPath + "dimsum/1/dough3.png", Urls(machine));
@@ -179,15 +160,15 @@ public class DimsumTests
 		Press(layer, 1f);
 		GameObject first = view.GetItem(1);
 		Vector3 slot = first.transform.position;
-		UiDrag(first, machine);
+		World.DragUI(first, machine);
 		World.Run(3.5f);
 		Assert.False(layer.m_flavorBottle.activeSelf);
 		Assert.Equal(slot, first.transform.position);
 		Assert.Single(Urls(layer.m_board));
 
-		UiDrag(first, machine);
+		World.DragUI(first, machine);
 		Assert.False(first.activeSelf);
-		UiDrag(view.GetItem(4), machine);
+		World.DragUI(view.GetItem(4), machine);
 		World.Run(0.6f);
 		Assert.True(first.activeSelf);
 		Assert.Equal(slot, first.transform.position);

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -75,27 +74,6 @@ public class DumplingTests
 	}
 
 	// ---- the player's input ----
-
-	// A UI drag as the EventSystem hands it to the item under the pointer.
-	static void UIDrag(GameObject item, Vector3 to, int steps = 10)
-	{
-		Vector3 from = item.transform.position;
-		var data = new PointerEventData(null) { position = World.Screen(from) };
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
-		Headless.Frame();
-		for (int i = 1; i <= steps; i++)
-		{
-			Vector2 pos = World.Screen(Vector3.Lerp(from, to, (float)i / steps));
-			data.delta = pos - data.position;
-			data.position = pos;
-			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
-		Headless.Frame();
-	}
 
 	// The pointer pressed on a sprite, moved onto a spot in one step and held there.
 	static void Hold(Vector3 from, Vector3 to, float seconds)
@@ -187,7 +165,7 @@ public class DumplingTests
 		Assert.True(Headless.RunUntil(() => Shell.Button(GameUIManager.sNext).activeSelf, 10f));
 		Assert.True(World.Logged("SDK: Analytics.setUserProperty(module, food1.0_core_sweetdumplings)"));
 
-		UIDrag(s.Item(2), s.board.transform.position);
+		World.DragUI(s.Item(2), s.board.transform.position);
 		Assert.True(s.bottle.activeSelf);
 		Assert.False(s.Item(2).activeSelf);
 		Assert.Equal(Art("color/1/2.png"), Url(s.bottle));
@@ -213,7 +191,7 @@ public class DumplingTests
 		var s = new ColorDough();
 		Start(s.layer.gameObject, s.next);
 		Assert.True(Headless.RunUntil(() => Shell.Button(GameUIManager.sNext).activeSelf, 10f));
-		UIDrag(s.Item(4), s.board.transform.position);
+		World.DragUI(s.Item(4), s.board.transform.position);
 		World.Tap(s.bottle.transform.position);
 		Assert.True(Headless.RunUntil(() => Shell.Button(GameUIManager.sReset).activeSelf, 8f));
 
@@ -221,7 +199,7 @@ public class DumplingTests
 		Assert.Equal(0, s.board.GetComponent<Container>().foodRoot.transform.childCount);
 		Assert.True(s.list.activeSelf);
 		// A flavour taken from the list and let go beside the dough leaves the emptied bottle alone.
-		UIDrag(s.Item(0), new Vector3(-3, 3));
+		World.DragUI(s.Item(0), new Vector3(-3, 3));
 		Headless.acceleration = new Vector3(-0.5f, 0, 0);
 		World.Run(0.5f);
 		Headless.acceleration = Vector3.zero;
@@ -413,7 +391,7 @@ public class DumplingTests
 		foreach (int filling in fillings)
 		{
 			Assert.True(Headless.RunUntil(() => list.activeSelf && layer.m_wrapper.activeSelf, 2f));
-			UIDrag(view.GetItem(filling).GetComponent<UIContainer>().m_dragFood, layer.m_wrapper.transform.position);
+			World.DragUI(view.GetItem(filling).GetComponent<UIContainer>().m_dragFood, layer.m_wrapper.transform.position);
 			Assert.False(list.activeSelf);
 			World.Run(2.1f);
 			for (int i = 0; i < 4; i++)

@@ -1,7 +1,6 @@
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -35,24 +34,6 @@ public class NoodleTests
 	static string[] Foods(GameObject container)
 	{
 		return container.GetComponent<Container>().foodRoot.transform.Cast<Transform>().Select(t => Url(t.gameObject)).ToArray();
-	}
-
-	// A UI drag as the EventSystem hands it to the item: down, begin, moves, end, up.
-	static void UIDrag(GameObject item, Vector3 to, int steps = 10)
-	{
-		Vector3 from = item.transform.position;
-		var data = new PointerEventData(null) { position = World.Screen(from) };
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
-		for (int i = 1; i <= steps; i++)
-		{
-			data.position = World.Screen(Vector3.Lerp(from, to, (float)i / steps));
-			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
-		Headless.Frame();
 	}
 
 	// A shelf of ContainerDragScrollView items (decoration type decType) whose drops land on target.
@@ -141,11 +122,11 @@ public class NoodleTests
 
 		GameObject plain = ShelfItem(shelf, 0);
 		Vector3 slot = plain.transform.localPosition;
-		UIDrag(plain, machine);
+		World.DragUI(plain, machine);
 		Assert.False(plain.activeSelf);
 		Assert.Equal(0, GameDatas.Instance.m_flavorIndex);
 
-		UIDrag(ShelfItem(shelf, 3), machine);
+		World.DragUI(ShelfItem(shelf, 3), machine);
 		Assert.True(plain.activeSelf);
 		Assert.Equal(slot, plain.transform.localPosition);
 		Assert.Equal(3, GameDatas.Instance.m_flavorIndex);
@@ -413,10 +394,10 @@ public class NoodleTests
 		Assert.Equal(new[] { "JALVETRO/noodles/fry/pot2_oil1.png", "JALVETRO/noodles/fry/pot2_oil2.png", "JALVETRO/noodles/noodle/cooked/4.png" }, Foods(fry.m_pan));
 
 		World.Run(6.5f);
-		UIDrag(ShelfItem(fry.m_meatScrollView.GetComponent<ContainerDragScrollView>(), 2), edge);
+		World.DragUI(ShelfItem(fry.m_meatScrollView.GetComponent<ContainerDragScrollView>(), 2), edge);
 		Next();
 		World.Run(6.5f);
-		UIDrag(ShelfItem(fry.m_vegeScrollView.GetComponent<ContainerDragScrollView>(), 1), edge);
+		World.DragUI(ShelfItem(fry.m_vegeScrollView.GetComponent<ContainerDragScrollView>(), 1), edge);
 		Next();
 		string[] foods = Foods(fry.m_pan);
 		Assert.Equal(10, foods.Count(f => f.StartsWith("JALVETRO/noodles/dec/meat/2_")));

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -98,28 +97,6 @@ public class SpringRollTests
 			Headless.Frame();
 		}
 		Headless.SetPointer(World.Screen(start), false);
-		Headless.Frame();
-	}
-
-	// A UI drag through the EventSystem's events, one frame for each step along the path.
-	static void UIDrag(GameObject go, params Vector3[] path)
-	{
-		var data = new PointerEventData(null) { position = World.Screen(P(go)) };
-		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(go, data, ExecuteEvents.beginDragHandler);
-		Vector3 from = P(go);
-		foreach (Vector3 to in path)
-		{
-			for (int i = 1; i <= 10; i++)
-			{
-				data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
-				ExecuteEvents.Execute(go, data, ExecuteEvents.dragHandler);
-				Headless.Frame();
-			}
-			from = to;
-		}
-		ExecuteEvents.Execute(go, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(go, data, ExecuteEvents.endDragHandler);
 		Headless.Frame();
 	}
 
@@ -383,22 +360,22 @@ public class SpringRollTests
 		Play(layer, next);
 
 		World.Run(6.5f);
-		UIDrag(Food(meats, 2), centre);
+		World.DragUI(Food(meats, 2), centre);
 		Assert.Equal(RP + "1springrolls/rolling/meat/3.png", meat.GetChild(0).GetComponent<DynamicAsset>().url);
 		Press("Btn_Next");
 		World.Run(6.5f);
-		UIDrag(Food(veges, 0), centre);
+		World.DragUI(Food(veges, 0), centre);
 		Press("Btn_Reset");
 		Assert.Equal(0, vege.childCount);
 		Assert.Equal(1, meat.childCount);
-		UIDrag(Food(veges, 4), centre);
+		World.DragUI(Food(veges, 4), centre);
 		Assert.Equal(1, vege.childCount);
 		Press("Btn_Next");
 		World.Run(6.5f);
 		Texture2D canvas = add.m_saucePainter.GetComponent<SpriteRenderer>().sprite.texture;
 		Assert.NotEqual(Color.white, canvas.GetPixel(32, 32));
 		Vector3 right = centre + Vector3.right * 0.1f;
-		UIDrag(sauces.GetItem(1), centre, right, centre, right, centre);
+		World.DragUI(sauces.GetItem(1), centre, right, centre, right, centre);
 		Assert.Equal(Color.white, canvas.GetPixel(32, 32));
 		Press("Btn_Next");
 

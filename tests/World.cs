@@ -75,6 +75,36 @@ static class World
 		Headless.Frame();
 	}
 
+	// A UI drag as the EventSystem hands it to the item: pointer down on the item, the drag begun at
+	// the first move, a move a frame along the path (ten to each point), then pointer up and end drag.
+	public static void DragUI(GameObject item, params Vector3[] path)
+	{
+		Vector3 from = item.transform.position;
+		var data = new PointerEventData(null) { position = Screen(from), pressPosition = Screen(from) };
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
+		Headless.Frame();
+		foreach (Vector3 to in path)
+		{
+			for (int i = 1; i <= 10; i++)
+			{
+				Vector2 before = data.position;
+				data.position = Screen(Vector3.Lerp(from, to, i / 10f));
+				data.delta = data.position - before;
+				if (!data.dragging)
+				{
+					data.dragging = true;
+					ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
+				}
+				ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
+				Headless.Frame();
+			}
+			from = to;
+		}
+		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
+		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
+		Headless.Frame();
+	}
+
 	// A UI click as the EventSystem hands it to the object under the pointer.
 	public static void Click(GameObject target)
 	{
