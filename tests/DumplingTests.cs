@@ -574,22 +574,8 @@ public class DumplingTests
 		layer.m_spoonPhysicsCol = Obj("Head", spoon.transform, spoon.transform.position).AddComponent<CircleCollider2D>();
 		layer.m_spoon = spoon.gameObject;
 
-		GameObject recipe = Hidden(Shell.UIObject("Recipe", Shell.Canvas.transform));
-		var card = recipe.AddComponent<RecipeLayer>();
-		card.m_btnNext = Shell.UIObject("Next", recipe.transform);
-		card.m_btnNext.AddComponent<Image>();
-		card.m_btnPhoto = Shell.UIObject("Photo", recipe.transform);
-		card.m_foodFrame = Shell.UIObject("FoodFrame", recipe.transform);
-		card.m_foodFrame.AddComponent<DynamicAsset>();
-		card.m_food = Shell.UIObject("Food", recipe.transform);
-		card.m_food.AddComponent<Image>();
-		card.m_mask = Shell.UIObject("Mask", recipe.transform);
-		UIEffect show = recipe.AddComponent<UIEffect>();
-		show.autoShow = false;
-		show.showScreen = false;
-		show.appearDirection = UIEffect.AppearDirection.Up;
-		show.appearOffset = 10;
-		layer.m_recipy = recipe;
+		RecipeLayer card = Shell.Recipe();
+		GameObject recipe = layer.m_recipy = card.gameObject;
 		layer.m_tapEat = Sprite("TapEat", go.transform, new Vector3(-2, 1));
 		Hidden(layer.m_tapEat).AddComponent<UIEffect>();
 		Start(go);

@@ -477,19 +477,9 @@ public class NoodleTests
 		eat.m_plate = Obj("Plate", layer, new Vector3(0, 1, 0), typeof(UIEffect));
 		eat.m_tapEat = Obj("TapEat", layer, new Vector3(3, 0, 0), typeof(UIEffect));
 		eat.m_tapEat.SetActive(false);
-		eat.m_recipy = UI("Recipe", Shell.Canvas);
-		eat.m_recipy.SetActive(false);
-		var effect = eat.m_recipy.AddComponent<UIEffect>();
-		effect.autoShow = false;
-		effect.showScreen = false;
-		effect.appearDirection = UIEffect.AppearDirection.Up;
-		effect.appearOffset = 10;
-		var recipe = eat.m_recipy.AddComponent<RecipeLayer>();
-		recipe.m_btnNext = UI("Next", eat.m_recipy, typeof(Image));
-		recipe.m_btnPhoto = UI("Photo", eat.m_recipy, typeof(Image));
-		recipe.m_food = UI("Food", eat.m_recipy, typeof(Image));
-		recipe.m_foodFrame = UI("Frame", eat.m_recipy, typeof(Image), typeof(DynamicAsset));
-		recipe.m_mask = UI("Mask", eat.m_recipy);
+		RecipeLayer recipe = Shell.Recipe();
+		eat.m_recipy = recipe.gameObject;
+		var effect = recipe.GetComponent<UIEffect>();
 
 		Shell.Controller<NoodleScene>("ChooseScene", layer);
 		World.Run(1.5f);

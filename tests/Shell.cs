@@ -1,3 +1,4 @@
+using System;
 using JALVETRO;
 using UnityEngine;
 using UnityEngine.UI;
@@ -58,12 +59,34 @@ static class Shell
 		return layer;
 	}
 
-	public static GameObject UIObject(string name, Transform parent)
+	public static GameObject UIObject(string name, Transform parent, params Type[] types)
 	{
 		var go = new GameObject(name);
 		go.AddComponent<RectTransform>();
 		if (parent != null) go.transform.SetParent(parent, false);
+		foreach (Type t in types) go.AddComponent(t);
 		return go;
+	}
+
+	// The recipe card an eat layer shows at the end: hidden above the screen until Next slides it
+	// in, with its buttons, the capture's image and mask, the dish's frame and the photo's flash.
+	public static RecipeLayer Recipe()
+	{
+		GameObject card = UIObject("Recipe", Canvas.transform);
+		card.SetActive(false);
+		UIEffect effect = card.AddComponent<UIEffect>();
+		effect.autoShow = effect.showScreen = false;
+		effect.appearDirection = UIEffect.AppearDirection.Up;
+		effect.appearOffset = 10;
+		RecipeLayer recipe = card.AddComponent<RecipeLayer>();
+		recipe.m_btnNext = UIObject("Next", card.transform, typeof(Image));
+		recipe.m_btnPhoto = UIObject("Photo", card.transform, typeof(Image));
+		recipe.m_food = UIObject("Food", card.transform, typeof(Image));
+		recipe.m_foodFrame = UIObject("Frame", card.transform, typeof(Image), typeof(DynamicAsset));
+		recipe.m_mask = UIObject("Mask", card.transform);
+		recipe.m_photoMask = UIObject("Flash", card.transform, typeof(Image)).GetComponent<Image>();
+		recipe.m_photoMask.gameObject.SetActive(false);
+		return recipe;
 	}
 
 	public static GameObject Button(string name) { return UI.GetButton(name); }

@@ -75,31 +75,13 @@ public class ShopTests
 		return scroll;
 	}
 
-	// The recipe card as an eat layer holds it (hidden above the screen until Next), with its share
-	// buttons wired to the card.
+	// The recipe card with the dishes' recipes, its mask's size and its share buttons wired to it.
 	static RecipeLayer Recipe(out GameObject share)
 	{
-		GameObject card = Shell.UIObject("Recipe", Shell.Canvas.transform);
-		card.SetActive(false);
-		UIEffect effect = card.AddComponent<UIEffect>();
-		effect.autoShow = false;
-		effect.showScreen = false;
-		effect.appearDirection = UIEffect.AppearDirection.Up;
-		effect.appearOffset = 10;
-		RecipeLayer recipe = card.AddComponent<RecipeLayer>();
+		RecipeLayer recipe = Shell.Recipe();
 		recipe.m_contentName = new[] { "springroll", "dimsum", "dumpling", "noodle", "cookie" };
-		recipe.m_btnNext = Shell.UIObject("Next", card.transform);
-		recipe.m_btnPhoto = Shell.UIObject("Photo", card.transform);
-		recipe.m_food = Shell.UIObject("Food", card.transform);
-		recipe.m_food.AddComponent<Image>();
-		recipe.m_foodFrame = Shell.UIObject("Frame", card.transform);
-		recipe.m_foodFrame.AddComponent<Image>();
-		recipe.m_foodFrame.AddComponent<DynamicAsset>();
-		recipe.m_mask = Shell.UIObject("Mask", card.transform);
 		((RectTransform)recipe.m_mask.transform).sizeDelta = new Vector2(400, 300);
-		recipe.m_photoMask = Shell.UIObject("Flash", card.transform).AddComponent<Image>();
-		recipe.m_photoMask.gameObject.SetActive(false);
-		share = Shell.UIObject("Share", card.transform);
+		share = Shell.UIObject("Share", recipe.transform);
 		EventTriggerListener.Get(Shell.UIObject("Facebook", share.transform)).OnClick += (go, data) => recipe.OnClickFB();
 		EventTriggerListener.Get(Shell.UIObject("Twitter", share.transform)).OnClick += (go, data) => recipe.OnClickTwitter();
 		EventTriggerListener.Get(Shell.UIObject("Email", share.transform)).OnClick += (go, data) => recipe.OnClickEmail();

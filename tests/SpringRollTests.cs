@@ -529,17 +529,9 @@ public class SpringRollTests
 			Obj("Sauce", roll.transform, P(roll), typeof(SpriteRenderer), typeof(DynamicAsset)).GetComponent<SpriteRenderer>().color = Color.clear;
 			eat.m_foods.Add(unit);
 		}
-		eat.m_recipy = UI("Recipe", Shell.Canvas.transform);
-		Transform rt = eat.m_recipy.transform;
-		var recipe = eat.m_recipy.AddComponent<RecipeLayer>();
-		eat.m_recipy.AddComponent<UIEffect>().autoShow = false;
-		recipe.m_btnNext = UI("Next", rt, typeof(Image));
-		recipe.m_btnPhoto = UI("Photo", rt, typeof(Image));
-		recipe.m_food = UI("Food", rt, typeof(Image));
-		recipe.m_foodFrame = UI("Frame", rt, typeof(Image), typeof(DynamicAsset));
-		recipe.m_mask = UI("Mask", rt);
+		eat.m_recipy = Shell.Recipe().gameObject;
 		eat.m_tapEat = Obj("TapEat", lt, V(0, 3), typeof(UIEffect));
-		Hide(eat.m_recipy, eat.m_tapEat);
+		Hide(eat.m_tapEat);
 		Play(layer);
 		World.Run(1.2f);
 		Assert.True(eat.m_tapEat.activeSelf);
