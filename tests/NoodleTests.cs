@@ -7,28 +7,6 @@ using Xunit;
 // The noodle scene: NoodleScene on /GameLayer and its step layers, from the dough to eating.
 public class NoodleTests
 {
-	static GameObject Obj(string name, GameObject parent, Vector3 pos, params System.Type[] types)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		go.transform.position = pos;
-		foreach (System.Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	static GameObject UI(string name, GameObject parent, params System.Type[] types)
-	{
-		GameObject go = Shell.UIObject(name, parent.transform);
-		foreach (System.Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	static GameObject Box(GameObject go, float w, float h)
-	{
-		go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-		return go;
-	}
-
 	static string Url(GameObject go) { return go.GetComponent<DynamicAsset>().url; }
 
 	static string[] Foods(GameObject container)
@@ -37,20 +15,18 @@ public class NoodleTests
 	}
 
 	// A shelf of ContainerDragScrollView items (decoration type decType) whose drops land on target.
-	static ContainerDragScrollView Shelf(GameObject layer, string decType, string pathPre, GameObject target, float y)
+	static ContainerDragScrollView Shelf(string decType, string pathPre, GameObject target, float y)
 	{
-		GameObject holder = Obj("Prefabs", layer, Vector3.zero);
-		holder.SetActive(false);
-		GameObject item = UI("Item", holder, typeof(BaseObject), typeof(UIContainer));
+		GameObject item = Shell.UIObject("Item", Shell.Prefabs(), typeof(BaseObject), typeof(UIContainer));
 		UIContainer container = item.GetComponent<UIContainer>();
-		container.m_food = UI("Food", item, typeof(Image), typeof(DynamicAsset));
-		container.m_dragFood = UI("DragFood", item, typeof(Image), typeof(DynamicAsset), typeof(UGUIDrag), typeof(DragTool));
+		container.m_food = Shell.UIObject("Food", item.transform, typeof(Image), typeof(DynamicAsset));
+		container.m_dragFood = Shell.UIObject("DragFood", item.transform, typeof(Image), typeof(DynamicAsset), typeof(UGUIDrag), typeof(DragTool));
 
-		GameObject view = UI(decType, Shell.Canvas, typeof(ScrollRect));
+		GameObject view = Shell.UIObject(decType, Shell.Canvas.transform, typeof(ScrollRect));
 		view.SetActive(false);
 		view.transform.position = new Vector3(0, y, 0);
 		var shelf = view.AddComponent<ContainerDragScrollView>();
-		shelf.m_content = UI("Content", view);
+		shelf.m_content = Shell.UIObject("Content", view.transform);
 		shelf.m_prefab = item;
 		shelf.m_actionTarget = target;
 		shelf.m_cellSize = new Vector2(100, 100);
@@ -61,6 +37,20 @@ public class NoodleTests
 		return shelf;
 	}
 
+	// A fresh NoodleScene shell with the step layer under test.
+	static GameObject Step(string name)
+	{
+		World.Fresh();
+		Shell.Build("NoodleScene");
+		return Shell.Layer(name);
+	}
+
+	// NoodleScene on /GameLayer with these steps, started.
+	static void Play(params GameObject[] layers)
+	{
+		Shell.Controller<NoodleScene>("ChooseScene", layers);
+	}
+
 	static GameObject ShelfItem(ContainerDragScrollView shelf, int i)
 	{
 		return shelf.GetItem(i).GetComponent<UIContainer>().m_dragFood;
@@ -69,11 +59,9 @@ public class NoodleTests
 	[Fact]
 	public void NoodleSceneShowsItsFirstLayerOnceItsPreloadsAnswer()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject first = Shell.Layer("MakeNoodleLayer");
+		GameObject first = Step("MakeNoodleLayer");
 		GameObject second = Shell.Layer("CookNoodleLayer");
-		Shell.Controller<NoodleScene>("ChooseScene", first, second);
+		Play(first, second);
 		Headless.Frame();
 
 		Assert.False(first.activeSelf);
@@ -88,19 +76,17 @@ public class NoodleTests
 	static MakeNoodleLayer Make(GameObject layer)
 	{
 		var make = layer.AddComponent<MakeNoodleLayer>();
-		GameObject machineGo = Box(Obj("Machine", layer, Vector3.zero), 3, 3);
+		GameObject machineGo = Shell.Box(Shell.Obj("Machine", layer.transform, Vector3.zero), 3, 3);
 		var machine = make.m_machine = machineGo.AddComponent<NoodleMachine>();
-		machine.m_button = Box(Obj("Button", machineGo, new Vector3(0, -2.5f, 0)), 1, 1);
-		var touch = machine.m_button.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
-		touch.onClick.AddListener(go => machine.OnButtonClick());
-		machine.m_noodleNode = Obj("NoodleNode", machineGo, Vector3.zero);
-		machine.m_noodle = Obj("Noodle", machine.m_noodleNode, Vector3.zero, typeof(SpriteRenderer), typeof(DynamicAsset));
-		make.m_plate = Obj("Plate", layer, new Vector3(0, -3, 0), typeof(Container));
+		machine.m_button = Shell.Box(Shell.Obj("Button", machineGo.transform, new Vector3(0, -2.5f, 0)), 1, 1);
+		Shell.Touch(machine.m_button).onClick.AddListener(go => machine.OnButtonClick());
+		machine.m_noodleNode = Shell.Obj("NoodleNode", machineGo.transform, Vector3.zero);
+		machine.m_noodle = Shell.Sprite("Noodle", machine.m_noodleNode.transform, Vector3.zero);
+		make.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(0, -3, 0), typeof(Container));
 		make.m_plate.SetActive(false);
-		make.m_dough = Obj("Dough", layer, new Vector3(0, 1, 0), typeof(SpriteRenderer), typeof(DynamicAsset));
+		make.m_dough = Shell.Sprite("Dough", layer.transform, new Vector3(0, 1, 0));
 		make.m_dough.SetActive(false);
-		make.m_flavorScrollView = Shelf(layer, "noodle_flavor", "noodles/dough/", machineGo, -3).gameObject;
+		make.m_flavorScrollView = Shelf("noodle_flavor", "noodles/dough/", machineGo, -3).gameObject;
 		return make;
 	}
 
@@ -108,15 +94,13 @@ public class NoodleTests
 	[Fact]
 	public void MakeNoodleTakesTheChosenDoughThroughTheMachineOntoThePlate()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("MakeNoodleLayer");
+		GameObject layer = Step("MakeNoodleLayer");
 		GameObject next = Shell.Layer("CookNoodleLayer");
 		MakeNoodleLayer make = Make(layer);
 		var shelf = make.m_flavorScrollView.GetComponent<ContainerDragScrollView>();
 		Vector3 machine = make.m_machine.transform.position;
 
-		Shell.Controller<NoodleScene>("ChooseScene", layer, next);
+		Play(layer, next);
 		World.Run(6.5f);
 		Assert.True(World.Logged("SDK: Analytics.setUserProperty(module, food1.0_core_friednoodles)"));
 
@@ -148,11 +132,9 @@ public class NoodleTests
 	[Fact]
 	public void MakeNoodleMachineButtonIsOffUntilADoughIsOnIt()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("MakeNoodleLayer");
+		GameObject layer = Step("MakeNoodleLayer");
 		MakeNoodleLayer make = Make(layer);
-		Shell.Controller<NoodleScene>("ChooseScene", layer);
+		Play(layer);
 		World.Run(6.5f);
 
 		World.Tap(make.m_machine.m_button.transform.position);
@@ -166,7 +148,7 @@ public class NoodleTests
 	// step layers' tools are built.
 	static GameObject Tool(string name, GameObject layer, Vector3 pos, int tag, GameObject target, params System.Type[] types)
 	{
-		GameObject go = Box(Obj(name, layer, pos, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject)), 1, 1);
+		GameObject go = Shell.Box(Shell.Sprite(name, layer.transform, pos, typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject)), 1, 1);
 		go.GetComponent<BaseObject>().tag = tag;
 		go.GetComponent<CollisionSpriteTool>().collidersContainer = target.transform;
 		foreach (System.Type t in types) go.AddComponent(t);
@@ -174,52 +156,33 @@ public class NoodleTests
 		return go;
 	}
 
-	static GameObject Progress()
-	{
-		GameObject go = UI("Progress", Shell.Canvas);
-		go.SetActive(false);
-		var progress = go.AddComponent<JALVETRO.Progress>();
-		progress.m_bar = UI("Bar", go);
-		progress.m_check = UI("Check", go);
-		progress.m_checkOriginal = UI("CheckOriginal", go);
-		go.AddComponent<UIEffect>();
-		return go;
-	}
-
-	static Particle2DSystem Particle(string name, GameObject layer)
-	{
-		GameObject go = Obj(name, layer, Vector3.zero, typeof(Particle2DSystem));
-		go.SetActive(false);
-		return go.GetComponent<Particle2DSystem>();
-	}
-
 	// What the cook step holds: the pot on the stove, the kettle, the thermometer, the plate of
 	// noodles, the stove's dial frame, the smoke and the progress bar.
 	static CookNoodleLayer Cook(GameObject layer)
 	{
 		var cook = layer.AddComponent<CookNoodleLayer>();
-		cook.m_pot = Box(Obj("Pot", layer, new Vector3(0, -2, 0), typeof(Container)), 2, 2);
-		cook.m_stove = Obj("Stove", layer, new Vector3(0, -3, 0));
+		cook.m_pot = Shell.Box(Shell.Obj("Pot", layer.transform, new Vector3(0, -2, 0), typeof(Container)), 2, 2);
+		cook.m_stove = Shell.Obj("Stove", layer.transform, new Vector3(0, -3, 0));
 		Stove stove = cook.m_stove.AddComponent<Stove>();
-		stove.m_switch = Obj("Switch", cook.m_stove, new Vector3(2, -4, 0));
-		stove.m_fire = Obj("Fire", cook.m_stove, new Vector3(0, -3, 0), typeof(SpriteRenderer));
+		stove.m_switch = Shell.Obj("Switch", cook.m_stove.transform, new Vector3(2, -4, 0));
+		stove.m_fire = Shell.Obj("Fire", cook.m_stove.transform, new Vector3(0, -3, 0), typeof(SpriteRenderer));
 		cook.m_water = Tool("Kettle", layer, new Vector3(-5, 2, 0), 0, cook.m_pot, typeof(UIEffect), typeof(PourIngredient));
 		cook.m_temperature = Tool("Thermometer", layer, new Vector3(5, 2, 0), 1, cook.m_pot, typeof(UIEffect), typeof(Temperature));
-		cook.m_temperature.GetComponent<Temperature>().m_pointNode = Obj("Needle", cook.m_temperature, new Vector3(5, 2, 0));
+		cook.m_temperature.GetComponent<Temperature>().m_pointNode = Shell.Obj("Needle", cook.m_temperature.transform, new Vector3(5, 2, 0));
 		cook.m_temperature.SetActive(false);
 		cook.m_plate = Tool("Plate", layer, new Vector3(5, 0, 0), 2, cook.m_pot, typeof(UIEffect), typeof(Container), typeof(PourIngredient));
 		cook.m_plate.SetActive(false);
-		cook.m_smoke0 = Particle("Smoke0", layer);
-		cook.m_smoke1 = Particle("Smoke1", layer);
-		cook.m_smoke2 = Particle("Smoke2", layer);
-		cook.m_bubble = Particle("Bubble", layer);
-		GameObject frame = Obj("TimeFrame", layer, Vector3.zero, typeof(Image));
+		cook.m_smoke0 = Shell.Particle("Smoke0", layer.transform);
+		cook.m_smoke1 = Shell.Particle("Smoke1", layer.transform);
+		cook.m_smoke2 = Shell.Particle("Smoke2", layer.transform);
+		cook.m_bubble = Shell.Particle("Bubble", layer.transform);
+		GameObject frame = Shell.Obj("TimeFrame", layer.transform, Vector3.zero, typeof(Image));
 		frame.SetActive(false);
 		cook.m_timeFrame = frame.AddComponent<StoveButtonFrame>();
-		cook.m_timeFrame.m_root = Obj("Root", frame, new Vector3(6, -4, 0));
-		cook.m_timeFrame.m_button = Box(Obj("Dial", cook.m_timeFrame.m_root, new Vector3(6, -4, 0)), 2, 2);
-		cook.m_timeFrame.m_buttonPoint = Obj("Point", cook.m_timeFrame.m_button, new Vector3(6, -4, 0));
-		cook.m_progress = Progress();
+		cook.m_timeFrame.m_root = Shell.Obj("Root", frame.transform, new Vector3(6, -4, 0));
+		cook.m_timeFrame.m_button = Shell.Box(Shell.Obj("Dial", cook.m_timeFrame.m_root.transform, new Vector3(6, -4, 0)), 2, 2);
+		cook.m_timeFrame.m_buttonPoint = Shell.Obj("Point", cook.m_timeFrame.m_button.transform, new Vector3(6, -4, 0));
+		cook.m_progress = Shell.Progress();
 		return cook;
 	}
 
@@ -251,14 +214,12 @@ public class NoodleTests
 	[Fact]
 	public void CookNoodleBoilsTheWaterAndCooksTheNoodles()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("CookNoodleLayer");
+		GameObject layer = Step("CookNoodleLayer");
 		GameObject next = Shell.Layer("FishNoodleLayer");
 		GameDatas.Instance.m_flavorIndex = 5;
 		CookNoodleLayer cook = Cook(layer);
 
-		Shell.Controller<NoodleScene>("ChooseScene", layer, next);
+		Play(layer, next);
 		HeatUp(cook);
 		Assert.Equal(new[] { "JALVETRO/tool/stove/pan_water1.png" }, Foods(cook.m_pot));
 		Assert.True(cook.m_timeFrame.gameObject.activeSelf);
@@ -284,11 +245,9 @@ public class NoodleTests
 	[Fact]
 	public void CookNoodleDialLetGoShortOfItsMarkLeavesTheStoveOff()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("CookNoodleLayer");
+		GameObject layer = Step("CookNoodleLayer");
 		CookNoodleLayer cook = Cook(layer);
-		Shell.Controller<NoodleScene>("ChooseScene", layer);
+		Play(layer);
 		HeatUp(cook);
 
 		Dial(30);
@@ -305,20 +264,18 @@ public class NoodleTests
 	[Fact]
 	public void FishNoodleDrainsThePotThroughTheSieve()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("FishNoodleLayer");
+		GameObject layer = Step("FishNoodleLayer");
 		GameObject next = Shell.Layer("FryNoodleLayer");
 		GameDatas.Instance.m_flavorIndex = 2;
 		var fish = layer.AddComponent<FishNoodleLayer>();
-		fish.m_sieve = Box(Obj("Sieve", layer, new Vector3(2, 0, 0), typeof(Container)), 2, 2);
-		fish.m_bowl = Obj("Bowl", layer, new Vector3(2, -1, 0), typeof(Container));
+		fish.m_sieve = Shell.Box(Shell.Obj("Sieve", layer.transform, new Vector3(2, 0, 0), typeof(Container)), 2, 2);
+		fish.m_bowl = Shell.Obj("Bowl", layer.transform, new Vector3(2, -1, 0), typeof(Container));
 		fish.m_pot = Tool("Pot", layer, new Vector3(-4, 0, 0), 0, fish.m_sieve, typeof(Container), typeof(UIEffect), typeof(PourIngredient), typeof(SortLayerManager));
-		fish.m_smoke0 = Particle("Smoke0", layer);
-		fish.m_smoke1 = Particle("Smoke1", layer);
-		fish.m_smoke2 = Particle("Smoke2", layer);
+		fish.m_smoke0 = Shell.Particle("Smoke0", layer.transform);
+		fish.m_smoke1 = Shell.Particle("Smoke1", layer.transform);
+		fish.m_smoke2 = Shell.Particle("Smoke2", layer.transform);
 
-		Shell.Controller<NoodleScene>("ChooseScene", layer, next);
+		Play(layer, next);
 		World.Run(0.5f);
 		Assert.Contains("JALVETRO/noodles/noodle/noodle/2/4.png", Foods(fish.m_pot));
 		World.Drag(fish.m_pot.transform.position, fish.m_sieve.transform.position);
@@ -346,44 +303,42 @@ public class NoodleTests
 	[Fact]
 	public void FryNoodleFriesEverythingAndPlatesIt()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("FryNoodleLayer");
+		GameObject layer = Step("FryNoodleLayer");
 		GameObject next = Shell.Layer("NoodleEatLayer");
 		GameDatas.Instance.m_flavorIndex = 4;
 		var fry = layer.AddComponent<FryNoodleLayer>();
-		fry.m_plate = Box(Obj("Plate", layer, new Vector3(-4, -2, 0), typeof(UIEffect)), 3, 2);
+		fry.m_plate = Shell.Box(Shell.Obj("Plate", layer.transform, new Vector3(-4, -2, 0), typeof(UIEffect)), 3, 2);
 		fry.m_plate.SetActive(false);
 		// The pan's drop area where the plate comes in; the plate itself is hidden when the pan starts.
-		GameObject plateArea = Box(Obj("PlateArea", layer, fry.m_plate.transform.position), 3, 2);
+		GameObject plateArea = Shell.Box(Shell.Obj("PlateArea", layer.transform, fry.m_plate.transform.position), 3, 2);
 		fry.m_pan = Tool("Pan", layer, new Vector3(0, 0, 0), 6, plateArea, typeof(Container), typeof(PourIngredient));
 		fry.m_pan.GetComponent<PourIngredient>().target = fry.m_plate;
 		fry.m_pan.GetComponent<BoxCollider2D>().size = new Vector2(4, 3);
 		fry.m_pan.GetComponent<SpriteDrag>().enabled = false;
-		fry.m_stove = Obj("Stove", layer, new Vector3(0, -1, 0), typeof(UIEffect));
-		fry.m_ingredients = Obj("Ingredients", layer, Vector3.zero);
+		fry.m_stove = Shell.Obj("Stove", layer.transform, new Vector3(0, -1, 0), typeof(UIEffect));
+		fry.m_ingredients = Shell.Obj("Ingredients", layer.transform, Vector3.zero);
 		fry.m_oil = Tool("Oil", fry.m_ingredients, new Vector3(6, 3, 0), 2, fry.m_pan, typeof(Container), typeof(UIEffect), typeof(PourIngredient));
-		fry.m_oilStream = Obj("OilStream", layer, Vector3.zero, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(AnimationHelp));
+		fry.m_oilStream = Shell.Sprite("OilStream", layer.transform, Vector3.zero, typeof(AnimationHelp));
 		fry.m_sieve = Tool("Sieve", fry.m_ingredients, new Vector3(6, 0, 0), 1, fry.m_pan, typeof(Container), typeof(UIEffect), typeof(PourIngredient));
-		fry.m_bowl = Obj("Bowl", fry.m_ingredients, new Vector3(6, -3, 0), typeof(Container), typeof(UIEffect));
+		fry.m_bowl = Shell.Obj("Bowl", fry.m_ingredients.transform, new Vector3(6, -3, 0), typeof(Container), typeof(UIEffect));
 		fry.m_salt = Tool("Salt", fry.m_ingredients, new Vector3(6, 3, 0), 3, fry.m_pan, typeof(PourIngredient));
 		fry.m_pepper = Tool("Pepper", fry.m_ingredients, new Vector3(6, 0, 0), 4, fry.m_pan, typeof(PourIngredient));
-		fry.m_pepperHandle = Obj("Handle", fry.m_pepper, new Vector3(6, 0.5f, 0));
+		fry.m_pepperHandle = Shell.Obj("Handle", fry.m_pepper.transform, new Vector3(6, 0.5f, 0));
 		fry.m_soy = Tool("Soy", fry.m_ingredients, new Vector3(6, -3, 0), 5, fry.m_pan, typeof(PourIngredient));
 		fry.m_spoon = Tool("Spoon", fry.m_ingredients, new Vector3(6, 0, 0), 0, fry.m_pan, typeof(UIEffect));
 		fry.m_spoon.GetComponent<CollisionSpriteTool>().isMove = true;
-		fry.m_spoonPhysicsCol = Obj("SpoonHead", fry.m_spoon, new Vector3(6, 0, 0), typeof(CircleCollider2D)).GetComponent<Collider2D>();
+		fry.m_spoonPhysicsCol = Shell.Obj("SpoonHead", fry.m_spoon.transform, new Vector3(6, 0, 0), typeof(CircleCollider2D)).GetComponent<Collider2D>();
 		foreach (GameObject go in new[] { fry.m_sieve, fry.m_bowl, fry.m_salt, fry.m_pepper, fry.m_soy, fry.m_spoon }) go.SetActive(false);
-		fry.m_smoke0 = Particle("Smoke0", layer);
-		fry.m_smoke1 = Particle("Smoke1", layer);
-		fry.m_smoke2 = Particle("Smoke2", layer);
-		fry.m_meatScrollView = Shelf(layer, "noodle_meat", "noodles/dec/meat/", fry.m_pan, -4).gameObject;
-		fry.m_vegeScrollView = Shelf(layer, "noodle_vegetable", "noodles/dec/vegetable/", fry.m_pan, -4).gameObject;
-		fry.m_capture = Obj("FriedNoodles", layer, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
-		fry.m_progress = Progress();
+		fry.m_smoke0 = Shell.Particle("Smoke0", layer.transform);
+		fry.m_smoke1 = Shell.Particle("Smoke1", layer.transform);
+		fry.m_smoke2 = Shell.Particle("Smoke2", layer.transform);
+		fry.m_meatScrollView = Shelf("noodle_meat", "noodles/dec/meat/", fry.m_pan, -4).gameObject;
+		fry.m_vegeScrollView = Shelf("noodle_vegetable", "noodles/dec/vegetable/", fry.m_pan, -4).gameObject;
+		fry.m_capture = Shell.Obj("FriedNoodles", layer.transform, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		fry.m_progress = Shell.Progress();
 		Vector3 edge = new Vector3(1.8f, 0, 0);
 
-		Shell.Controller<NoodleScene>("ChooseScene", layer, next);
+		Play(layer, next);
 		World.Run(1.5f);
 		World.Drag(fry.m_oil.transform.position, edge);
 		World.Run(5f);
@@ -444,7 +399,7 @@ public class NoodleTests
 
 	static RenderTexturePainter Painter(string name, GameObject food, Texture2D pen)
 	{
-		GameObject go = Obj(name, food, food.transform.position, typeof(SpriteRenderer));
+		GameObject go = Shell.Obj(name, food.transform, food.transform.position, typeof(SpriteRenderer));
 		go.GetComponent<SpriteRenderer>().sprite = Resources.Load<Sprite>("noodles");
 		var painter = go.AddComponent<RenderTexturePainter>();
 		painter.isErase = true;
@@ -464,24 +419,22 @@ public class NoodleTests
 	[Fact]
 	public void NoodleEatIsEatenByTapsThenRecipeLeadsToChooseScene()
 	{
-		World.Fresh();
-		Shell.Build("NoodleScene");
-		GameObject layer = Shell.Layer("NoodleEatLayer");
+		GameObject layer = Step("NoodleEatLayer");
 		var eat = layer.AddComponent<NoodleEatLayer>();
 		var pen = new Texture2D(30, 30);
 		pen.SetPixels(Enumerable.Repeat(Color.white, 900).ToArray());
-		eat.m_food = Obj("Food", layer, new Vector3(0, 1, 0));
+		eat.m_food = Shell.Obj("Food", layer.transform, new Vector3(0, 1, 0));
 		var unit = eat.m_food.AddComponent<EatUnit>();
 		unit.m_painterList = new System.Collections.Generic.List<RenderTexturePainter> { Painter("Noodles", eat.m_food, pen), Painter("Shadow", eat.m_food, pen) };
-		unit.m_painterChecker = Obj("Checker", eat.m_food, eat.m_food.transform.position, typeof(PaintCompleteChecker)).GetComponent<PaintCompleteChecker>();
-		eat.m_plate = Obj("Plate", layer, new Vector3(0, 1, 0), typeof(UIEffect));
-		eat.m_tapEat = Obj("TapEat", layer, new Vector3(3, 0, 0), typeof(UIEffect));
+		unit.m_painterChecker = Shell.Obj("Checker", eat.m_food.transform, eat.m_food.transform.position, typeof(PaintCompleteChecker)).GetComponent<PaintCompleteChecker>();
+		eat.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(0, 1, 0), typeof(UIEffect));
+		eat.m_tapEat = Shell.Obj("TapEat", layer.transform, new Vector3(3, 0, 0), typeof(UIEffect));
 		eat.m_tapEat.SetActive(false);
 		RecipeLayer recipe = Shell.Recipe();
 		eat.m_recipy = recipe.gameObject;
 		var effect = recipe.GetComponent<UIEffect>();
 
-		Shell.Controller<NoodleScene>("ChooseScene", layer);
+		Play(layer);
 		World.Run(1.5f);
 		Assert.True(eat.m_tapEat.activeSelf);
 		Assert.EndsWith("recipe/recipe_cupcake.png", Url(recipe.m_foodFrame));

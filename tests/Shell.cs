@@ -1,10 +1,12 @@
 using System;
+using System.Linq;
 using JALVETRO;
 using UnityEngine;
 using UnityEngine.UI;
 
 // The scene shell that the controllers and step layers look up, as a scene holds it: "/Canvas" with
-// "GameUILayer" (GameUIManager and its buttons) and "/GameLayer" with the scene's controller.
+// "GameUILayer" (GameUIManager and its buttons) and "/GameLayer" with the scene's controller; and
+// the parts that many steps hold alike.
 static class Shell
 {
 	public static readonly string[] Buttons =
@@ -57,6 +59,67 @@ static class Shell
 		layer.transform.SetParent(GameLayer.transform, false);
 		layer.SetActive(false);
 		return layer;
+	}
+
+	// An object at a world position under parent (none: the scene's root), with the components the
+	// code fetches added once it is placed.
+	public static GameObject Obj(string name, Transform parent, Vector3 position, params Type[] types)
+	{
+		var go = new GameObject(name);
+		if (parent != null) go.transform.SetParent(parent, false);
+		go.transform.position = position;
+		foreach (Type t in types) go.AddComponent(t);
+		return go;
+	}
+
+	// A sprite whose picture the code loads by url.
+	public static GameObject Sprite(string name, Transform parent, Vector3 position, params Type[] more)
+	{
+		return Obj(name, parent, position, new[] { typeof(SpriteRenderer), typeof(DynamicAsset) }.Concat(more).ToArray());
+	}
+
+	// A box collider of the given size, where the code hit-tests go.
+	public static GameObject Box(GameObject go, float width, float height)
+	{
+		go.AddComponent<BoxCollider2D>().size = new Vector2(width, height);
+		return go;
+	}
+
+	// The touch events of a sprite the player taps, on every layer.
+	public static SpriteTouchEvent Touch(GameObject go)
+	{
+		var touch = go.AddComponent<SpriteTouchEvent>();
+		touch.layerMask = -1;
+		return touch;
+	}
+
+	// An inactive holder for what a prefab asset holds, outside the scene until the code clones it.
+	public static Transform Prefabs()
+	{
+		var holder = new GameObject("Prefabs");
+		holder.SetActive(false);
+		return holder.transform;
+	}
+
+	// A particle system under parent, off until the step plays it.
+	public static Particle2DSystem Particle(string name, Transform parent)
+	{
+		GameObject go = Obj(name, parent, Vector3.zero);
+		go.SetActive(false);
+		return go.AddComponent<Particle2DSystem>();
+	}
+
+	// The progress bar a step fills on the canvas, hidden until the step shows it.
+	public static GameObject Progress()
+	{
+		GameObject bar = UIObject("Progress", Canvas.transform);
+		bar.SetActive(false);
+		var progress = bar.AddComponent<Progress>();
+		progress.m_bar = UIObject("Bar", bar.transform);
+		progress.m_check = UIObject("Check", bar.transform);
+		progress.m_checkOriginal = UIObject("CheckOriginal", bar.transform);
+		bar.AddComponent<UIEffect>();
+		return bar;
 	}
 
 	public static GameObject UIObject(string name, Transform parent, params Type[] types)
