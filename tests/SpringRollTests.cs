@@ -37,29 +37,6 @@ public class SpringRollTests
 		return Headless.RunUntil(() => layer.activeSelf, seconds);
 	}
 
-	// A scene object at a world position with the components the code gets.
-	static GameObject Obj(string name, Transform parent, Vector3 pos, params Type[] types)
-	{
-		var go = new GameObject(name);
-		go.transform.SetParent(parent, false);
-		go.transform.position = pos;
-		foreach (Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	static GameObject UI(string name, Transform parent, params Type[] types)
-	{
-		GameObject go = Shell.UIObject(name, parent);
-		foreach (Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	static T Box<T>(GameObject go, float w, float h) where T : Component
-	{
-		go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-		return go.GetComponent<T>();
-	}
-
 	static void Hide(params GameObject[] all)
 	{
 		foreach (GameObject go in all) go.SetActive(false);
@@ -68,8 +45,7 @@ public class SpringRollTests
 	// A sprite to drag onto target's colliders, with its BaseObject tag.
 	static GameObject Tool(string name, Transform parent, Vector3 pos, int tag, Transform target, params Type[] more)
 	{
-		GameObject go = Obj(name, parent, pos, typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject));
-		Box<Transform>(go, 1, 1);
+		GameObject go = Shell.Box(Shell.Obj(name, parent, pos, typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject)), 1, 1);
 		foreach (Type t in more) go.AddComponent(t);
 		go.GetComponent<BaseObject>().tag = tag;
 		go.GetComponent<CollisionSpriteTool>().collidersContainer = target;
@@ -125,39 +101,30 @@ public class SpringRollTests
 		GameObject layer = Layer("MixFlour", out next);
 		Transform lt = layer.transform;
 		var mix = layer.AddComponent<MixFlourLayer>();
-		mix.m_bowl = Obj("Bowl", lt, V(0, -2), typeof(Container));
+		mix.m_bowl = Shell.Box(Shell.Obj("Bowl", lt, V(0, -2), typeof(Container)), 3, 2);
 		Transform bowl = mix.m_bowl.transform;
-		Box<Transform>(mix.m_bowl, 3, 2);
-		mix.m_Ingredients = Obj("Ingredients", lt, Vector3.zero);
+		mix.m_Ingredients = Shell.Obj("Ingredients", lt, Vector3.zero);
 		Transform ing = mix.m_Ingredients.transform;
 		GameObject kettle = Tool("Kettle", ing, V(-6, 2), 4, bowl, typeof(PourIngredient), typeof(DynamicAsset));
 		GameObject salt = Tool("Salt", ing, V(-4, 2), 3, bowl, typeof(PourIngredient));
-		mix.m_sieve = Obj("Sieve", lt, V(2, 1), typeof(Container), typeof(SpriteTouchEvent), typeof(FlourFall), typeof(UIEffect));
-		Box<SpriteTouchEvent>(mix.m_sieve, 2, 1).layerMask = ~0;
-		mix.m_sieve.GetComponent<SpriteTouchEvent>().onClick.AddListener(go => mix.OnSieveClick());
+		mix.m_sieve = Shell.Obj("Sieve", lt, V(2, 1), typeof(Container), typeof(FlourFall), typeof(UIEffect));
+		Shell.Touch(Shell.Box(mix.m_sieve, 2, 1)).onClick.AddListener(go => mix.OnSieveClick());
 		mix.m_flourSpoon = Tool("Spoon", ing, V(5, 2), 2, mix.m_sieve.transform, typeof(PourIngredient), typeof(Container), typeof(UIEffect));
-		mix.m_flour = Obj("Flour", lt, V(7, 2), typeof(DynamicAsset), typeof(UIEffect));
+		mix.m_flour = Shell.Obj("Flour", lt, V(7, 2), typeof(DynamicAsset), typeof(UIEffect));
 		kettle.GetComponent<PourIngredient>().target = salt.GetComponent<PourIngredient>().target = mix.m_bowl;
 		var spoonPour = mix.m_flourSpoon.GetComponent<PourIngredient>();
 		spoonPour.target = mix.m_sieve;
 		spoonPour.disAppearAffterEffect = spoonPour.destoryAffterDisppear = false;
 		mix.m_mixToolNormalIcon = Tool("HandIcon", lt, V(-6, -3), 0, bowl, typeof(UIEffect));
 		mix.m_mixToolElectricIcon = Tool("ElectricIcon", lt, V(-4, -3), 1, bowl, typeof(UIEffect));
-		mix.m_mixCollider = Obj("MixCollider", lt, V(0, -2));
-		Box<Transform>(mix.m_mixCollider, 4, 3);
+		mix.m_mixCollider = Shell.Box(Shell.Obj("MixCollider", lt, V(0, -2)), 4, 3);
 		mix.m_mixToolNormal = Tool("Hand", lt, V(1, -1), 0, mix.m_mixCollider.transform, typeof(DynamicAsset), typeof(Agitator), typeof(UIEffect));
 		mix.m_mixToolNormal.GetComponent<CollisionSpriteTool>().isMove = true;
 		var hand = mix.m_mixToolNormal.GetComponent<Agitator>();
 		hand.m_originalPath = hand.m_inContainerPath = string.Empty;
 		mix.m_mixToolElectric = Tool("Electric", lt, V(1, 1), 1, mix.m_mixCollider.transform, typeof(Agitator), typeof(UIEffect));
-		mix.m_progress = Obj("Progress", lt, V(0, 4));
-		Hide(mix.m_progress);
-		var progress = mix.m_progress.AddComponent<Progress>();
-		progress.m_bar = UI("Bar", mix.m_progress.transform);
-		progress.m_check = Obj("Check", mix.m_progress.transform, Vector3.zero);
-		progress.m_checkOriginal = Obj("CheckOriginal", mix.m_progress.transform, Vector3.zero);
-		mix.m_progress.AddComponent<UIEffect>();
-		mix.m_capture = Obj("Capture", lt, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		mix.m_progress = Shell.Progress();
+		mix.m_capture = Shell.Obj("Capture", lt, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		Hide(mix.m_sieve, mix.m_flourSpoon, mix.m_flour, mix.m_mixToolNormalIcon, mix.m_mixToolElectricIcon, mix.m_mixCollider,
 			mix.m_mixToolNormal, mix.m_mixToolElectric);
 		Play(layer, next);
@@ -245,25 +212,23 @@ public class SpringRollTests
 		GameObject next, layer = Layer("MakePancake", out next);
 		Transform lt = layer.transform;
 		var make = layer.AddComponent<MakePancakeLayer>();
-		make.m_bg = Obj("Bg", lt, Vector3.zero);
-		make.m_bgTemp = Obj("BgTemp", lt, Vector3.zero);
-		make.m_whiteTrans = UI("White", Shell.Canvas.transform, typeof(Image));
-		make.m_bowl = Obj("Bowl", lt, V(-4, -2), typeof(UIEffect));
-		Box<Transform>(make.m_bowl, 2, 1);
-		make.m_stove = Obj("Stove", lt, V(2, -2), typeof(DynamicAsset));
-		Box<Transform>(make.m_stove, 3, 2);
-		make.m_batter = Obj("Batter", lt, V(2, -1.5f), typeof(SpriteRenderer));
-		Box<SpriteRenderer>(make.m_batter, 2, 2).color = Color.clear;
-		make.m_batterCircle = Obj("Circle", lt, V(2, -1.5f), typeof(SpriteRenderer));
-		make.m_pancake = Obj("Pancake", lt, V(2, -1.5f), typeof(SpriteRenderer));
+		make.m_bg = Shell.Obj("Bg", lt, Vector3.zero);
+		make.m_bgTemp = Shell.Obj("BgTemp", lt, Vector3.zero);
+		make.m_whiteTrans = Shell.UIObject("White", Shell.Canvas.transform, typeof(Image));
+		make.m_bowl = Shell.Box(Shell.Obj("Bowl", lt, V(-4, -2), typeof(UIEffect)), 2, 1);
+		make.m_stove = Shell.Box(Shell.Obj("Stove", lt, V(2, -2), typeof(DynamicAsset)), 3, 2);
+		make.m_batter = Shell.Obj("Batter", lt, V(2, -1.5f), typeof(SpriteRenderer));
+		Shell.Box(make.m_batter, 2, 2).GetComponent<SpriteRenderer>().color = Color.clear;
+		make.m_batterCircle = Shell.Obj("Circle", lt, V(2, -1.5f), typeof(SpriteRenderer));
+		make.m_pancake = Shell.Obj("Pancake", lt, V(2, -1.5f), typeof(SpriteRenderer));
 		make.m_pancake.GetComponent<SpriteRenderer>().color = Color.clear;
-		make.m_batterPainter = Painter(Obj("Painter", lt, V(2, -1.5f)));
-		make.m_smoke = Obj("Smoke", lt, Vector3.zero);
+		make.m_batterPainter = Painter(Shell.Obj("Painter", lt, V(2, -1.5f)));
+		make.m_smoke = Shell.Obj("Smoke", lt, Vector3.zero);
 		make.m_spoon = Tool("Spoon", lt, V(-6, 2), 0, make.m_bowl.transform, typeof(UIEffect), typeof(SortLayerManager), typeof(Container));
 		make.m_stick = Tool("Stick", lt, V(6, 2), 1, make.m_batter.transform, typeof(UIEffect), typeof(SortLayerManager));
 		foreach (string name in new[] { "Triggle", "Triggle2", "Triggle3", "Batter" })
 		{
-			Obj(name, make.m_stick.transform, V(6, 2 - name.Length * 0.1f));
+			Shell.Obj(name, make.m_stick.transform, V(6, 2 - name.Length * 0.1f));
 		}
 		Hide(make.m_bgTemp, make.m_whiteTrans, make.m_stick, make.m_smoke, make.m_stick.transform.Find("Batter").gameObject);
 		Play(layer, next);
@@ -290,12 +255,12 @@ public class SpringRollTests
 	// A shelf under the canvas as the scene holds it; item is its prefab.
 	static T Shelf<T>(string name, GameObject item, GameObject target, string decType, bool isMove) where T : DragItemScrollViewController
 	{
-		GameObject view = UI(name, Shell.Canvas.transform);
+		GameObject view = Shell.UIObject(name, Shell.Canvas.transform);
 		Hide(view);
-		GameObject port = UI("Viewport", view.transform, typeof(Mask));
+		GameObject port = Shell.UIObject("Viewport", view.transform, typeof(Mask));
 		view.AddComponent<ScrollRect>().viewport = (RectTransform)port.transform;
 		T shelf = view.AddComponent<T>();
-		shelf.m_content = UI("Content", port.transform);
+		shelf.m_content = Shell.UIObject("Content", port.transform);
 		shelf.m_prefab = item;
 		shelf.m_actionTarget = target;
 		shelf.m_decType = decType;
@@ -310,20 +275,18 @@ public class SpringRollTests
 	// A shelf item's prefab: a container with a food to drag, or a bottle.
 	static GameObject Item(bool container)
 	{
-		var prefabs = new GameObject("Prefabs");
-		Hide(prefabs);
-		GameObject item = UI("Item", prefabs.transform, typeof(BaseObject));
-		GameObject drag = container ? UI("DragFood", item.transform) : item;
+		GameObject item = Shell.UIObject("Item", Shell.Prefabs(), typeof(BaseObject));
+		GameObject drag = container ? Shell.UIObject("DragFood", item.transform) : item;
 		foreach (Type t in new[] { typeof(Image), typeof(DynamicAsset), typeof(UGUIDrag), typeof(DragTool) }) drag.AddComponent(t);
 		if (container)
 		{
 			var box = item.AddComponent<UIContainer>();
 			box.m_dragFood = drag;
-			box.m_food = UI("Food", item.transform, typeof(DynamicAsset));
+			box.m_food = Shell.UIObject("Food", item.transform, typeof(DynamicAsset));
 		}
 		else
 		{
-			drag.GetComponent<UGUIDrag>().triggerPos = UI("Trigger", item.transform).transform;
+			drag.GetComponent<UGUIDrag>().triggerPos = Shell.UIObject("Trigger", item.transform).transform;
 		}
 		return item;
 	}
@@ -340,15 +303,14 @@ public class SpringRollTests
 		Transform lt = layer.transform;
 		var add = layer.AddComponent<AddInsertsLayer>();
 		Vector3 centre = V(0, -1);
-		add.m_pancake = Obj("Pancake", lt, centre, typeof(DynamicAsset));
-		Box<Transform>(add.m_pancake, 4, 2);
-		add.m_pancakeFront = Obj("PancakeFront", lt, centre, typeof(DynamicAsset));
-		add.m_insertFood = Obj("InsertFood", lt, centre);
-		add.m_meat = Obj("Meat", add.m_insertFood.transform, centre, typeof(Container));
-		add.m_vegetable = Obj("Vegetable", add.m_insertFood.transform, centre, typeof(Container));
-		add.m_saucePainter = Painter(Obj("Sauce", lt, centre));
-		add.m_startRoundParticle = Obj("StartRound", lt, Vector3.zero, typeof(Particle2DSystem));
-		add.m_capture = Obj("Capture", lt, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		add.m_pancake = Shell.Box(Shell.Obj("Pancake", lt, centre, typeof(DynamicAsset)), 4, 2);
+		add.m_pancakeFront = Shell.Obj("PancakeFront", lt, centre, typeof(DynamicAsset));
+		add.m_insertFood = Shell.Obj("InsertFood", lt, centre);
+		add.m_meat = Shell.Obj("Meat", add.m_insertFood.transform, centre, typeof(Container));
+		add.m_vegetable = Shell.Obj("Vegetable", add.m_insertFood.transform, centre, typeof(Container));
+		add.m_saucePainter = Painter(Shell.Obj("Sauce", lt, centre));
+		add.m_startRoundParticle = Shell.Obj("StartRound", lt, Vector3.zero, typeof(Particle2DSystem));
+		add.m_capture = Shell.Obj("Capture", lt, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		add.m_foodMat = new Material(Shader.Find("Sprites/Default"));
 		var meats = Shelf<ContainerDragScrollView>("meat", Item(true), add.m_pancake, "springroll_meat", false);
 		var veges = Shelf<ContainerDragScrollView>("vege", Item(true), add.m_pancake, "springroll_vegetable", false);
@@ -391,26 +353,23 @@ public class SpringRollTests
 		GameObject layer = Layer("Fry", out next);
 		Transform lt = layer.transform;
 		var fry = layer.AddComponent<FrySpringrollLayer>();
-		Stove stove = fry.m_stove = Obj("Stove", lt, V(-4, -2), typeof(Stove), typeof(UIEffect)).GetComponent<Stove>();
-		stove.m_fire = Obj("Fire", stove.transform, V(-4, -2), typeof(SpriteRenderer));
-		stove.m_switch = Obj("Switch", stove.transform, V(-4, -3.5f), typeof(SpriteTouchEvent));
-		Box<SpriteTouchEvent>(stove.m_switch, 1, 1).layerMask = ~0;
-		stove.m_switch.GetComponent<SpriteTouchEvent>().onClick.AddListener(go => stove.OnSwitchClick());
-		fry.m_pan = Obj("Pan", lt, V(0, -1), typeof(UIEffect));
-		Box<Transform>(fry.m_pan, 3, 3);
-		fry.m_panOil = Obj("Oil", lt, V(0, -1), typeof(SpriteRenderer));
-		fry.m_panOilBubble = Obj("OilBubble", lt, V(0, -1), typeof(SpriteRenderer));
-		fry.m_plateLeft = Obj("PlateLeft", lt, V(-5, 1));
-		Box<Transform>(fry.m_plateLeft, 2, 2);
-		fry.m_plateRight = Obj("PlateRight", lt, V(5, -1), typeof(UIEffect));
+		Stove stove = fry.m_stove = Shell.Obj("Stove", lt, V(-4, -2), typeof(Stove), typeof(UIEffect)).GetComponent<Stove>();
+		stove.m_fire = Shell.Obj("Fire", stove.transform, V(-4, -2), typeof(SpriteRenderer));
+		stove.m_switch = Shell.Box(Shell.Obj("Switch", stove.transform, V(-4, -3.5f)), 1, 1);
+		Shell.Touch(stove.m_switch).onClick.AddListener(go => stove.OnSwitchClick());
+		fry.m_pan = Shell.Box(Shell.Obj("Pan", lt, V(0, -1), typeof(UIEffect)), 3, 3);
+		fry.m_panOil = Shell.Obj("Oil", lt, V(0, -1), typeof(SpriteRenderer));
+		fry.m_panOilBubble = Shell.Obj("OilBubble", lt, V(0, -1), typeof(SpriteRenderer));
+		fry.m_plateLeft = Shell.Box(Shell.Obj("PlateLeft", lt, V(-5, 1)), 2, 2);
+		fry.m_plateRight = Shell.Obj("PlateRight", lt, V(5, -1), typeof(UIEffect));
 		fry.m_rolls = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
 		{
 			GameObject roll = Tool("Roll" + i, fry.m_plateRight.transform, V(5, -0.2f - 0.6f * i), i, fry.m_pan.transform,
 				typeof(FryFood), typeof(SortLayerManager), typeof(DynamicAsset));
 			roll.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.4f);
-			Obj("Up", roll.transform, P(roll), typeof(SpriteRenderer), typeof(DynamicAsset));
-			Obj("Bubble", roll.transform, P(roll), typeof(SpriteRenderer));
+			Shell.Sprite("Up", roll.transform, P(roll));
+			Shell.Obj("Bubble", roll.transform, P(roll), typeof(SpriteRenderer));
 			fry.m_rolls.Add(roll);
 		}
 		Hide(fry.m_pan, fry.m_plateLeft, fry.m_plateRight);
@@ -472,19 +431,17 @@ public class SpringRollTests
 	{
 		GameObject next, layer = Layer("Decorate", out next);
 		var dec = layer.AddComponent<DecorateSpringrollLayer>();
-		dec.m_rolls = Obj("Rolls", Shell.GameLayer.transform, V(0, 1), typeof(SpriteRenderer));
-		dec.m_saucePlate = Obj("SaucePlate", layer.transform, V(3, -2));
-		dec.m_sauce = Obj("Sauce", dec.m_saucePlate.transform, V(3, -2), typeof(DynamicAsset));
-		dec.m_sauceScrollView = UI("Sauces", Shell.Canvas.transform);
+		dec.m_rolls = Shell.Obj("Rolls", Shell.GameLayer.transform, V(0, 1), typeof(SpriteRenderer));
+		dec.m_saucePlate = Shell.Obj("SaucePlate", layer.transform, V(3, -2));
+		dec.m_sauce = Shell.Obj("Sauce", dec.m_saucePlate.transform, V(3, -2), typeof(DynamicAsset));
+		dec.m_sauceScrollView = Shell.UIObject("Sauces", Shell.Canvas.transform);
 		Hide(dec.m_saucePlate, dec.m_sauceScrollView);
 		dec.m_sauceScrollView.AddComponent<ScrollRect>();
 		var view = dec.m_sauceScrollView.AddComponent<ScrollViewController>();
 		view.m_decType = "springroll_saucedec";
-		view.m_content = UI("Content", dec.m_sauceScrollView.transform, typeof(GridLayoutGroup));
-		var prefabs = new GameObject("Prefabs");
-		Hide(prefabs);
-		var cell = UI("Cell", prefabs.transform, typeof(Image), typeof(DynamicAsset), typeof(ItemCell)).GetComponent<ItemCell>();
-		cell.m_Bg = UI("Bg", cell.transform);
+		view.m_content = Shell.UIObject("Content", dec.m_sauceScrollView.transform, typeof(GridLayoutGroup));
+		var cell = Shell.UIObject("Cell", Shell.Prefabs(), typeof(Image), typeof(DynamicAsset), typeof(ItemCell)).GetComponent<ItemCell>();
+		cell.m_Bg = Shell.UIObject("Bg", cell.transform);
 		cell.m_Btn = cell.gameObject;
 		view.m_itemPrefab = cell.gameObject;
 		Play(layer, next);
@@ -514,8 +471,7 @@ public class SpringRollTests
 		GameDatas.Instance.m_sauceIndex = 2;
 		Transform lt = layer.transform;
 		var eat = layer.AddComponent<SpringRollEatLayer>();
-		eat.m_sauceCup = Obj("Cup", lt, V(4, -2), typeof(Container));
-		Box<Transform>(eat.m_sauceCup, 2, 2);
+		eat.m_sauceCup = Shell.Box(Shell.Obj("Cup", lt, V(4, -2), typeof(Container)), 2, 2);
 		eat.m_foods = new List<EatUnit>();
 		for (int i = 0; i < 3; i++)
 		{
@@ -526,11 +482,11 @@ public class SpringRollTests
 			var unit = roll.AddComponent<EatUnit>();
 			unit.m_painterList = new List<RenderTexturePainter> { painter };
 			unit.m_painterChecker = roll.AddComponent<PaintCompleteChecker>();
-			Obj("Sauce", roll.transform, P(roll), typeof(SpriteRenderer), typeof(DynamicAsset)).GetComponent<SpriteRenderer>().color = Color.clear;
+			Shell.Sprite("Sauce", roll.transform, P(roll)).GetComponent<SpriteRenderer>().color = Color.clear;
 			eat.m_foods.Add(unit);
 		}
 		eat.m_recipy = Shell.Recipe().gameObject;
-		eat.m_tapEat = Obj("TapEat", lt, V(0, 3), typeof(UIEffect));
+		eat.m_tapEat = Shell.Obj("TapEat", lt, V(0, 3), typeof(UIEffect));
 		Hide(eat.m_tapEat);
 		Play(layer);
 		World.Run(1.2f);
