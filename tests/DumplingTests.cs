@@ -10,33 +10,6 @@ public class DumplingTests
 {
 	// ---- what the scene holds ----
 
-	static GameObject Obj(string name, Transform parent, Vector3 position)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent, false);
-		go.transform.position = position;
-		return go;
-	}
-
-	static GameObject Sprite(string name, Transform parent, Vector3 position, Vector2 box = default(Vector2))
-	{
-		GameObject go = Obj(name, parent, position);
-		go.AddComponent<SpriteRenderer>();
-		go.AddComponent<DynamicAsset>();
-		if (box != Vector2.zero) go.AddComponent<BoxCollider2D>().size = box;
-		return go;
-	}
-
-	// A prefab the scene refers to: kept under an inactive holder, so only its copies run.
-	static GameObject Prefab(string name)
-	{
-		GameObject holder = Hidden(new GameObject("Prefabs"));
-		var go = new GameObject(name);
-		go.AddComponent<RectTransform>();
-		go.transform.SetParent(holder.transform, false);
-		return go;
-	}
-
 	static GameObject Hidden(GameObject go)
 	{
 		go.SetActive(false);
@@ -45,13 +18,6 @@ public class DumplingTests
 
 	static string Art(string path) { return AppConfigs.RootPath + "dumpling/" + path; }
 	static string Url(GameObject go) { return go.GetComponent<DynamicAsset>().url; }
-
-	static SpriteTouchEvent Touch(GameObject go)
-	{
-		SpriteTouchEvent touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
-		return touch;
-	}
 
 	// The scene shell with the step under test, as the earlier steps left the flavour, and the step
 	// after it.
@@ -71,6 +37,24 @@ public class DumplingTests
 		Shell.Controller<DumplingScene>("ChooseScene", layers);
 		Assert.True(Headless.RunUntil(() => layers[0].activeSelf, 2f));
 		Headless.Frame();
+	}
+
+	// A list of draggable copies of item below the board, hidden until the step shows it; drops land
+	// on target.
+	static T List<T>(string name, string decType, GameObject target, GameObject item, params System.Type[] more) where T : DragItemScrollViewController
+	{
+		GameObject list = Hidden(Shell.UIObject(name, Shell.Canvas.transform, typeof(ScrollRect)));
+		list.transform.position = new Vector3(0, -3.5f);
+		foreach (System.Type t in more) list.AddComponent(t);
+		var view = list.AddComponent<T>();
+		view.m_actionTarget = target;
+		view.m_prefab = item;
+		view.m_cellSize = new Vector2(150, 150);
+		view.m_spacing = new Vector2(10, 10);
+		view.m_content = Shell.UIObject("Content", list.transform);
+		view.m_decType = decType;
+		view.m_autoLoad = true;
+		return view;
 	}
 
 	// ---- the player's input ----
@@ -117,41 +101,24 @@ public class DumplingTests
 		public ColorDough()
 		{
 			layer = Step<ColorDoughLayer>(-1, out next);
-			GameObject go = layer.gameObject;
-			board = Sprite("Board", go.transform, Vector3.zero, new Vector2(3, 3));
+			board = Shell.Box(Shell.Sprite("Board", layer.transform, Vector3.zero), 3, 3);
 			board.AddComponent<UIEffect>();
 			board.AddComponent<Container>();
 			layer.m_board = board;
-			layer.m_dough = Obj("Dough", board.transform, new Vector3(0, 0.2f));
+			layer.m_dough = Shell.Obj("Dough", board.transform, new Vector3(0, 0.2f));
 
-			bottle = Sprite("Bottle", go.transform, new Vector3(4, 0), new Vector2(1, 2));
-			Touch(bottle).onClick.AddListener(g => layer.OnFlavorBottleClick());
+			bottle = Shell.Box(Shell.Sprite("Bottle", layer.transform, new Vector3(4, 0)), 1, 2);
+			Shell.Touch(bottle).onClick.AddListener(g => layer.OnFlavorBottleClick());
 			PourIngredient pour = bottle.AddComponent<PourIngredient>();
 			pour.target = board;
 			pour.destoryAffterDisppear = false;
-			Hidden(Obj("Cap", bottle.transform, bottle.transform.position));
-			Sprite("Stream", bottle.transform, bottle.transform.position).GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
+			Hidden(Shell.Obj("Cap", bottle.transform, bottle.transform.position));
+			Shell.Sprite("Stream", bottle.transform, bottle.transform.position).GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
 			bottle.SetActive(false);
 			layer.m_flavorBottle = bottle;
 
-			GameObject item = Prefab("Flavor");
-			item.AddComponent<Image>();
-			item.AddComponent<DynamicAsset>();
-			item.AddComponent<BaseObject>();
-			item.AddComponent<UGUIDrag>();
-			item.AddComponent<DragTool>();
-			list = Hidden(Shell.UIObject("FlavorList", Shell.Canvas.transform));
-			list.transform.position = new Vector3(0, -3.5f);
-			list.AddComponent<ScrollRect>();
-			var view = list.AddComponent<DragItemScrollViewController>();
-			view.m_actionTarget = board;
-			view.m_prefab = item;
-			view.m_cellSize = new Vector2(150, 150);
-			view.m_spacing = new Vector2(10, 10);
-			view.m_content = Shell.UIObject("Content", list.transform);
-			view.m_decType = "dumplling_flavor";
-			view.m_autoLoad = true;
-			layer.m_flavorScrollView = list;
+			GameObject item = Shell.UIObject("Flavor", Shell.Prefabs(), typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool));
+			list = layer.m_flavorScrollView = List<DragItemScrollViewController>("FlavorList", "dumplling_flavor", board, item).gameObject;
 		}
 
 		public GameObject Item(int i) { return list.GetComponent<DragItemScrollViewController>().GetItem(i); }
@@ -216,16 +183,14 @@ public class DumplingTests
 	[Fact]
 	public void KneadDoughTakesFourTapsThroughTheBarPicturesThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<KneadDoughLayer>(1, out next);
-		GameObject go = layer.gameObject;
-		layer.m_board = Sprite("Board", go.transform, Vector3.zero);
+		var layer = Step<KneadDoughLayer>(1, out GameObject next);
+		layer.m_board = Shell.Sprite("Board", layer.transform, Vector3.zero);
 		layer.m_board.AddComponent<UIEffect>();
-		layer.m_dough = Sprite("Dough", go.transform, Vector3.zero, new Vector2(2, 2));
-		SpriteTouchEvent touch = Touch(layer.m_dough);
+		layer.m_dough = Shell.Box(Shell.Sprite("Dough", layer.transform, Vector3.zero), 2, 2);
+		SpriteTouchEvent touch = Shell.Touch(layer.m_dough);
 		touch.onDown.AddListener(g => layer.OnDouchTouchDown());
 		touch.onUp.AddListener(g => layer.OnDouchTouchUp());
-		Start(go, next);
+		Start(layer.gameObject, next);
 		Assert.Equal(Art("dough/dough/2.png"), Url(layer.m_dough));
 
 		World.Tap(Vector3.zero);
@@ -248,12 +213,11 @@ public class DumplingTests
 	// Four dough pieces in a row, each with its picture; the row takes the knife.
 	static Dough Pieces(Transform parent, Vector3 position)
 	{
-		GameObject go = Hidden(Obj("Dough", parent, position));
-		go.AddComponent<BoxCollider2D>().size = new Vector2(4, 1.2f);
+		GameObject go = Shell.Box(Hidden(Shell.Obj("Dough", parent, position)), 4, 1.2f);
 		Dough dough = go.AddComponent<Dough>();
 		dough.m_dough = new List<GameObject>();
-		for (int i = 0; i < 4; i++) dough.m_dough.Add(Sprite("Piece" + i, go.transform, position + new Vector3(i - 1.5f, 0)));
-		dough.m_back = Hidden(Sprite("Back", go.transform, position));
+		for (int i = 0; i < 4; i++) dough.m_dough.Add(Shell.Sprite("Piece" + i, go.transform, position + new Vector3(i - 1.5f, 0)));
+		dough.m_back = Hidden(Shell.Sprite("Back", go.transform, position));
 		go.SetActive(true);
 		return dough;
 	}
@@ -261,9 +225,9 @@ public class DumplingTests
 	// A sprite the player drags by its handle, with its tip as the hot spot.
 	static SpriteDrag Tool(string name, Transform parent, Vector3 position, Transform targets, bool isMove)
 	{
-		GameObject go = Sprite(name, parent, position, new Vector2(0.6f, 0.6f));
+		GameObject go = Shell.Box(Shell.Sprite(name, parent, position), 0.6f, 0.6f);
 		SpriteDrag drag = go.AddComponent<SpriteDrag>();
-		drag.triggerPos = Obj("Tip", go.transform, position).transform;
+		drag.triggerPos = Shell.Obj("Tip", go.transform, position).transform;
 		CollisionSpriteTool tool = go.AddComponent<CollisionSpriteTool>();
 		tool.collidersContainer = targets;
 		tool.isMove = isMove;
@@ -274,15 +238,13 @@ public class DumplingTests
 	[Fact]
 	public void CutDoughTakesThreeKnifeDragsOntoTheDoughThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<CutDoughLayer>(3, out next);
-		GameObject go = layer.gameObject;
-		layer.m_board = Obj("Board", go.transform, Vector3.zero);
-		Dough dough = Pieces(go.transform, new Vector3(0, 2));
+		var layer = Step<CutDoughLayer>(3, out GameObject next);
+		layer.m_board = Shell.Obj("Board", layer.transform, Vector3.zero);
+		Dough dough = Pieces(layer.transform, new Vector3(0, 2));
 		layer.m_dough = dough.gameObject;
-		layer.m_knife = Tool("Knife", go.transform, new Vector3(3, -2), dough.transform, false).gameObject;
+		layer.m_knife = Tool("Knife", layer.transform, new Vector3(3, -2), dough.transform, false).gameObject;
 		layer.m_knife.AddComponent<UIEffect>();
-		Start(go, next);
+		Start(layer.gameObject, next);
 		World.Run(1f);
 
 		for (int i = 0; i < 3; i++)
@@ -305,19 +267,17 @@ public class DumplingTests
 	[Fact]
 	public void RollWraperRollsEachOfTheFourPiecesIntoAWrapperThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<RollWraperLayer>(0, out next);
-		GameObject go = layer.gameObject;
-		layer.m_bg = Obj("Bg", null, Vector3.zero);
-		layer.m_board = Sprite("Board", go.transform, new Vector3(0, -0.5f), new Vector2(4, 3));
-		Dough dough = Pieces(go.transform, new Vector3(0, 3));
+		var layer = Step<RollWraperLayer>(0, out GameObject next);
+		layer.m_bg = Shell.Obj("Bg", null, Vector3.zero);
+		layer.m_board = Shell.Box(Shell.Sprite("Board", layer.transform, new Vector3(0, -0.5f)), 4, 3);
+		Dough dough = Pieces(layer.transform, new Vector3(0, 3));
 		layer.m_dough = dough.gameObject;
-		layer.m_wrapper = Hidden(Sprite("Wrapper", go.transform, Vector3.zero, new Vector2(3, 3)));
-		SpriteDrag pin = Tool("RollingPin", go.transform, new Vector3(3, -2), layer.m_board.transform, true);
+		layer.m_wrapper = Hidden(Shell.Box(Shell.Sprite("Wrapper", layer.transform, Vector3.zero), 3, 3));
+		SpriteDrag pin = Tool("RollingPin", layer.transform, new Vector3(3, -2), layer.m_board.transform, true);
 		pin.enabled = false;
 		pin.gameObject.AddComponent<UIEffect>();
 		layer.m_tool = pin.gameObject;
-		Start(go, next);
+		Start(layer.gameObject, next);
 		World.Run(1.6f);
 		Assert.True(layer.m_wrapper.activeSelf);
 
@@ -341,50 +301,28 @@ public class DumplingTests
 	[Fact]
 	public void MakeDumplingFillsAndFoldsFourWrappersWithTheFillingsChosenThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<MakeDumplingLayer>(2, out next);
-		GameObject go = layer.gameObject;
-		layer.m_grayTrans = Hidden(Obj("Gray", go.transform, Vector3.zero));
-		layer.m_board = Sprite("Board", null, new Vector3(0, -2));
+		var layer = Step<MakeDumplingLayer>(2, out GameObject next);
+		layer.m_grayTrans = Hidden(Shell.Obj("Gray", layer.transform, Vector3.zero));
+		layer.m_board = Shell.Sprite("Board", null, new Vector3(0, -2));
 		Dough dough = Pieces(null, new Vector3(0, 3));
 		layer.m_dough = dough.gameObject;
-		layer.m_wrapper = Sprite("Wrapper", go.transform, new Vector3(3, 0), new Vector2(2, 2));
-		SpriteTouchEvent touch = Touch(layer.m_wrapper);
+		layer.m_wrapper = Shell.Box(Shell.Sprite("Wrapper", layer.transform, new Vector3(3, 0)), 2, 2);
+		SpriteTouchEvent touch = Shell.Touch(layer.m_wrapper);
 		touch.enabled = false;
 		touch.onClick.AddListener(g => layer.OnWrapperClickUp());
-		layer.m_stuffing = Hidden(Sprite("Stuffing", layer.m_wrapper.transform, layer.m_wrapper.transform.position));
+		layer.m_stuffing = Hidden(Shell.Sprite("Stuffing", layer.m_wrapper.transform, layer.m_wrapper.transform.position));
 		layer.m_stuffingMask = new Material(Shader.Find("Sprites/Mask"));
 		layer.m_SpriteDefault = new Material(Shader.Find("Sprites/Default"));
-		layer.m_starParticle = Obj("Star", go.transform, Vector3.zero);
-		layer.m_starParticle.AddComponent<Particle2DSystem>();
+		layer.m_starParticle = Shell.Obj("Star", layer.transform, Vector3.zero, typeof(Particle2DSystem));
 
-		GameObject item = Prefab("Filling");
-		item.AddComponent<Image>();
-		item.AddComponent<DynamicAsset>();
-		item.AddComponent<BaseObject>();
+		GameObject item = Shell.UIObject("Filling", Shell.Prefabs(), typeof(Image), typeof(DynamicAsset), typeof(BaseObject));
 		UIContainer container = item.AddComponent<UIContainer>();
 		container.m_front = Shell.UIObject("Front", item.transform);
-		container.m_food = Shell.UIObject("Food", item.transform);
-		container.m_food.AddComponent<DynamicAsset>();
-		container.m_dragFood = Shell.UIObject("DragFood", item.transform);
-		container.m_dragFood.AddComponent<Image>();
-		container.m_dragFood.AddComponent<DynamicAsset>();
-		container.m_dragFood.AddComponent<UGUIDrag>();
-		container.m_dragFood.AddComponent<DragTool>();
-		GameObject list = Hidden(Shell.UIObject("FillingList", Shell.Canvas.transform));
-		list.transform.position = new Vector3(0, -3.5f);
-		list.AddComponent<ScrollRect>();
-		list.AddComponent<UIEffect>();
-		var view = list.AddComponent<ContainerDragScrollView>();
-		view.m_actionTarget = layer.m_wrapper;
-		view.m_prefab = item;
-		view.m_cellSize = new Vector2(150, 150);
-		view.m_spacing = new Vector2(10, 10);
-		view.m_content = Shell.UIObject("Content", list.transform);
-		view.m_decType = "dumplling_stuffing";
-		view.m_autoLoad = true;
-		layer.m_scrollView = list;
-		Start(go, next);
+		container.m_food = Shell.UIObject("Food", item.transform, typeof(DynamicAsset));
+		container.m_dragFood = Shell.UIObject("DragFood", item.transform, typeof(Image), typeof(DynamicAsset), typeof(UGUIDrag), typeof(DragTool));
+		var view = List<ContainerDragScrollView>("FillingList", "dumplling_stuffing", layer.m_wrapper, item, typeof(UIEffect));
+		GameObject list = layer.m_scrollView = view.gameObject;
+		Start(layer.gameObject, next);
 		Assert.True(Headless.RunUntil(() => view.GetItem(0).GetComponent<UIContainer>().m_dragFood.GetComponent<UGUIDrag>().enabled, 7f));
 
 		int[] fillings = { 4, 2, 3, 1 };
@@ -419,11 +357,11 @@ public class DumplingTests
 		for (int i = 0; i < 4; i++)
 		{
 			var position = new Vector3(i < 2 ? -4.5f + 1.2f * i : 2.5f + 1.2f * i, 2);
-			GameObject ball = draggable ? Tool("Ball" + i, parent, position, targets, true).gameObject : Sprite("Ball" + i, parent, position);
+			GameObject ball = draggable ? Tool("Ball" + i, parent, position, targets, true).gameObject : Shell.Sprite("Ball" + i, parent, position);
 			ball.AddComponent<BaseObject>();
 			ball.AddComponent<Rigidbody2D>();
 			if (!draggable) ball.AddComponent<SortLayerManager>();
-			Sprite("Flour", ball.transform, position);
+			Shell.Sprite("Flour", ball.transform, position);
 			balls.Add(ball);
 		}
 		return balls;
@@ -432,15 +370,13 @@ public class DumplingTests
 	[Fact]
 	public void RollDumplingFloursEachOfTheFourBallsOnThePlateThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<RollDumplingLayer>(5, out next);
-		GameObject go = layer.gameObject;
-		layer.m_plate = Sprite("Plate", null, new Vector3(0, -1), new Vector2(3, 2));
+		var layer = Step<RollDumplingLayer>(5, out GameObject next);
+		layer.m_plate = Shell.Box(Shell.Sprite("Plate", null, new Vector3(0, -1)), 3, 2);
 		layer.m_plate.AddComponent<UIEffect>();
-		layer.m_plateUp = Obj("PlateUp", layer.m_plate.transform, new Vector3(0, -1));
-		layer.m_flourParticle = Hidden(Obj("FlourParticle", go.transform, Vector3.zero));
-		layer.m_rolls = Balls(go.transform, layer.m_plate.transform, true);
-		Start(go, next);
+		layer.m_plateUp = Shell.Obj("PlateUp", layer.m_plate.transform, new Vector3(0, -1));
+		layer.m_flourParticle = Hidden(Shell.Obj("FlourParticle", layer.transform, Vector3.zero));
+		layer.m_rolls = Balls(layer.transform, layer.m_plate.transform, true);
+		Start(layer.gameObject, next);
 		Assert.Equal(Art("dumpling/2/6.png"), Url(layer.m_rolls[0].transform.Find("Flour").gameObject));
 
 		foreach (GameObject ball in layer.m_rolls)
@@ -462,64 +398,50 @@ public class DumplingTests
 
 	// ---- 7. cooking ----
 
-	static Particle2DSystem Particle(string name, Transform parent)
-	{
-		return Hidden(Obj(name, parent, Vector3.zero)).AddComponent<Particle2DSystem>();
-	}
-
 	[Fact]
 	public void CookDumplingBoilsTheFourDumplingsAndSpoonsEachIntoTheBowlThenGoesOn()
 	{
-		GameObject next;
-		var layer = Step<CookDumplingLayer>(-1, out next);
-		GameObject go = layer.gameObject;
-		layer.m_pot = Sprite("Pot", go.transform, new Vector3(2, 0), new Vector2(2.5f, 4));
-		Sprite("Water", layer.m_pot.transform, layer.m_pot.transform.position);
-		layer.m_spoonBound = Obj("SpoonBound", go.transform, layer.m_pot.transform.position);
-		layer.m_spoonBound.AddComponent<BoxCollider2D>().size = new Vector2(2.5f, 4);
-		layer.m_bowl = Sprite("Bowl", go.transform, new Vector3(-3, -2));
-		layer.m_bowlWater = Sprite("BowlWater", layer.m_bowl.transform, layer.m_bowl.transform.position);
+		var layer = Step<CookDumplingLayer>(-1, out GameObject next);
+		layer.m_pot = Shell.Box(Shell.Sprite("Pot", layer.transform, new Vector3(2, 0)), 2.5f, 4);
+		Shell.Sprite("Water", layer.m_pot.transform, layer.m_pot.transform.position);
+		layer.m_spoonBound = Shell.Box(Shell.Obj("SpoonBound", layer.transform, layer.m_pot.transform.position), 2.5f, 4);
+		layer.m_bowl = Shell.Sprite("Bowl", layer.transform, new Vector3(-3, -2));
+		layer.m_bowlWater = Shell.Sprite("BowlWater", layer.m_bowl.transform, layer.m_bowl.transform.position);
 		layer.m_bowlWater.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
-		layer.m_bowlWaterFront = Hidden(Obj("BowlWaterFront", layer.m_bowl.transform, layer.m_bowl.transform.position));
+		layer.m_bowlWaterFront = Hidden(Shell.Obj("BowlWaterFront", layer.m_bowl.transform, layer.m_bowl.transform.position));
 		Hidden(layer.m_bowl);
-		Stove stove = Obj("Stove", go.transform, new Vector3(2, -2)).AddComponent<Stove>();
-		stove.m_switch = Obj("Switch", stove.transform, new Vector3(3, -2));
-		stove.m_fire = Sprite("Fire", stove.transform, new Vector3(2, -2));
+		Stove stove = Shell.Obj("Stove", layer.transform, new Vector3(2, -2)).AddComponent<Stove>();
+		stove.m_switch = Shell.Obj("Switch", stove.transform, new Vector3(3, -2));
+		stove.m_fire = Shell.Sprite("Fire", stove.transform, new Vector3(2, -2));
 		layer.m_stove = stove.gameObject;
 
-		SpriteDrag plate = Tool("Plate", go.transform, new Vector3(-3, -3), layer.m_pot.transform, false);
+		SpriteDrag plate = Tool("Plate", layer.transform, new Vector3(-3, -3), layer.m_pot.transform, false);
 		PourIngredient pour = plate.gameObject.AddComponent<PourIngredient>();
 		pour.target = layer.m_pot;
 		pour.targetOffset = new Vector3(0, 1.2f);
 		layer.m_plate = plate.gameObject;
-		layer.m_rolls = Balls(go.transform, null, false);
+		layer.m_rolls = Balls(layer.transform, null, false);
 		for (int i = 0; i < 4; i++) layer.m_rolls[i].transform.position = new Vector3(-3.45f + 0.3f * i, -2.9f);
 
-		SpriteDrag spoon = Tool("Spoon", go.transform, new Vector3(-1, 3), layer.m_pot.transform, true);
+		SpriteDrag spoon = Tool("Spoon", layer.transform, new Vector3(-1, 3), layer.m_pot.transform, true);
 		spoon.gameObject.AddComponent<UIEffect>();
-		layer.m_spoonPhysicsCol = Obj("Head", spoon.transform, spoon.transform.position).AddComponent<CircleCollider2D>();
+		layer.m_spoonPhysicsCol = Shell.Obj("Head", spoon.transform, spoon.transform.position).AddComponent<CircleCollider2D>();
 		spoon.gameObject.SetActive(false);
 		layer.m_spoon = spoon.gameObject;
-		layer.m_smoke0 = Particle("Smoke0", go.transform);
-		layer.m_smoke1 = Particle("Smoke1", go.transform);
-		layer.m_smoke2 = Particle("Smoke2", go.transform);
-		layer.m_bubble = Particle("Bubble", go.transform);
+		layer.m_smoke0 = Shell.Particle("Smoke0", layer.transform);
+		layer.m_smoke1 = Shell.Particle("Smoke1", layer.transform);
+		layer.m_smoke2 = Shell.Particle("Smoke2", layer.transform);
+		layer.m_bubble = Shell.Particle("Bubble", layer.transform);
 
-		layer.m_progress = Hidden(Shell.UIObject("Progress", Shell.Canvas.transform));
-		Progress progress = layer.m_progress.AddComponent<Progress>();
-		progress.m_bar = Shell.UIObject("Bar", layer.m_progress.transform);
-		progress.m_check = Shell.UIObject("Check", layer.m_progress.transform);
-		progress.m_checkOriginal = Shell.UIObject("CheckOriginal", layer.m_progress.transform);
-		layer.m_progress.AddComponent<UIEffect>();
+		layer.m_progress = Shell.Progress();
 
-		GameObject frame = Hidden(Obj("TimeFrame", go.transform, new Vector3(0, -6)));
+		GameObject frame = Hidden(Shell.Obj("TimeFrame", layer.transform, new Vector3(0, -6)));
 		frame.AddComponent<Image>();
 		layer.m_timeFrame = frame.AddComponent<StoveButtonFrame>();
 		layer.m_timeFrame.m_root = frame;
-		layer.m_timeFrame.m_button = Obj("Dial", frame.transform, new Vector3(0, -6));
-		layer.m_timeFrame.m_button.AddComponent<BoxCollider2D>().size = new Vector2(2, 2);
-		layer.m_timeFrame.m_buttonPoint = Obj("Point", layer.m_timeFrame.m_button.transform, new Vector3(0, -6));
-		Start(go, next);
+		layer.m_timeFrame.m_button = Shell.Box(Shell.Obj("Dial", frame.transform, new Vector3(0, -6)), 2, 2);
+		layer.m_timeFrame.m_buttonPoint = Shell.Obj("Point", layer.m_timeFrame.m_button.transform, new Vector3(0, -6));
+		Start(layer.gameObject, next);
 		Assert.Equal(Art("dumpling/3/0.png"), Url(layer.m_rolls[0]));
 
 		// The dial turned by rubbing it, then let go.
@@ -558,27 +480,25 @@ public class DumplingTests
 	public void DumplingEatTakesEachDumplingToTheMouthEatsAgainThenShowsTheRecipeAndGoesToChooseScene()
 	{
 		var layer = Step<DumplingEatLayer>(4, out _);
-		GameObject go = layer.gameObject;
-		layer.m_bowl = Sprite("Bowl", null, new Vector3(0, -2), new Vector2(3, 2));
+		layer.m_bowl = Shell.Box(Shell.Sprite("Bowl", null, new Vector3(0, -2)), 3, 2);
 		layer.m_foods = new List<GameObject>();
 		for (int i = 0; i < 4; i++)
 		{
-			GameObject food = Sprite("Dumpling" + i, layer.m_bowl.transform, new Vector3(-0.9f + 0.6f * i, -2));
+			GameObject food = Shell.Sprite("Dumpling" + i, layer.m_bowl.transform, new Vector3(-0.9f + 0.6f * i, -2));
 			food.AddComponent<Rigidbody2D>();
 			layer.m_foods.Add(food);
 		}
-		layer.m_spoonBound = Obj("SpoonBound", go.transform, layer.m_bowl.transform.position);
-		layer.m_spoonBound.AddComponent<BoxCollider2D>().size = new Vector2(3, 2);
-		SpriteDrag spoon = Tool("Spoon", go.transform, new Vector3(3, 1), layer.m_bowl.transform, true);
+		layer.m_spoonBound = Shell.Box(Shell.Obj("SpoonBound", layer.transform, layer.m_bowl.transform.position), 3, 2);
+		SpriteDrag spoon = Tool("Spoon", layer.transform, new Vector3(3, 1), layer.m_bowl.transform, true);
 		spoon.gameObject.AddComponent<UIEffect>();
-		layer.m_spoonPhysicsCol = Obj("Head", spoon.transform, spoon.transform.position).AddComponent<CircleCollider2D>();
+		layer.m_spoonPhysicsCol = Shell.Obj("Head", spoon.transform, spoon.transform.position).AddComponent<CircleCollider2D>();
 		layer.m_spoon = spoon.gameObject;
 
 		RecipeLayer card = Shell.Recipe();
 		GameObject recipe = layer.m_recipy = card.gameObject;
-		layer.m_tapEat = Sprite("TapEat", go.transform, new Vector3(-2, 1));
+		layer.m_tapEat = Shell.Sprite("TapEat", layer.transform, new Vector3(-2, 1));
 		Hidden(layer.m_tapEat).AddComponent<UIEffect>();
-		Start(go);
+		Start(layer.gameObject);
 		World.Run(1.1f);
 		Assert.True(recipe.activeSelf);
 		Assert.Equal(Art("dumpling/3/5.png"), Url(layer.m_foods[0]));
