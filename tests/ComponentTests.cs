@@ -138,9 +138,7 @@ public class ComponentTests
 		ItemCell item = cell.AddComponent<ItemCell>();
 		foreach (string part in new[] { "Bg", "Btn" })
 		{
-			GameObject go = Shell.UIObject(part, cell.transform);
-			go.AddComponent<Image>();
-			go.AddComponent<DynamicAsset>();
+			GameObject go = Shell.UIObject(part, cell.transform, typeof(Image), typeof(DynamicAsset));
 		}
 		item.m_Bg = cell.transform.Find("Bg").gameObject;
 		item.m_Btn = cell.transform.Find("Btn").gameObject;
@@ -151,8 +149,7 @@ public class ComponentTests
 	{
 		GameObject list = Shell.UIObject(name, parent);
 		list.AddComponent<ScrollRect>().vertical = false;
-		GameObject content = Shell.UIObject("Content", list.transform);
-		content.AddComponent<GridLayoutGroup>();
+		GameObject content = Shell.UIObject("Content", list.transform, typeof(GridLayoutGroup));
 		list.AddComponent<UIEffect>();
 		list.SetActive(false);
 		T view = list.AddComponent<T>();
@@ -207,8 +204,7 @@ public class ComponentTests
 		s_decorate = layer.AddComponent<DecorateBaseLayer>();
 		s_decorate.m_typeScrollView = List<TypeScrollViewController>("Types", Shell.Canvas.transform, prefab);
 		s_decorate.m_decorateionScrollView = List<ScrollViewController>("Items", Shell.Canvas.transform, prefab);
-		s_decorate.m_banner = Shell.UIObject("Banner", Shell.Canvas.transform);
-		s_decorate.m_banner.AddComponent<UIEffect>();
+		s_decorate.m_banner = Shell.UIObject("Banner", Shell.Canvas.transform, typeof(UIEffect));
 		s_decorate.m_food = drink;
 		s_decorate.m_foodShapCol = shape;
 		s_decorate.m_spoon = spoon;
@@ -456,10 +452,7 @@ public class ComponentTests
 
 	static GameObject DragItem(Transform parent)
 	{
-		GameObject item = Shell.UIObject("Item", parent);
-		item.AddComponent<Image>();
-		item.AddComponent<UGUIDrag>();
-		item.AddComponent<UGUIDragScroll>();
+		GameObject item = Shell.UIObject("Item", parent, typeof(Image), typeof(UGUIDrag), typeof(UGUIDragScroll));
 		return item;
 	}
 

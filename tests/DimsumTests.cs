@@ -1,4 +1,3 @@
-using System;
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
@@ -8,24 +7,7 @@ using Xunit;
 // The dim sum scene: DimsumScene on /GameLayer with its step layers, each built as the scene holds it.
 public class DimsumTests
 {
-	// An object under parent at a world position, with the components added after it is placed.
-	static GameObject Make(string name, GameObject parent, float x, float y, params Type[] components)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		go.transform.position = new Vector3(x, y);
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static T Get<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
-
-	static SpriteTouchEvent Touch(GameObject go)
-	{
-		var touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
-		return touch;
-	}
 
 	// The step layer with its component, and the inactive layer after it.
 	static T Step<T>(out GameObject next) where T : BaseLayer
@@ -74,18 +56,17 @@ public class DimsumTests
 	{
 		var layer = Step<MakeDimsumWrapperLayer>(out next);
 		GameObject L = layer.gameObject;
-		GameObject machine = Make("Machine", L, 0, 0.5f, typeof(BoxCollider2D), typeof(Container), typeof(UIEffect), typeof(WrapperMachine));
-		Get<BoxCollider2D>(machine).size = new Vector2(3, 3);
+		GameObject machine = Shell.Box(Shell.Obj("Machine", L.transform, new Vector3(0, 0.5f), typeof(Container), typeof(UIEffect), typeof(WrapperMachine)), 3, 3);
 		var wm = layer.m_machine = Get<WrapperMachine>(machine);
-		wm.m_button = Make("Button", machine, 2, -0.5f, typeof(BoxCollider2D));
-		Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
-		wm.m_wrapper = Make("Wrapper", machine, 0, -1, typeof(SpriteRenderer), typeof(DynamicAsset));
+		wm.m_button = Shell.Obj("Button", machine.transform, new Vector3(2, -0.5f), typeof(BoxCollider2D));
+		Shell.Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
+		wm.m_wrapper = Shell.Sprite("Wrapper", machine.transform, new Vector3(0, -1));
 		wm.m_wrapper.SetActive(false);
 		wm.m_maskMat = new Material(Shader.Find("Mask"));
-		layer.m_board = Make("Board", L, 2, -2.5f, typeof(Container));
-		layer.m_dough = Make("Dough", L, 0, 0.8f, typeof(SpriteRenderer), typeof(UIEffect));
-		GameObject bottle = layer.m_flavorBottle = Make("Bottle", L, -0.5f, 2, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(PourIngredient));
-		Touch(bottle);
+		layer.m_board = Shell.Obj("Board", L.transform, new Vector3(2, -2.5f), typeof(Container));
+		layer.m_dough = Shell.Obj("Dough", L.transform, new Vector3(0, 0.8f), typeof(SpriteRenderer), typeof(UIEffect));
+		GameObject bottle = layer.m_flavorBottle = Shell.Sprite("Bottle", L.transform, new Vector3(-0.5f, 2), typeof(PourIngredient));
+		Shell.Touch(bottle);
 		Get<PourIngredient>(bottle).target = machine;
 		Get<PourIngredient>(bottle).destoryAffterDisppear = false;
 		bottle.SetActive(false);
@@ -94,9 +75,8 @@ public class DimsumTests
 		list.AddComponent<ScrollRect>();
 		view = list.AddComponent<DragItemScrollViewController>();
 		view.m_content = Shell.UIObject("Content", list.transform);
-		view.m_prefab = Shell.UIObject("Bottle", null);
+		view.m_prefab = Shell.UIObject("Bottle", null, typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool));
 		view.m_prefab.transform.position = new Vector3(50, 0);
-		foreach (Type t in new[] { typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool) }) view.m_prefab.AddComponent(t);
 		view.m_actionTarget = machine;
 		view.m_decType = "dimsum_flavor";
 		view.m_pathPre = "dimsum/1/color";
@@ -183,21 +163,21 @@ public class DimsumTests
 	{
 		var layer = Step<MakeDimsumLayer>(out next);
 		GameObject L = layer.gameObject;
-		layer.m_grayTrans = Make("Gray", L, 0, 0);
+		layer.m_grayTrans = Shell.Obj("Gray", L.transform, new Vector3(0, 0));
 		layer.m_grayTrans.SetActive(false);
-		layer.m_board = Make("Board", null, 2, -2.5f, typeof(Container));
+		layer.m_board = Shell.Obj("Board", null, new Vector3(2, -2.5f), typeof(Container));
 		foreach (int f in pressed) Get<Container>(layer.m_board).AddFood(AppConfigs.RootPath + "dimsum/1/wrapper" + (f + 1) + ".png");
-		layer.m_bowl = Make("Bowl", L, -4, -1, typeof(BoxCollider2D));
-		layer.m_plate = Make("Plate", L, 3, -1);
+		layer.m_bowl = Shell.Obj("Bowl", L.transform, new Vector3(-4, -1), typeof(BoxCollider2D));
+		layer.m_plate = Shell.Obj("Plate", L.transform, new Vector3(3, -1));
 		layer.m_plate.SetActive(false);
-		GameObject spoon = layer.m_spoon = Make("Spoon", L, 4, 1.5f, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
+		GameObject spoon = layer.m_spoon = Shell.Obj("Spoon", L.transform, new Vector3(4, 1.5f), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
 		Get<CollisionSpriteTool>(spoon).collidersContainer = layer.m_bowl.transform;
 		spoon.SetActive(false);
-		GameObject wrapper = layer.m_wrapper = Make("Wrapper", L, 0, 1.5f, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(BoxCollider2D));
-		Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
+		GameObject wrapper = layer.m_wrapper = Shell.Sprite("Wrapper", L.transform, new Vector3(0, 1.5f), typeof(BoxCollider2D));
+		Shell.Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
 		Get<SpriteTouchEvent>(wrapper).enabled = false;
 		wrapper.SetActive(false);
-		layer.m_starParticle = Make("Star", L, 0, 0, typeof(Particle2DSystem));
+		layer.m_starParticle = Shell.Obj("Star", L.transform, new Vector3(0, 0), typeof(Particle2DSystem));
 		Play(L, next);
 		World.Run(4.5f);
 		return layer;
@@ -246,11 +226,10 @@ public class DimsumTests
 		var layer = Step<PositionDimsumLayer>(out next);
 		GameObject L = layer.gameObject;
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
-		layer.m_steamer = Make("Steamer", L, -2.5f, 0, typeof(BoxCollider2D), typeof(UIEffect));
-		Get<BoxCollider2D>(layer.m_steamer).size = new Vector2(3, 2);
-		layer.m_steamerCover = Make("Cover", L, -2.5f, 0);
+		layer.m_steamer = Shell.Box(Shell.Obj("Steamer", L.transform, new Vector3(-2.5f, 0), typeof(UIEffect)), 3, 2);
+		layer.m_steamerCover = Shell.Obj("Cover", L.transform, new Vector3(-2.5f, 0));
 		layer.m_steamerCover.SetActive(false);
-		layer.m_plate = Make("Plate", L, 3, -1, typeof(UIEffect));
+		layer.m_plate = Shell.Obj("Plate", L.transform, new Vector3(3, -1), typeof(UIEffect));
 		Play(L, next);
 		World.Run(1.5f);
 		return layer;
@@ -316,21 +295,21 @@ public class DimsumTests
 		GameObject next;
 		var layer = Step<SteamDimsumLayer>(out next);
 		GameObject L = layer.gameObject;
-		GameObject frame = Make("TimeFrame", L, 4, 3, typeof(SpriteRenderer), typeof(TimeFrame));
+		GameObject frame = Shell.Obj("TimeFrame", L.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(TimeFrame));
 		frame.transform.localScale = Vector3.one * 0.5f;
 		var timer = layer.m_timeFrame = Get<TimeFrame>(frame);
-		timer.m_time = Make("Time", frame, 4, 3, typeof(SpriteRenderer), typeof(BoxCollider2D));
-		timer.m_timePoint = Make("Point", timer.m_time, 4, 3, typeof(SpriteRenderer));
+		timer.m_time = Shell.Obj("Time", frame.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(BoxCollider2D));
+		timer.m_timePoint = Shell.Obj("Point", timer.m_time.transform, new Vector3(4, 3), typeof(SpriteRenderer));
 		var smokes = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			smokes[i] = Make("Smoke" + i, L, -2, 1, typeof(Particle2DSystem));
+			smokes[i] = Shell.Obj("Smoke" + i, L.transform, new Vector3(-2, 1), typeof(Particle2DSystem));
 			smokes[i].SetActive(false);
 		}
 		layer.m_smoke0 = Get<Particle2DSystem>(smokes[0]);
 		layer.m_smoke1 = Get<Particle2DSystem>(smokes[1]);
 		layer.m_smoke2 = Get<Particle2DSystem>(smokes[2]);
-		layer.m_steamerCover = Make("Cover", L, -2, 0);
+		layer.m_steamerCover = Shell.Obj("Cover", L.transform, new Vector3(-2, 0));
 		Play(L, next);
 
 		World.Run(2.2f);
@@ -359,25 +338,22 @@ public class DimsumTests
 		var layer = Step<DecorateDimsumLayer>(out next);
 		GameObject L = layer.gameObject;
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
-		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		layer.m_steamer.SetActive(false);
-		layer.m_steamerFront = Make("Front", L, -2.5f, 0);
-		layer.m_saucePlate = Make("SaucePlate", L, 2, -2);
+		layer.m_steamerFront = Shell.Obj("Front", L.transform, new Vector3(-2.5f, 0));
+		layer.m_saucePlate = Shell.Obj("SaucePlate", L.transform, new Vector3(2, -2));
 		layer.m_saucePlate.SetActive(false);
-		layer.m_sauce = Make("Sauce", layer.m_saucePlate, 2, -2, typeof(SpriteRenderer), typeof(DynamicAsset));
+		layer.m_sauce = Shell.Sprite("Sauce", layer.m_saucePlate.transform, new Vector3(2, -2));
 		GameObject list = layer.m_sauceScrollView = Shell.UIObject("SauceList", Shell.Canvas.transform);
 		list.SetActive(false);
 		list.AddComponent<ScrollRect>();
 		var view = list.AddComponent<ScrollViewController>();
-		view.m_content = Shell.UIObject("Content", list.transform);
-		view.m_content.AddComponent<GridLayoutGroup>();
+		view.m_content = Shell.UIObject("Content", list.transform, typeof(GridLayoutGroup));
 		view.m_decType = "dimsum_saucedec";
 		GameObject cell = view.m_itemPrefab = Shell.UIObject("Cell", null);
 		var itemCell = cell.AddComponent<ItemCell>();
 		itemCell.m_Bg = Shell.UIObject("Bg", cell.transform);
-		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform);
-		itemCell.m_Btn.AddComponent<Image>();
-		itemCell.m_Btn.AddComponent<DynamicAsset>();
+		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform, typeof(Image), typeof(DynamicAsset));
 		Play(L, next);
 
 		World.Run(1f);
@@ -406,16 +382,15 @@ public class DimsumTests
 	{
 		var layer = Step<DimsumEatLayer>(out next);
 		GameObject L = layer.gameObject;
-		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		for (int i = 0; i < 4; i++)
 		{
-			Make("Dimsum" + i, layer.m_steamer, -2.5f + 1 - 1.4f * (i % 2) - 0.2f * (i / 2), 0.5f - 0.5f * (i / 2), typeof(SpriteRenderer), typeof(DynamicAsset));
+			Shell.Sprite("Dimsum" + i, layer.m_steamer.transform, new Vector3(-2.5f + 1 - 1.4f * (i % 2) - 0.2f * (i / 2), 0.5f - 0.5f * (i / 2)));
 		}
 		layer.m_foods = new System.Collections.Generic.List<GameObject> { null, null, null, null };
-		layer.m_sauceCup = Make("SauceCup", null, 3, -1, typeof(BoxCollider2D), typeof(Container));
-		Get<BoxCollider2D>(layer.m_sauceCup).size = new Vector2(1.5f, 1.5f);
+		layer.m_sauceCup = Shell.Box(Shell.Obj("SauceCup", null, new Vector3(3, -1), typeof(Container)), 1.5f, 1.5f);
 		layer.m_recipy = Shell.Recipe().gameObject;
-		layer.m_tapEat = Make("TapEat", L, 0, -3);
+		layer.m_tapEat = Shell.Obj("TapEat", L.transform, new Vector3(0, -3));
 		layer.m_tapEat.SetActive(false);
 		return layer;
 	}

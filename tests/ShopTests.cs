@@ -53,14 +53,11 @@ public class ShopTests
 		view.SetActive(false);
 		view.AddComponent<ScrollRect>().vertical = false;
 		view.AddComponent<RewardManager>().m_lockSprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
-		GameObject content = Shell.UIObject("Content", view.transform);
-		content.AddComponent<GridLayoutGroup>();
+		GameObject content = Shell.UIObject("Content", view.transform, typeof(GridLayoutGroup));
 		GameObject cell = Shell.UIObject("Cell", null);
 		ItemCell item = cell.AddComponent<ItemCell>();
 		item.m_Bg = Shell.UIObject("Bg", cell.transform);
-		item.m_Btn = Shell.UIObject("Btn", cell.transform);
-		item.m_Btn.AddComponent<Image>();
-		item.m_Btn.AddComponent<DynamicAsset>();
+		item.m_Btn = Shell.UIObject("Btn", cell.transform, typeof(Image), typeof(DynamicAsset));
 		item.m_Lock = Shell.UIObject("LockMark", cell.transform);
 		item.m_Lock.SetActive(false);
 		if (held != null) held.transform.SetParent(cell.transform, false);
