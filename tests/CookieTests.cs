@@ -32,34 +32,11 @@ public class CookieTests
 
 	static bool GoesOn(float seconds) { return Headless.RunUntil(() => s_next.activeSelf, seconds); }
 
-	static GameObject Go(Component parent, string name, float x, float y, params Type[] types)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		go.transform.position = new Vector3(x, y, 0);
-		foreach (Type t in types) go.AddComponent(t);
-		return go;
-	}
-
-	static GameObject Sprite(Component parent, string name, float x, float y, params Type[] more)
-	{
-		return Go(parent, name, x, y, new[] { typeof(SpriteRenderer), typeof(DynamicAsset) }.Concat(more).ToArray());
-	}
-
-	static GameObject Area(Component parent, string name, float x, float y, float w, float h, params Type[] more)
-	{
-		GameObject go = Go(parent, name, x, y, more);
-		go.AddComponent<BoxCollider2D>().size = new Vector2(w, h);
-		return go;
-	}
-
-	// A sprite the player drags onto target's colliders.
+	// A tool the player drags onto target's colliders, as the cookie steps hold it: with its sorting
+	// and its show effect, and moved about in place where isMove.
 	static GameObject Tool(Component parent, string name, float x, float y, int tag, GameObject target, bool isMove = false)
 	{
-		GameObject go = Sprite(parent, name, x, y, typeof(BoxCollider2D), typeof(SpriteDrag), typeof(CollisionSpriteTool),
-			typeof(BaseObject), typeof(SortLayerManager), typeof(UIEffect));
-		go.GetComponent<BaseObject>().tag = tag;
-		go.GetComponent<CollisionSpriteTool>().collidersContainer = target.transform;
+		GameObject go = Shell.Tool(name, parent.transform, new Vector3(x, y), tag, target.transform, typeof(SortLayerManager), typeof(UIEffect));
 		go.GetComponent<CollisionSpriteTool>().isMove = isMove;
 		return go;
 	}
@@ -68,16 +45,8 @@ public class CookieTests
 	static GameObject Button(GameObject go, Action handler)
 	{
 		if (go.GetComponent<Collider2D>() == null) go.AddComponent<BoxCollider2D>();
-		var touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
-		touch.onClick.AddListener(g => handler());
+		Shell.Touch(go).onClick.AddListener(g => handler());
 		return go;
-	}
-
-	// What a prefab asset holds, outside the scene until the code clones it.
-	static GameObject Asset(string name, params Type[] types)
-	{
-		return Go(Off(new GameObject("Assets")).transform, name, 0, 0, types);
 	}
 
 	static GameObject On(GameObject go) { go.SetActive(true); return go; }
@@ -110,21 +79,11 @@ public class CookieTests
 		return go;
 	}
 
-	static GameObject Bar(Component parent)
-	{
-		GameObject bar = Go(parent, "Progress", 0, 4, typeof(Progress), typeof(UIEffect));
-		var progress = bar.GetComponent<Progress>();
-		progress.m_bar = Shell.UIObject("Bar", bar.transform);
-		progress.m_check = Go(bar.transform, "Check", 0, 4);
-		progress.m_checkOriginal = Go(bar.transform, "CheckOriginal", 0, 4);
-		return Off(bar);
-	}
-
 	static GameObject FortuneCookie(params Type[] more)
 	{
-		GameObject cookie = Asset("Cookie", new[] { typeof(SpriteRenderer), typeof(DynamicAsset), typeof(FortuneCookie) }.Concat(more).ToArray());
-		cookie.GetComponent<FortuneCookie>().m_syrup = Sprite(cookie.transform, "Syrup", 0, 0);
-		cookie.GetComponent<FortuneCookie>().m_scrip = Sprite(cookie.transform, "Scrip", 0, 0);
+		GameObject cookie = Shell.Obj("Cookie", Shell.Prefabs(), Vector3.zero, new[] { typeof(SpriteRenderer), typeof(DynamicAsset), typeof(FortuneCookie) }.Concat(more).ToArray());
+		cookie.GetComponent<FortuneCookie>().m_syrup = Shell.Sprite("Syrup", cookie.transform, Vector3.zero);
+		cookie.GetComponent<FortuneCookie>().m_scrip = Shell.Sprite("Scrip", cookie.transform, Vector3.zero);
 		return cookie;
 	}
 
@@ -154,7 +113,7 @@ public class CookieTests
 	{
 		GameObject list = UI(Shell.Canvas.transform, typeof(T).Name, typeof(ScrollRect), typeof(T), typeof(UIEffect));
 		GameObject content = On(UI(list.transform, "Content", typeof(GridLayoutGroup)));
-		GameObject cell = On(UI(Asset("Cells").transform, "Cell", typeof(Image), typeof(ItemCell)));
+		GameObject cell = On(UI(Shell.Prefabs(), "Cell", typeof(Image), typeof(ItemCell)));
 		var item = cell.GetComponent<ItemCell>();
 		item.m_Btn = On(UI(cell.transform, "Btn", typeof(Image), typeof(DynamicAsset)));
 		item.m_Bg = On(UI(cell.transform, "Bg", typeof(Image), typeof(DynamicAsset)));
@@ -193,7 +152,7 @@ public class CookieTests
 
 	static RenderTexturePainter Painter(Component parent, int width, int height, int pen)
 	{
-		GameObject painter = Go(parent, "Painter", At(parent.gameObject).x, At(parent.gameObject).y, typeof(SpriteRenderer), typeof(RenderTexturePainter));
+		GameObject painter = Shell.Obj("Painter", parent.transform, new Vector3(At(parent.gameObject).x, At(parent.gameObject).y), typeof(SpriteRenderer), typeof(RenderTexturePainter));
 		painter.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.one * 0.5f, 100);
 		painter.GetComponent<RenderTexturePainter>().penTex = new Texture2D(pen, pen);
 		return painter.GetComponent<RenderTexturePainter>();
@@ -230,15 +189,15 @@ public class CookieTests
 	static Mix Bowl(BaseLayer layer, Action sieveClick)
 	{
 		var m = new Mix();
-		m.bowl = Area(layer, "Bowl", 0, -1.5f, 3, 2, typeof(SpriteRenderer), typeof(Container));
-		m.ingredients = Go(layer, "Ingredients", 0, 0);
+		m.bowl = Shell.Box(Shell.Obj("Bowl", layer.transform, new Vector3(0, -1.5f), typeof(SpriteRenderer), typeof(Container)), 3, 2);
+		m.ingredients = Shell.Obj("Ingredients", layer.transform, Vector3.zero);
 		m.water = Pour(Tool(m.ingredients.transform, "Kettle", -5, 2, 4, m.bowl), m.bowl);
 		m.salt = Pour(Tool(m.ingredients.transform, "Salt", -5, -1, 3, m.bowl), m.bowl);
-		m.sieve = Button(Sprite(layer, "Sieve", 3, 1, typeof(Container), typeof(FlourFall), typeof(UIEffect)), sieveClick);
+		m.sieve = Button(Shell.Sprite("Sieve", layer.transform, new Vector3(3, 1), typeof(Container), typeof(FlourFall), typeof(UIEffect)), sieveClick);
 		m.spoon = Pour(Tool(m.ingredients.transform, "Spoon", -3, -3.5f, 2, m.sieve), m.sieve, false);
 		m.spoon.AddComponent<Container>();
-		m.flour = Sprite(layer, "Flour", -5, -3.5f, typeof(UIEffect));
-		m.mixArea = Area(layer, "MixArea", 0, -1.5f, 2.5f, 1.5f);
+		m.flour = Shell.Sprite("Flour", layer.transform, new Vector3(-5, -3.5f), typeof(UIEffect));
+		m.mixArea = Shell.Box(Shell.Obj("MixArea", layer.transform, new Vector3(0, -1.5f)), 2.5f, 1.5f);
 		m.whiskIcon = Tool(layer, "WhiskIcon", -5, 0, 0, m.bowl);
 		m.mixerIcon = Tool(layer, "MixerIcon", 5, 0, 1, m.bowl);
 		m.whisk = Tool(layer, "Whisk", 0, 0, 0, m.mixArea, true);
@@ -246,7 +205,7 @@ public class CookieTests
 		m.whisk.AddComponent<Agitator>();
 		m.mixer.AddComponent<Agitator>().m_type = Agitator.AgitatorType.eElectric;
 		foreach (GameObject go in new[] { m.spoon, m.sieve, m.flour, m.mixArea, m.whiskIcon, m.mixerIcon, m.whisk, m.mixer }) go.SetActive(false);
-		m.progress = Bar(layer);
+		m.progress = Shell.Progress();
 		return m;
 	}
 
@@ -294,16 +253,16 @@ public class CookieTests
 		mix.m_bowl = m.bowl; mix.m_Ingredients = m.ingredients; mix.m_flour = m.flour; mix.m_flourSpoon = m.spoon;
 		mix.m_sieve = m.sieve; mix.m_mixCollider = m.mixArea; mix.m_mixToolNormalIcon = m.whiskIcon;
 		mix.m_mixToolElectricIcon = m.mixerIcon; mix.m_mixToolNormal = m.whisk; mix.m_mixToolElectric = m.mixer; mix.m_progress = m.progress;
-		mix.m_butterPlate = Off(Go(mix, "ButterPlate", 5, 2, typeof(UIEffect)));
+		mix.m_butterPlate = Off(Shell.Obj("ButterPlate", mix.transform, new Vector3(5, 2), typeof(UIEffect)));
 		mix.m_butter = Off(Tool(m.ingredients.transform, "Butter", 5, 2, 5, m.bowl));
-		mix.m_butterButton = Off(Button(Sprite(mix, "ButterButton", 0, 1), mix.OnButterClick));
-		mix.m_flavorBottle = Pour(Button(Sprite(mix, "Bottle", 1.94f, -0.11f), mix.OnFlavorBottleClick), m.bowl);
-		Sprite(mix.m_flavorBottle.transform, "Cap", 2, 0);
-		Sprite(mix.m_flavorBottle.transform, "Stream", 1.5f, -0.5f);
+		mix.m_butterButton = Off(Button(Shell.Sprite("ButterButton", mix.transform, new Vector3(0, 1)), mix.OnButterClick));
+		mix.m_flavorBottle = Pour(Button(Shell.Sprite("Bottle", mix.transform, new Vector3(1.94f, -0.11f)), mix.OnFlavorBottleClick), m.bowl);
+		Shell.Sprite("Cap", mix.m_flavorBottle.transform, new Vector3(2, 0));
+		Shell.Sprite("Stream", mix.m_flavorBottle.transform, new Vector3(1.5f, -0.5f));
 		Off(mix.m_flavorBottle);
-		GameObject item = DragItem(UI(Asset("Items").transform, "Item", typeof(BaseObject)));
+		GameObject item = DragItem(UI(Shell.Prefabs(), "Item", typeof(BaseObject)));
 		mix.m_flavorScrollView = Shelf<DragItemScrollViewController>("cookie_flavor", m.bowl, item).gameObject;
-		mix.m_capture = Go(mix, "mixture", 0, 0, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		mix.m_capture = Shell.Obj("mixture", mix.transform, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		Play(mix);
 		Mix bowl = m;
 		WaterSaltAndFlour(m, () =>
@@ -382,12 +341,12 @@ public class CookieTests
 	{
 		var roll = Begin<RollCookieDoughLayer>();
 		GameDatas.Instance.m_flavorIndex = 2;
-		roll.m_board = Go(roll, "Board", 0, 0);
-		roll.m_wrapper = Area(roll.m_board.transform, "Dough", 0, 0, 6, 4, typeof(SpriteRenderer), typeof(DynamicAsset));
-		GameObject spots = Go(roll, "Spots", 0, 0);
+		roll.m_board = Shell.Obj("Board", roll.transform, Vector3.zero);
+		roll.m_wrapper = Shell.Box(Shell.Obj("Dough", roll.m_board.transform, Vector3.zero, typeof(SpriteRenderer), typeof(DynamicAsset)), 6, 4);
+		GameObject spots = Shell.Obj("Spots", roll.transform, Vector3.zero);
 		for (int i = 0; i < 6; i++)
 		{
-			GameObject spot = Sprite(spots.transform, "Spot" + i, -1.9f + 1.7f * (i % 3), 0.9f - 1.8f * (i / 3), typeof(CircleCollider2D), typeof(BaseObject));
+			GameObject spot = Shell.Sprite("Spot" + i, spots.transform, new Vector3(-1.9f + 1.7f * (i % 3), 0.9f - 1.8f * (i / 3)), typeof(CircleCollider2D), typeof(BaseObject));
 			spot.GetComponent<SpriteRenderer>().color = new Color(1, 1, 1, 0);
 			spot.GetComponent<BaseObject>().tag = i;
 		}
@@ -414,10 +373,10 @@ public class CookieTests
 	{
 		var make = Begin<MakeCookieLayer>();
 		GameDatas.Instance.m_flavorIndex = 1;
-		make.m_board = Go(make, "Board", -3, 0, typeof(UIEffect));
-		make.m_bowl = Go(make, "Mould", 2, 1.5f, typeof(BoxCollider2D), typeof(UIEffect));
-		make.m_bowlTrigger = Go(make, "MouldTrigger", 2, 1.5f);
-		make.m_plate = Off(Go(make, "Plate", 2, -2.5f));
+		make.m_board = Shell.Obj("Board", make.transform, new Vector3(-3, 0), typeof(UIEffect));
+		make.m_bowl = Shell.Obj("Mould", make.transform, new Vector3(2, 1.5f), typeof(BoxCollider2D), typeof(UIEffect));
+		make.m_bowlTrigger = Shell.Obj("MouldTrigger", make.transform, new Vector3(2, 1.5f));
+		make.m_plate = Off(Shell.Obj("Plate", make.transform, new Vector3(2, -2.5f)));
 		for (int i = 0; i < 6; i++)
 		{
 			GameObject round = Tool(make.m_board.transform, "Round" + i, -4 + 1.2f * (i % 3), 1 - 1.5f * (i / 3), 0, make.m_bowl);
@@ -447,23 +406,23 @@ public class CookieTests
 	{
 		var bake = Begin<BakeCookieLayer>();
 		GameDatas.Instance.m_flavorIndex = 0;
-		bake.m_oven = Area(bake, "Oven", 2, 0.5f, 3, 3, typeof(Oven2), typeof(UIEffect));
+		bake.m_oven = Shell.Box(Shell.Obj("Oven", bake.transform, new Vector3(2, 0.5f), typeof(Oven2), typeof(UIEffect)), 3, 3);
 		var oven = bake.m_oven.GetComponent<Oven2>();
 		Button(bake.m_oven, oven.OnOvenClick);
-		oven.m_door = Go(bake.m_oven.transform, "Door", 2, 0.5f);
-		oven.m_frame = Go(bake.m_oven.transform, "Frame", 0, 4, typeof(SpriteRenderer), typeof(OvenFrame2));
+		oven.m_door = Shell.Obj("Door", bake.m_oven.transform, new Vector3(2, 0.5f));
+		oven.m_frame = Shell.Obj("Frame", bake.m_oven.transform, new Vector3(0, 4), typeof(SpriteRenderer), typeof(OvenFrame2));
 		var frame = oven.m_frame.GetComponent<OvenFrame2>();
-		frame.m_temp = Go(oven.m_frame.transform, "Temp", -1.5f, 4, typeof(SpriteRenderer));
-		frame.m_time = Go(oven.m_frame.transform, "Time", 1.5f, 4, typeof(SpriteRenderer));
+		frame.m_temp = Shell.Obj("Temp", oven.m_frame.transform, new Vector3(-1.5f, 4), typeof(SpriteRenderer));
+		frame.m_time = Shell.Obj("Time", oven.m_frame.transform, new Vector3(1.5f, 4), typeof(SpriteRenderer));
 		foreach (GameObject dial in new[] { frame.m_temp, frame.m_time })
 		{
-			Go(dial.transform, "Dial", At(dial).x, 4, typeof(SpriteRenderer), typeof(BoxCollider2D));
+			Shell.Obj("Dial", dial.transform, new Vector3(At(dial).x, 4), typeof(SpriteRenderer), typeof(BoxCollider2D));
 		}
-		frame.m_tempPoint = Go(frame.m_temp.transform, "Needle", -1.5f, 4, typeof(SpriteRenderer));
-		frame.m_timePoint = Go(frame.m_time.transform, "Needle", 1.5f, 4, typeof(SpriteRenderer));
+		frame.m_tempPoint = Shell.Obj("Needle", frame.m_temp.transform, new Vector3(-1.5f, 4), typeof(SpriteRenderer));
+		frame.m_timePoint = Shell.Obj("Needle", frame.m_time.transform, new Vector3(1.5f, 4), typeof(SpriteRenderer));
 		bake.m_pan = Tool(bake, "Pan", -3, -2, 0, bake.m_oven);
 		bake.m_pan.AddComponent<Container>();
-		bake.m_progress = Bar(bake);
+		bake.m_progress = Shell.Progress();
 		Play(bake, 2.4f);
 
 		World.Tap(At(bake.m_oven) + new Vector3(0.5f, 1));
@@ -488,12 +447,12 @@ public class CookieTests
 	public void MakeSyrupMeltsTheChosenChocolateStirredFor1200Strokes()
 	{
 		var syrup = Begin<MakeSyrupLayer>();
-		syrup.m_pot = Area(syrup, "Pot", 1, -1.5f, 3, 2, typeof(SpriteRenderer), typeof(Container));
+		syrup.m_pot = Shell.Box(Shell.Obj("Pot", syrup.transform, new Vector3(1, -1.5f), typeof(SpriteRenderer), typeof(Container)), 3, 2);
 		syrup.m_bowMat = new Material((Shader)null);
-		syrup.m_chocolateButton = Off(Button(Sprite(syrup, "Chocolate", 4, 2), syrup.ChocolateClick));
+		syrup.m_chocolateButton = Off(Button(Shell.Sprite("Chocolate", syrup.transform, new Vector3(4, 2)), syrup.ChocolateClick));
 		syrup.m_spoon = Off(Tool(syrup, "Spoon", 5, -2, 2, syrup.m_pot, true));
-		syrup.m_progress = Bar(syrup);
-		GameObject item = On(UI(Asset("Items").transform, "Item", typeof(BaseObject), typeof(UIContainer), typeof(Image), typeof(DynamicAsset)));
+		syrup.m_progress = Shell.Progress();
+		GameObject item = On(UI(Shell.Prefabs(), "Item", typeof(BaseObject), typeof(UIContainer), typeof(Image), typeof(DynamicAsset)));
 		var container = item.GetComponent<UIContainer>();
 		container.m_front = On(UI(item.transform, "Front", typeof(DynamicAsset)));
 		container.m_food = On(UI(item.transform, "Food", typeof(DynamicAsset)));
@@ -520,8 +479,8 @@ public class CookieTests
 	{
 		var dip = Begin<DipSyrupLayer>();
 		GameDatas.Instance.m_sauceIndex = 3;
-		dip.m_bowl = Go(dip, "Bowl", 2.5f, -1.5f, typeof(BoxCollider2D), typeof(Container));
-		dip.m_plate = Go(dip, "Plate", -3, 1, typeof(UIEffect));
+		dip.m_bowl = Shell.Obj("Bowl", dip.transform, new Vector3(2.5f, -1.5f), typeof(BoxCollider2D), typeof(Container));
+		dip.m_plate = Shell.Obj("Plate", dip.transform, new Vector3(-3, 1), typeof(UIEffect));
 		dip.m_cookiePrefab = FortuneCookie(typeof(SortLayerManager), typeof(BoxCollider2D), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject));
 		Play(dip, 2.4f);
 
@@ -547,15 +506,15 @@ public class CookieTests
 		dec.m_decorateionScrollView = List<ScrollViewController>(null);
 		dec.m_penScrollView = List<ScrollViewController>("brush");
 		dec.m_banner = UI(Shell.Canvas.transform, "Banner", typeof(UIEffect));
-		dec.m_starParticle = Go(dec, "Star", 0, 0, typeof(Particle2DSystem));
-		dec.m_scrip = Go(dec, "Slip", 0, 0.5f, typeof(SpriteRenderer), typeof(Scrip)).GetComponent<Scrip>();
-		dec.m_scrip.m_bg = Sprite(dec.m_scrip, "Bg", 0, 0.5f);
+		dec.m_starParticle = Shell.Obj("Star", dec.transform, Vector3.zero, typeof(Particle2DSystem));
+		dec.m_scrip = Shell.Obj("Slip", dec.transform, new Vector3(0, 0.5f), typeof(SpriteRenderer), typeof(Scrip)).GetComponent<Scrip>();
+		dec.m_scrip.m_bg = Shell.Sprite("Bg", dec.m_scrip.transform, new Vector3(0, 0.5f));
 		dec.m_scrip.m_bg.GetComponent<DynamicAsset>().url = C + "dec/scrip/0.png";
-		dec.m_scrip.m_stickers = Go(dec.m_scrip, "Stickers", 0, 0.5f);
+		dec.m_scrip.m_stickers = Shell.Obj("Stickers", dec.m_scrip.transform, new Vector3(0, 0.5f));
 		dec.m_scrip.m_painter = Painter(dec.m_scrip, 300, 200, 20);
-		dec.m_painCol = Area(dec, "PaintArea", 0, 0.5f, 3, 2);
-		dec.m_shapCol = Area(dec, "SlipArea", 0, 0.5f, 3, 2);
-		dec.m_capture = Go(dec, "scrip", 0, 0, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		dec.m_painCol = Shell.Box(Shell.Obj("PaintArea", dec.transform, new Vector3(0, 0.5f)), 3, 2);
+		dec.m_shapCol = Shell.Box(Shell.Obj("SlipArea", dec.transform, new Vector3(0, 0.5f)), 3, 2);
+		dec.m_capture = Shell.Obj("scrip", dec.transform, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		Play(dec, 0.5f);
 		return dec;
 	}
@@ -610,8 +569,8 @@ public class CookieTests
 	public void PositionScripPutsTheSlipIntoEachOfTheSixCookies()
 	{
 		var position = Begin<PositionScripLayer>();
-		position.m_plate = Go(position, "Pile", -3, -1, typeof(Container), typeof(UIEffect));
-		position.m_cookiePlate = Area(position, "CookiePlate", 2.5f, 0, 3, 4);
+		position.m_plate = Shell.Obj("Pile", position.transform, new Vector3(-3, -1), typeof(Container), typeof(UIEffect));
+		position.m_cookiePlate = Shell.Box(Shell.Obj("CookiePlate", position.transform, new Vector3(2.5f, 0)), 3, 4);
 		position.m_cookiePrefab = FortuneCookie(typeof(SpriteDrag));
 		position.m_scrip = Tool(position, "Slip", -3, -1, 0, position.m_cookiePlate);
 		Play(position, 2.4f);
@@ -636,12 +595,12 @@ public class CookieTests
 		dec.m_typeScrollView = List<TypeScrollViewController>("common");
 		dec.m_decorateionScrollView = List<ScrollViewController>(null);
 		dec.m_banner = UI(Shell.Canvas.transform, "Banner", typeof(UIEffect));
-		dec.m_cookie = Go(dec, "Cookie", 0, 0, typeof(FortuneCookie)).GetComponent<FortuneCookie>();
-		dec.m_cookie.m_cookie = Sprite(dec.m_cookie, "Cake", 0, 0);
-		dec.m_cookie.m_syrup = Sprite(dec.m_cookie, "Syrup", 0, 0);
-		dec.m_cookie.m_decoration = Go(dec.m_cookie, "Decorations", 0, 0);
-		dec.m_foodShapCol = Area(dec, "CookieArea", 0, 0, 2, 2);
-		dec.m_capture = Go(dec, "cookie", 0, 0, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
+		dec.m_cookie = Shell.Obj("Cookie", dec.transform, Vector3.zero, typeof(FortuneCookie)).GetComponent<FortuneCookie>();
+		dec.m_cookie.m_cookie = Shell.Sprite("Cake", dec.m_cookie.transform, Vector3.zero);
+		dec.m_cookie.m_syrup = Shell.Sprite("Syrup", dec.m_cookie.transform, Vector3.zero);
+		dec.m_cookie.m_decoration = Shell.Obj("Decorations", dec.m_cookie.transform, Vector3.zero);
+		dec.m_foodShapCol = Shell.Box(Shell.Obj("CookieArea", dec.transform, Vector3.zero), 2, 2);
+		dec.m_capture = Shell.Obj("cookie", dec.transform, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		Play(dec, 0.2f);
 		Transform pieces = dec.m_cookie.m_decoration.transform;
 		Assert.Equal(C + "cake/2.png", Url(dec.m_cookie.m_cookie.transform));
@@ -670,16 +629,16 @@ public class CookieTests
 	public void CookieEatShowsAFortuneAt80PercentEatsAgainThenShowsTheRecipeAndChooseScene()
 	{
 		var eat = Begin<CookieEatLayer>();
-		eat.m_food = Go(eat, "Cookie", 0, 0, typeof(EatUnit));
+		eat.m_food = Shell.Obj("Cookie", eat.transform, Vector3.zero, typeof(EatUnit));
 		var unit = eat.m_food.GetComponent<EatUnit>();
 		RenderTexturePainter painter = Painter(eat.m_food.transform, 128, 128, 40);
 		painter.isErase = true;
 		unit.m_painterList = new List<RenderTexturePainter> { painter };
-		unit.m_painterChecker = Go(eat.m_food.transform, "Checker", 0, 0, typeof(PaintCompleteChecker)).GetComponent<PaintCompleteChecker>();
-		eat.m_scripList = Enumerable.Range(0, 4).Select(i => Off(Go(eat, "Fortune" + i, 0, 2))).ToList();
+		unit.m_painterChecker = Shell.Obj("Checker", eat.m_food.transform, Vector3.zero, typeof(PaintCompleteChecker)).GetComponent<PaintCompleteChecker>();
+		eat.m_scripList = Enumerable.Range(0, 4).Select(i => Off(Shell.Obj("Fortune" + i, eat.transform, new Vector3(0, 2)))).ToList();
 		RecipeLayer recipe = Shell.Recipe();
 		eat.m_recipy = recipe.gameObject;
-		eat.m_tapEat = Off(Go(eat, "TapToEat", 0, -3, typeof(UIEffect)));
+		eat.m_tapEat = Off(Shell.Obj("TapToEat", eat.transform, new Vector3(0, -3), typeof(UIEffect)));
 		Play(eat, 1.4f);
 		Assert.True(eat.m_tapEat.activeSelf);
 

@@ -144,14 +144,10 @@ public class NoodleTests
 		Assert.Equal(-1, GameDatas.Instance.m_flavorIndex);
 	}
 
-	// A sprite tool the player drags onto target: a SpriteDrag with a CollisionSpriteTool, as the
-	// step layers' tools are built.
+	// A tool the player drags onto target; one that pours, pours onto target.
 	static GameObject Tool(string name, GameObject layer, Vector3 pos, int tag, GameObject target, params System.Type[] types)
 	{
-		GameObject go = Shell.Box(Shell.Sprite(name, layer.transform, pos, typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject)), 1, 1);
-		go.GetComponent<BaseObject>().tag = tag;
-		go.GetComponent<CollisionSpriteTool>().collidersContainer = target.transform;
-		foreach (System.Type t in types) go.AddComponent(t);
+		GameObject go = Shell.Tool(name, layer.transform, pos, tag, target.transform, types);
 		if (go.GetComponent<PourIngredient>()) go.GetComponent<PourIngredient>().target = target;
 		return go;
 	}

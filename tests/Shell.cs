@@ -85,6 +85,15 @@ static class Shell
 		return go;
 	}
 
+	// A sprite the player drags onto target's colliders, with its BaseObject tag.
+	public static GameObject Tool(string name, Transform parent, Vector3 position, int tag, Transform target, params Type[] more)
+	{
+		GameObject go = Box(Sprite(name, parent, position, new[] { typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject) }.Concat(more).ToArray()), 1, 1);
+		go.GetComponent<BaseObject>().tag = tag;
+		go.GetComponent<CollisionSpriteTool>().collidersContainer = target;
+		return go;
+	}
+
 	// The touch events of a sprite the player taps, on every layer.
 	public static SpriteTouchEvent Touch(GameObject go)
 	{

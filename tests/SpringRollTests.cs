@@ -42,16 +42,6 @@ public class SpringRollTests
 		foreach (GameObject go in all) go.SetActive(false);
 	}
 
-	// A sprite to drag onto target's colliders, with its BaseObject tag.
-	static GameObject Tool(string name, Transform parent, Vector3 pos, int tag, Transform target, params Type[] more)
-	{
-		GameObject go = Shell.Box(Shell.Obj(name, parent, pos, typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(BaseObject)), 1, 1);
-		foreach (Type t in more) go.AddComponent(t);
-		go.GetComponent<BaseObject>().tag = tag;
-		go.GetComponent<CollisionSpriteTool>().collidersContainer = target;
-		return go;
-	}
-
 	// A painter on a 64 px picture with an 8 px pen, as the scene gives it.
 	static RenderTexturePainter Painter(GameObject go)
 	{
@@ -105,24 +95,24 @@ public class SpringRollTests
 		Transform bowl = mix.m_bowl.transform;
 		mix.m_Ingredients = Shell.Obj("Ingredients", lt, Vector3.zero);
 		Transform ing = mix.m_Ingredients.transform;
-		GameObject kettle = Tool("Kettle", ing, V(-6, 2), 4, bowl, typeof(PourIngredient), typeof(DynamicAsset));
-		GameObject salt = Tool("Salt", ing, V(-4, 2), 3, bowl, typeof(PourIngredient));
+		GameObject kettle = Shell.Tool("Kettle", ing, V(-6, 2), 4, bowl, typeof(PourIngredient));
+		GameObject salt = Shell.Tool("Salt", ing, V(-4, 2), 3, bowl, typeof(PourIngredient));
 		mix.m_sieve = Shell.Obj("Sieve", lt, V(2, 1), typeof(Container), typeof(FlourFall), typeof(UIEffect));
 		Shell.Touch(Shell.Box(mix.m_sieve, 2, 1)).onClick.AddListener(go => mix.OnSieveClick());
-		mix.m_flourSpoon = Tool("Spoon", ing, V(5, 2), 2, mix.m_sieve.transform, typeof(PourIngredient), typeof(Container), typeof(UIEffect));
+		mix.m_flourSpoon = Shell.Tool("Spoon", ing, V(5, 2), 2, mix.m_sieve.transform, typeof(PourIngredient), typeof(Container), typeof(UIEffect));
 		mix.m_flour = Shell.Obj("Flour", lt, V(7, 2), typeof(DynamicAsset), typeof(UIEffect));
 		kettle.GetComponent<PourIngredient>().target = salt.GetComponent<PourIngredient>().target = mix.m_bowl;
 		var spoonPour = mix.m_flourSpoon.GetComponent<PourIngredient>();
 		spoonPour.target = mix.m_sieve;
 		spoonPour.disAppearAffterEffect = spoonPour.destoryAffterDisppear = false;
-		mix.m_mixToolNormalIcon = Tool("HandIcon", lt, V(-6, -3), 0, bowl, typeof(UIEffect));
-		mix.m_mixToolElectricIcon = Tool("ElectricIcon", lt, V(-4, -3), 1, bowl, typeof(UIEffect));
+		mix.m_mixToolNormalIcon = Shell.Tool("HandIcon", lt, V(-6, -3), 0, bowl, typeof(UIEffect));
+		mix.m_mixToolElectricIcon = Shell.Tool("ElectricIcon", lt, V(-4, -3), 1, bowl, typeof(UIEffect));
 		mix.m_mixCollider = Shell.Box(Shell.Obj("MixCollider", lt, V(0, -2)), 4, 3);
-		mix.m_mixToolNormal = Tool("Hand", lt, V(1, -1), 0, mix.m_mixCollider.transform, typeof(DynamicAsset), typeof(Agitator), typeof(UIEffect));
+		mix.m_mixToolNormal = Shell.Tool("Hand", lt, V(1, -1), 0, mix.m_mixCollider.transform, typeof(Agitator), typeof(UIEffect));
 		mix.m_mixToolNormal.GetComponent<CollisionSpriteTool>().isMove = true;
 		var hand = mix.m_mixToolNormal.GetComponent<Agitator>();
 		hand.m_originalPath = hand.m_inContainerPath = string.Empty;
-		mix.m_mixToolElectric = Tool("Electric", lt, V(1, 1), 1, mix.m_mixCollider.transform, typeof(Agitator), typeof(UIEffect));
+		mix.m_mixToolElectric = Shell.Tool("Electric", lt, V(1, 1), 1, mix.m_mixCollider.transform, typeof(Agitator), typeof(UIEffect));
 		mix.m_progress = Shell.Progress();
 		mix.m_capture = Shell.Obj("Capture", lt, Vector3.zero, typeof(ScreenCaptureRect)).GetComponent<ScreenCaptureRect>();
 		Hide(mix.m_sieve, mix.m_flourSpoon, mix.m_flour, mix.m_mixToolNormalIcon, mix.m_mixToolElectricIcon, mix.m_mixCollider,
@@ -224,8 +214,8 @@ public class SpringRollTests
 		make.m_pancake.GetComponent<SpriteRenderer>().color = Color.clear;
 		make.m_batterPainter = Painter(Shell.Obj("Painter", lt, V(2, -1.5f)));
 		make.m_smoke = Shell.Obj("Smoke", lt, Vector3.zero);
-		make.m_spoon = Tool("Spoon", lt, V(-6, 2), 0, make.m_bowl.transform, typeof(UIEffect), typeof(SortLayerManager), typeof(Container));
-		make.m_stick = Tool("Stick", lt, V(6, 2), 1, make.m_batter.transform, typeof(UIEffect), typeof(SortLayerManager));
+		make.m_spoon = Shell.Tool("Spoon", lt, V(-6, 2), 0, make.m_bowl.transform, typeof(UIEffect), typeof(SortLayerManager), typeof(Container));
+		make.m_stick = Shell.Tool("Stick", lt, V(6, 2), 1, make.m_batter.transform, typeof(UIEffect), typeof(SortLayerManager));
 		foreach (string name in new[] { "Triggle", "Triggle2", "Triggle3", "Batter" })
 		{
 			Shell.Obj(name, make.m_stick.transform, V(6, 2 - name.Length * 0.1f));
@@ -365,8 +355,7 @@ public class SpringRollTests
 		fry.m_rolls = new List<GameObject>();
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject roll = Tool("Roll" + i, fry.m_plateRight.transform, V(5, -0.2f - 0.6f * i), i, fry.m_pan.transform,
-				typeof(FryFood), typeof(SortLayerManager), typeof(DynamicAsset));
+			GameObject roll = Shell.Tool("Roll" + i, fry.m_plateRight.transform, V(5, -0.2f - 0.6f * i), i, fry.m_pan.transform, typeof(FryFood), typeof(SortLayerManager));
 			roll.GetComponent<BoxCollider2D>().size = new Vector2(1.5f, 0.4f);
 			Shell.Sprite("Up", roll.transform, P(roll));
 			Shell.Obj("Bubble", roll.transform, P(roll), typeof(SpriteRenderer));
@@ -475,7 +464,7 @@ public class SpringRollTests
 		eat.m_foods = new List<EatUnit>();
 		for (int i = 0; i < 3; i++)
 		{
-			GameObject roll = Tool("Roll" + i, lt, V(-5 + 2 * i, -3), i, eat.m_sauceCup.transform, typeof(SortLayerManager));
+			GameObject roll = Shell.Tool("Roll" + i, lt, V(-5 + 2 * i, -3), i, eat.m_sauceCup.transform, typeof(SortLayerManager));
 			RenderTexturePainter painter = Painter(roll);
 			painter.isErase = true;
 			painter.sourceTexture = new Texture2D(64, 64);
