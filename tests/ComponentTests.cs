@@ -21,8 +21,7 @@ public class ComponentTests
 	static SpriteTouchEvent Touchable(GameObject go, UnityAction<GameObject> onClick, UnityAction<GameObject> onUp = null)
 	{
 		go.AddComponent<BoxCollider2D>();
-		var touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
+		SpriteTouchEvent touch = Shell.Touch(go);
 		if (onClick != null) touch.onClick.AddListener(onClick);
 		if (onUp != null) touch.onUp.AddListener(onUp);
 		return touch;
@@ -58,16 +57,10 @@ public class ComponentTests
 		model.AddComponent<Container>();
 		model.AddComponent<UIEffect>().disAppearAffterEffect = false;
 
-		GameObject progress = Shell.UIObject("Progress", Shell.Canvas.transform);
-		progress.SetActive(false);
-		progress.AddComponent<Progress>().m_bar = Shell.UIObject("Bar", progress.transform);
-		progress.GetComponent<Progress>().m_check = Shell.UIObject("Check", progress.transform);
-		progress.AddComponent<UIEffect>();
-
 		s_freeze = layer.AddComponent<FreezeWaterLayer>();
 		s_freeze.m_freezer = freezerGo;
 		s_freeze.m_model = model;
-		s_freeze.m_progress = progress;
+		s_freeze.m_progress = Shell.Progress();
 		Shell.Controller<BasePageManager>("ChooseScene", layer, s_after);
 		World.Run(1.2f);
 	}

@@ -173,13 +173,8 @@ public class NavigationTests
 		var knead = layer.AddComponent<KneadDoughLayer>();
 		knead.m_board = Child("Board", layer.transform);
 		knead.m_board.AddComponent<UIEffect>();
-		knead.m_dough = Child("Dough", layer.transform);
-		knead.m_dough.transform.position = new Vector3(x, 0);
-		knead.m_dough.AddComponent<SpriteRenderer>();
-		knead.m_dough.AddComponent<DynamicAsset>();
-		knead.m_dough.AddComponent<BoxCollider2D>();
-		var touch = knead.m_dough.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
+		knead.m_dough = Shell.Box(Shell.Sprite("Dough", layer.transform, new Vector3(x, 0)), 1, 1);
+		SpriteTouchEvent touch = Shell.Touch(knead.m_dough);
 		touch.onDown.AddListener(go => knead.OnDouchTouchDown());
 		touch.onUp.AddListener(go => knead.OnDouchTouchUp());
 		return layer;
