@@ -19,11 +19,11 @@ public class DimsumTests
 	}
 
 	// DimsumScene shows the first layer once its preloads have answered.
-	static void Play(GameObject first, GameObject next)
+	static void Play(BaseLayer first, GameObject next)
 	{
-		Shell.Controller<DimsumScene>("ChooseScene", first, next);
+		Shell.Controller<DimsumScene>("ChooseScene", first.gameObject, next);
 		World.Run(0.2f);
-		Assert.True(first.activeSelf);
+		Assert.True(first.gameObject.activeSelf);
 	}
 
 	static string[] Urls(GameObject container)
@@ -55,17 +55,16 @@ public class DimsumTests
 	static MakeDimsumWrapperLayer WrapperStep(out GameObject next, out DragItemScrollViewController view)
 	{
 		var layer = Step<MakeDimsumWrapperLayer>(out next);
-		GameObject L = layer.gameObject;
-		GameObject machine = Shell.Box(Shell.Obj("Machine", L.transform, new Vector3(0, 0.5f), typeof(Container), typeof(UIEffect), typeof(WrapperMachine)), 3, 3);
+		GameObject machine = Shell.Box(Shell.Obj("Machine", layer.transform, new Vector3(0, 0.5f), typeof(Container), typeof(UIEffect), typeof(WrapperMachine)), 3, 3);
 		var wm = layer.m_machine = Get<WrapperMachine>(machine);
 		wm.m_button = Shell.Obj("Button", machine.transform, new Vector3(2, -0.5f), typeof(BoxCollider2D));
 		Shell.Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
 		wm.m_wrapper = Shell.Sprite("Wrapper", machine.transform, new Vector3(0, -1));
 		wm.m_wrapper.SetActive(false);
 		wm.m_maskMat = new Material(Shader.Find("Mask"));
-		layer.m_board = Shell.Obj("Board", L.transform, new Vector3(2, -2.5f), typeof(Container));
-		layer.m_dough = Shell.Obj("Dough", L.transform, new Vector3(0, 0.8f), typeof(SpriteRenderer), typeof(UIEffect));
-		GameObject bottle = layer.m_flavorBottle = Shell.Sprite("Bottle", L.transform, new Vector3(-0.5f, 2), typeof(PourIngredient));
+		layer.m_board = Shell.Obj("Board", layer.transform, new Vector3(2, -2.5f), typeof(Container));
+		layer.m_dough = Shell.Obj("Dough", layer.transform, new Vector3(0, 0.8f), typeof(SpriteRenderer), typeof(UIEffect));
+		GameObject bottle = layer.m_flavorBottle = Shell.Sprite("Bottle", layer.transform, new Vector3(-0.5f, 2), typeof(PourIngredient));
 		Shell.Touch(bottle);
 		Get<PourIngredient>(bottle).target = machine;
 		Get<PourIngredient>(bottle).destoryAffterDisppear = false;
@@ -108,7 +107,7 @@ public class DimsumTests
 		DragItemScrollViewController view;
 		var layer = WrapperStep(out next, out view);
 		GameObject machine = layer.m_machine.gameObject;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 
 		World.Run(1.5f);
 		Assert.True(layer.m_flavorScrollView.activeSelf);
@@ -134,7 +133,7 @@ public class DimsumTests
 		DragItemScrollViewController view;
 		var layer = WrapperStep(out next, out view);
 		Vector3 machine = layer.m_machine.transform.position;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 		World.Run(7.5f);
 
 		Press(layer, 1f);
@@ -162,23 +161,22 @@ public class DimsumTests
 	static MakeDimsumLayer MakeStep(out GameObject next, params int[] pressed)
 	{
 		var layer = Step<MakeDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
-		layer.m_grayTrans = Shell.Obj("Gray", L.transform, new Vector3(0, 0));
+		layer.m_grayTrans = Shell.Obj("Gray", layer.transform, Vector3.zero);
 		layer.m_grayTrans.SetActive(false);
 		layer.m_board = Shell.Obj("Board", null, new Vector3(2, -2.5f), typeof(Container));
 		foreach (int f in pressed) Get<Container>(layer.m_board).AddFood(AppConfigs.RootPath + "dimsum/1/wrapper" + (f + 1) + ".png");
-		layer.m_bowl = Shell.Obj("Bowl", L.transform, new Vector3(-4, -1), typeof(BoxCollider2D));
-		layer.m_plate = Shell.Obj("Plate", L.transform, new Vector3(3, -1));
+		layer.m_bowl = Shell.Obj("Bowl", layer.transform, new Vector3(-4, -1), typeof(BoxCollider2D));
+		layer.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(3, -1));
 		layer.m_plate.SetActive(false);
-		GameObject spoon = layer.m_spoon = Shell.Obj("Spoon", L.transform, new Vector3(4, 1.5f), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
+		GameObject spoon = layer.m_spoon = Shell.Obj("Spoon", layer.transform, new Vector3(4, 1.5f), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
 		Get<CollisionSpriteTool>(spoon).collidersContainer = layer.m_bowl.transform;
 		spoon.SetActive(false);
-		GameObject wrapper = layer.m_wrapper = Shell.Sprite("Wrapper", L.transform, new Vector3(0, 1.5f), typeof(BoxCollider2D));
+		GameObject wrapper = layer.m_wrapper = Shell.Sprite("Wrapper", layer.transform, new Vector3(0, 1.5f), typeof(BoxCollider2D));
 		Shell.Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
 		Get<SpriteTouchEvent>(wrapper).enabled = false;
 		wrapper.SetActive(false);
-		layer.m_starParticle = Shell.Obj("Star", L.transform, new Vector3(0, 0), typeof(Particle2DSystem));
-		Play(L, next);
+		layer.m_starParticle = Shell.Obj("Star", layer.transform, Vector3.zero, typeof(Particle2DSystem));
+		Play(layer, next);
 		World.Run(4.5f);
 		return layer;
 	}
@@ -224,13 +222,12 @@ public class DimsumTests
 	static PositionDimsumLayer PositionStep(out GameObject next)
 	{
 		var layer = Step<PositionDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
-		layer.m_steamer = Shell.Box(Shell.Obj("Steamer", L.transform, new Vector3(-2.5f, 0), typeof(UIEffect)), 3, 2);
-		layer.m_steamerCover = Shell.Obj("Cover", L.transform, new Vector3(-2.5f, 0));
+		layer.m_steamer = Shell.Box(Shell.Obj("Steamer", layer.transform, new Vector3(-2.5f, 0), typeof(UIEffect)), 3, 2);
+		layer.m_steamerCover = Shell.Obj("Cover", layer.transform, new Vector3(-2.5f, 0));
 		layer.m_steamerCover.SetActive(false);
-		layer.m_plate = Shell.Obj("Plate", L.transform, new Vector3(3, -1), typeof(UIEffect));
-		Play(L, next);
+		layer.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(3, -1), typeof(UIEffect));
+		Play(layer, next);
 		World.Run(1.5f);
 		return layer;
 	}
@@ -241,7 +238,7 @@ public class DimsumTests
 		World.Fresh();
 		GameObject next;
 		var layer = PositionStep(out next);
-		GameObject steamer = layer.m_steamer, plate = layer.m_plate, L = layer.gameObject;
+		GameObject steamer = layer.m_steamer, plate = layer.m_plate;
 
 		Assert.Equal(4, plate.transform.childCount);
 		for (int i = 3; i >= 0; i--)
@@ -292,10 +289,8 @@ public class DimsumTests
 	public void SteamDimsumRunsTheSteamingOnceTheTimerIsWoundAndReleased()
 	{
 		World.Fresh();
-		GameObject next;
-		var layer = Step<SteamDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
-		GameObject frame = Shell.Obj("TimeFrame", L.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(TimeFrame));
+		var layer = Step<SteamDimsumLayer>(out GameObject next);
+		GameObject frame = Shell.Obj("TimeFrame", layer.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(TimeFrame));
 		frame.transform.localScale = Vector3.one * 0.5f;
 		var timer = layer.m_timeFrame = Get<TimeFrame>(frame);
 		timer.m_time = Shell.Obj("Time", frame.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(BoxCollider2D));
@@ -303,14 +298,14 @@ public class DimsumTests
 		var smokes = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			smokes[i] = Shell.Obj("Smoke" + i, L.transform, new Vector3(-2, 1), typeof(Particle2DSystem));
+			smokes[i] = Shell.Obj("Smoke" + i, layer.transform, new Vector3(-2, 1), typeof(Particle2DSystem));
 			smokes[i].SetActive(false);
 		}
 		layer.m_smoke0 = Get<Particle2DSystem>(smokes[0]);
 		layer.m_smoke1 = Get<Particle2DSystem>(smokes[1]);
 		layer.m_smoke2 = Get<Particle2DSystem>(smokes[2]);
-		layer.m_steamerCover = Shell.Obj("Cover", L.transform, new Vector3(-2, 0));
-		Play(L, next);
+		layer.m_steamerCover = Shell.Obj("Cover", layer.transform, new Vector3(-2, 0));
+		Play(layer, next);
 
 		World.Run(2.2f);
 		Assert.Equal(Vector3.zero, frame.transform.position);
@@ -325,7 +320,7 @@ public class DimsumTests
 		World.Run(11f);
 
 		Assert.True(next.activeSelf);
-		Assert.False(L.activeSelf);
+		Assert.False(layer.gameObject.activeSelf);
 	}
 
 	static bool Shown(string button) { return Shell.Button(button).activeSelf; }
@@ -334,14 +329,12 @@ public class DimsumTests
 	public void DecorateDimsumKeepsTheTappedSauceHidesItOnResetAndGoesOnWithNext()
 	{
 		World.Fresh();
-		GameObject next;
-		var layer = Step<DecorateDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
+		var layer = Step<DecorateDimsumLayer>(out GameObject next);
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
 		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		layer.m_steamer.SetActive(false);
-		layer.m_steamerFront = Shell.Obj("Front", L.transform, new Vector3(-2.5f, 0));
-		layer.m_saucePlate = Shell.Obj("SaucePlate", L.transform, new Vector3(2, -2));
+		layer.m_steamerFront = Shell.Obj("Front", layer.transform, new Vector3(-2.5f, 0));
+		layer.m_saucePlate = Shell.Obj("SaucePlate", layer.transform, new Vector3(2, -2));
 		layer.m_saucePlate.SetActive(false);
 		layer.m_sauce = Shell.Sprite("Sauce", layer.m_saucePlate.transform, new Vector3(2, -2));
 		GameObject list = layer.m_sauceScrollView = Shell.UIObject("SauceList", Shell.Canvas.transform);
@@ -354,7 +347,7 @@ public class DimsumTests
 		var itemCell = cell.AddComponent<ItemCell>();
 		itemCell.m_Bg = Shell.UIObject("Bg", cell.transform);
 		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform, typeof(Image), typeof(DynamicAsset));
-		Play(L, next);
+		Play(layer, next);
 
 		World.Run(1f);
 		Assert.Equal(AppConfigs.RootPath + "dimsum/3/dumpling4_5.png", layer.m_steamer.transform.Find("Dimsum0").GetComponent<DynamicAsset>().url);
@@ -381,7 +374,6 @@ public class DimsumTests
 	static DimsumEatLayer EatStep(out GameObject next)
 	{
 		var layer = Step<DimsumEatLayer>(out next);
-		GameObject L = layer.gameObject;
 		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		for (int i = 0; i < 4; i++)
 		{
@@ -390,7 +382,7 @@ public class DimsumTests
 		layer.m_foods = new System.Collections.Generic.List<GameObject> { null, null, null, null };
 		layer.m_sauceCup = Shell.Box(Shell.Obj("SauceCup", null, new Vector3(3, -1), typeof(Container)), 1.5f, 1.5f);
 		layer.m_recipy = Shell.Recipe().gameObject;
-		layer.m_tapEat = Shell.Obj("TapEat", L.transform, new Vector3(0, -3));
+		layer.m_tapEat = Shell.Obj("TapEat", layer.transform, new Vector3(0, -3));
 		layer.m_tapEat.SetActive(false);
 		return layer;
 	}
@@ -408,7 +400,7 @@ public class DimsumTests
 		GameObject next;
 		var layer = EatStep(out next);
 		GameDatas.Instance.m_sauceIndex = 2;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 
 		World.Run(0.5f);
 		Assert.True(layer.m_tapEat.activeSelf);
@@ -445,7 +437,7 @@ public class DimsumTests
 		World.Fresh();
 		GameObject next;
 		var layer = EatStep(out next);
-		Play(layer.gameObject, next);
+		Play(layer, next);
 		World.Run(0.5f);
 		Vector3[] slots = layer.m_steamer.GetComponentsInChildren<SpriteDrag>().Select(d => d.transform.position).ToArray();
 		for (int i = 0; i < 4; i++)
