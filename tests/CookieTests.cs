@@ -152,10 +152,7 @@ public class CookieTests
 
 	static RenderTexturePainter Painter(Component parent, int width, int height, int pen)
 	{
-		GameObject painter = Shell.Obj("Painter", parent.transform, new Vector3(At(parent.gameObject).x, At(parent.gameObject).y), typeof(SpriteRenderer), typeof(RenderTexturePainter));
-		painter.GetComponent<SpriteRenderer>().sprite = UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.one * 0.5f, 100);
-		painter.GetComponent<RenderTexturePainter>().penTex = new Texture2D(pen, pen);
-		return painter.GetComponent<RenderTexturePainter>();
+		return Shell.Painter(Shell.Obj("Painter", parent.transform, At(parent.gameObject)), width, height, pen);
 	}
 
 	[Fact]

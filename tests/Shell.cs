@@ -102,6 +102,16 @@ static class Shell
 		return touch;
 	}
 
+	// A painter on go over a blank picture of width by height pixels, with a square pen of pen pixels.
+	public static RenderTexturePainter Painter(GameObject go, int width, int height, int pen)
+	{
+		SpriteRenderer sprite = go.GetComponent<SpriteRenderer>() ?? go.AddComponent<SpriteRenderer>();
+		sprite.sprite = UnityEngine.Sprite.Create(new Texture2D(width, height), new Rect(0, 0, width, height), Vector2.one * 0.5f, 100);
+		var painter = go.AddComponent<RenderTexturePainter>();
+		painter.penTex = new Texture2D(pen, pen);
+		return painter;
+	}
+
 	// An inactive holder for what a prefab asset holds, outside the scene until the code clones it.
 	public static Transform Prefabs()
 	{

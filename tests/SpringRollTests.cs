@@ -43,14 +43,7 @@ public class SpringRollTests
 	}
 
 	// A painter on a 64 px picture with an 8 px pen, as the scene gives it.
-	static RenderTexturePainter Painter(GameObject go)
-	{
-		var sprite = go.GetComponent<SpriteRenderer>() ?? go.AddComponent<SpriteRenderer>();
-		sprite.sprite = Sprite.Create(new Texture2D(64, 64), new Rect(0, 0, 64, 64), Vector2.one * 0.5f, 100);
-		var painter = go.AddComponent<RenderTexturePainter>();
-		painter.penTex = new Texture2D(8, 8);
-		return painter;
-	}
+	static RenderTexturePainter Painter(GameObject go) { return Shell.Painter(go, 64, 64, 8); }
 
 	// The pointer pressed at start, then moved round a circle of radius 0.5 below it.
 	static void Stir(Vector3 start, int frames, Func<bool> until = null, float turn = Mathf.PI / 20)
