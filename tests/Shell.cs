@@ -72,6 +72,16 @@ static class Shell
 		return go;
 	}
 
+	// A UI object under parent (none: the scene's root), with its components.
+	public static GameObject UIObject(string name, Transform parent, params Type[] types)
+	{
+		var go = new GameObject(name);
+		go.AddComponent<RectTransform>();
+		if (parent != null) go.transform.SetParent(parent, false);
+		foreach (Type t in types) go.AddComponent(t);
+		return go;
+	}
+
 	// A sprite whose picture the code loads by url.
 	public static GameObject Sprite(string name, Transform parent, Vector3 position, params Type[] more)
 	{
@@ -139,15 +149,6 @@ static class Shell
 		progress.m_checkOriginal = UIObject("CheckOriginal", bar.transform);
 		bar.AddComponent<UIEffect>();
 		return bar;
-	}
-
-	public static GameObject UIObject(string name, Transform parent, params Type[] types)
-	{
-		var go = new GameObject(name);
-		go.AddComponent<RectTransform>();
-		if (parent != null) go.transform.SetParent(parent, false);
-		foreach (Type t in types) go.AddComponent(t);
-		return go;
 	}
 
 	// The recipe card an eat layer shows at the end: hidden above the screen until Next slides it
