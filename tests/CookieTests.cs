@@ -81,7 +81,7 @@ public class CookieTests
 
 	static GameObject FortuneCookie(params Type[] more)
 	{
-		GameObject cookie = Shell.Obj("Cookie", Shell.Prefabs(), Vector3.zero, new[] { typeof(SpriteRenderer), typeof(DynamicAsset), typeof(FortuneCookie) }.Concat(more).ToArray());
+		GameObject cookie = Shell.Sprite("Cookie", Shell.Prefabs(), Vector3.zero, new[] { typeof(FortuneCookie) }.Concat(more).ToArray());
 		cookie.GetComponent<FortuneCookie>().m_syrup = Shell.Sprite("Syrup", cookie.transform, Vector3.zero);
 		cookie.GetComponent<FortuneCookie>().m_scrip = Shell.Sprite("Scrip", cookie.transform, Vector3.zero);
 		return cookie;
