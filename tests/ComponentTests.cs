@@ -2,7 +2,6 @@ using System.Linq;
 using JALVETRO;
 using UnityEngine;
 using UnityEngine.Events;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
@@ -22,8 +21,7 @@ public class ComponentTests
 	static SpriteTouchEvent Touchable(GameObject go, UnityAction<GameObject> onClick, UnityAction<GameObject> onUp = null)
 	{
 		go.AddComponent<BoxCollider2D>();
-		var touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
+		SpriteTouchEvent touch = Shell.Touch(go);
 		if (onClick != null) touch.onClick.AddListener(onClick);
 		if (onUp != null) touch.onUp.AddListener(onUp);
 		return touch;
@@ -59,16 +57,10 @@ public class ComponentTests
 		model.AddComponent<Container>();
 		model.AddComponent<UIEffect>().disAppearAffterEffect = false;
 
-		GameObject progress = Shell.UIObject("Progress", Shell.Canvas.transform);
-		progress.SetActive(false);
-		progress.AddComponent<Progress>().m_bar = Shell.UIObject("Bar", progress.transform);
-		progress.GetComponent<Progress>().m_check = Shell.UIObject("Check", progress.transform);
-		progress.AddComponent<UIEffect>();
-
 		s_freeze = layer.AddComponent<FreezeWaterLayer>();
 		s_freeze.m_freezer = freezerGo;
 		s_freeze.m_model = model;
-		s_freeze.m_progress = progress;
+		s_freeze.m_progress = Shell.Progress();
 		Shell.Controller<BasePageManager>("ChooseScene", layer, s_after);
 		World.Run(1.2f);
 	}
@@ -139,9 +131,7 @@ public class ComponentTests
 		ItemCell item = cell.AddComponent<ItemCell>();
 		foreach (string part in new[] { "Bg", "Btn" })
 		{
-			GameObject go = Shell.UIObject(part, cell.transform);
-			go.AddComponent<Image>();
-			go.AddComponent<DynamicAsset>();
+			GameObject go = Shell.UIObject(part, cell.transform, typeof(Image), typeof(DynamicAsset));
 		}
 		item.m_Bg = cell.transform.Find("Bg").gameObject;
 		item.m_Btn = cell.transform.Find("Btn").gameObject;
@@ -152,8 +142,7 @@ public class ComponentTests
 	{
 		GameObject list = Shell.UIObject(name, parent);
 		list.AddComponent<ScrollRect>().vertical = false;
-		GameObject content = Shell.UIObject("Content", list.transform);
-		content.AddComponent<GridLayoutGroup>();
+		GameObject content = Shell.UIObject("Content", list.transform, typeof(GridLayoutGroup));
 		list.AddComponent<UIEffect>();
 		list.SetActive(false);
 		T view = list.AddComponent<T>();
@@ -208,8 +197,7 @@ public class ComponentTests
 		s_decorate = layer.AddComponent<DecorateBaseLayer>();
 		s_decorate.m_typeScrollView = List<TypeScrollViewController>("Types", Shell.Canvas.transform, prefab);
 		s_decorate.m_decorateionScrollView = List<ScrollViewController>("Items", Shell.Canvas.transform, prefab);
-		s_decorate.m_banner = Shell.UIObject("Banner", Shell.Canvas.transform);
-		s_decorate.m_banner.AddComponent<UIEffect>();
+		s_decorate.m_banner = Shell.UIObject("Banner", Shell.Canvas.transform, typeof(UIEffect));
 		s_decorate.m_food = drink;
 		s_decorate.m_foodShapCol = shape;
 		s_decorate.m_spoon = spoon;
@@ -455,35 +443,9 @@ public class ComponentTests
 
 	// ---- UGUIDragScroll on a list item ----
 
-	// A drag as the EventSystem hands it to the item: down, begin once it moves, drags, up, end.
-	static void UIDrag(GameObject target, Vector3 from, Vector3 to, int steps = 10)
-	{
-		var data = new PointerEventData(null) { position = World.Screen(from), pressPosition = World.Screen(from) };
-		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
-		for (int i = 1; i <= steps; i++)
-		{
-			Vector2 before = data.position;
-			data.position = World.Screen(Vector3.Lerp(from, to, (float)i / steps));
-			data.delta = data.position - before;
-			if (i == 1)
-			{
-				data.dragging = true;
-				ExecuteEvents.Execute(target, data, ExecuteEvents.beginDragHandler);
-			}
-			ExecuteEvents.Execute(target, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(target, data, ExecuteEvents.endDragHandler);
-		Headless.Frame();
-	}
-
 	static GameObject DragItem(Transform parent)
 	{
-		GameObject item = Shell.UIObject("Item", parent);
-		item.AddComponent<Image>();
-		item.AddComponent<UGUIDrag>();
-		item.AddComponent<UGUIDragScroll>();
+		GameObject item = Shell.UIObject("Item", parent, typeof(Image), typeof(UGUIDrag), typeof(UGUIDragScroll));
 		return item;
 	}
 
@@ -500,11 +462,11 @@ public class ComponentTests
 		GameObject item = DragItem(content);
 		Headless.Frame();
 
-		UIDrag(item, Vector3.zero, new Vector3(0, 2, 0));
+		World.DragUI(item, new Vector3(0, 2, 0));
 		Assert.InRange(item.transform.position.y, 1.7f, 2f);
 		Assert.Equal(Vector2.zero, content.anchoredPosition);
 
-		UIDrag(item, item.transform.position, item.transform.position + new Vector3(-3, 0, 0));
+		World.DragUI(item, item.transform.position + new Vector3(-3, 0, 0));
 		Assert.Equal(-300f, content.anchoredPosition.x, 0);
 		Assert.Equal(0f, item.transform.localPosition.x, 2);
 	}
@@ -524,7 +486,7 @@ public class ComponentTests
 		GameObject item = DragItem(view.content.GetChild(0));
 		Headless.Frame();
 
-		UIDrag(item, Vector3.zero, new Vector3(2, 0.5f, 0));
+		World.DragUI(item, new Vector3(2, 0.5f, 0));
 		Vector3 dropped = item.transform.position;
 		Assert.InRange(dropped.x, 1.7f, 2f);
 		World.Run(0.4f);
@@ -532,7 +494,7 @@ public class ComponentTests
 		Assert.Equal(Vector2.zero, view.content.anchoredPosition);
 
 		Vector3 slot = item.transform.localPosition;
-		UIDrag(item, dropped, dropped + new Vector3(0, 2, 0));
+		World.DragUI(item, dropped + new Vector3(0, 2, 0));
 		Assert.Equal(slot, item.transform.localPosition);
 		World.Run(0.4f);
 		Assert.Equal(1, view.currentPage);

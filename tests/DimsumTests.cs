@@ -1,32 +1,13 @@
-using System;
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
-using UnityEngine.EventSystems;
 using UnityEngine.UI;
 using Xunit;
 
 // The dim sum scene: DimsumScene on /GameLayer with its step layers, each built as the scene holds it.
 public class DimsumTests
 {
-	// An object under parent at a world position, with the components added after it is placed.
-	static GameObject Make(string name, GameObject parent, float x, float y, params Type[] components)
-	{
-		var go = new GameObject(name);
-		if (parent != null) go.transform.SetParent(parent.transform, false);
-		go.transform.position = new Vector3(x, y);
-		foreach (Type t in components) go.AddComponent(t);
-		return go;
-	}
-
 	static T Get<T>(GameObject go) where T : Component { return go.GetComponent<T>(); }
-
-	static SpriteTouchEvent Touch(GameObject go)
-	{
-		var touch = go.AddComponent<SpriteTouchEvent>();
-		touch.layerMask = -1;
-		return touch;
-	}
 
 	// The step layer with its component, and the inactive layer after it.
 	static T Step<T>(out GameObject next) where T : BaseLayer
@@ -38,34 +19,16 @@ public class DimsumTests
 	}
 
 	// DimsumScene shows the first layer once its preloads have answered.
-	static void Play(GameObject first, GameObject next)
+	static void Play(BaseLayer first, GameObject next)
 	{
-		Shell.Controller<DimsumScene>("ChooseScene", first, next);
+		Shell.Controller<DimsumScene>("ChooseScene", first.gameObject, next);
 		World.Run(0.2f);
-		Assert.True(first.activeSelf);
+		Assert.True(first.gameObject.activeSelf);
 	}
 
 	static string[] Urls(GameObject container)
 	{
 		return Get<Container>(container).foodRoot.GetComponentsInChildren<DynamicAsset>(true).Select(d => d.url).ToArray();
-	}
-
-	// A UI drag as the EventSystem hands it to the item, from where it is to a world position.
-	static void UiDrag(GameObject item, Vector3 to)
-	{
-		Vector3 from = item.transform.position;
-		var data = new PointerEventData(null) { position = World.Screen(from) };
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerDownHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.beginDragHandler);
-		for (int i = 1; i <= 10; i++)
-		{
-			data.position = World.Screen(Vector3.Lerp(from, to, i / 10f));
-			ExecuteEvents.Execute(item, data, ExecuteEvents.dragHandler);
-			Headless.Frame();
-		}
-		ExecuteEvents.Execute(item, data, ExecuteEvents.pointerUpHandler);
-		ExecuteEvents.Execute(item, data, ExecuteEvents.endDragHandler);
-		Headless.Frame();
 	}
 
 	[Fact]
@@ -92,19 +55,17 @@ public class DimsumTests
 	static MakeDimsumWrapperLayer WrapperStep(out GameObject next, out DragItemScrollViewController view)
 	{
 		var layer = Step<MakeDimsumWrapperLayer>(out next);
-		GameObject L = layer.gameObject;
-		GameObject machine = Make("Machine", L, 0, 0.5f, typeof(BoxCollider2D), typeof(Container), typeof(UIEffect), typeof(WrapperMachine));
-		Get<BoxCollider2D>(machine).size = new Vector2(3, 3);
+		GameObject machine = Shell.Box(Shell.Obj("Machine", layer.transform, new Vector3(0, 0.5f), typeof(Container), typeof(UIEffect), typeof(WrapperMachine)), 3, 3);
 		var wm = layer.m_machine = Get<WrapperMachine>(machine);
-		wm.m_button = Make("Button", machine, 2, -0.5f, typeof(BoxCollider2D));
-		Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
-		wm.m_wrapper = Make("Wrapper", machine, 0, -1, typeof(SpriteRenderer), typeof(DynamicAsset));
+		wm.m_button = Shell.Obj("Button", machine.transform, new Vector3(2, -0.5f), typeof(BoxCollider2D));
+		Shell.Touch(wm.m_button).onClick.AddListener(go => wm.OnButtonClick());
+		wm.m_wrapper = Shell.Sprite("Wrapper", machine.transform, new Vector3(0, -1));
 		wm.m_wrapper.SetActive(false);
 		wm.m_maskMat = new Material(Shader.Find("Mask"));
-		layer.m_board = Make("Board", L, 2, -2.5f, typeof(Container));
-		layer.m_dough = Make("Dough", L, 0, 0.8f, typeof(SpriteRenderer), typeof(UIEffect));
-		GameObject bottle = layer.m_flavorBottle = Make("Bottle", L, -0.5f, 2, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(PourIngredient));
-		Touch(bottle);
+		layer.m_board = Shell.Obj("Board", layer.transform, new Vector3(2, -2.5f), typeof(Container));
+		layer.m_dough = Shell.Obj("Dough", layer.transform, new Vector3(0, 0.8f), typeof(SpriteRenderer), typeof(UIEffect));
+		GameObject bottle = layer.m_flavorBottle = Shell.Sprite("Bottle", layer.transform, new Vector3(-0.5f, 2), typeof(PourIngredient));
+		Shell.Touch(bottle);
 		Get<PourIngredient>(bottle).target = machine;
 		Get<PourIngredient>(bottle).destoryAffterDisppear = false;
 		bottle.SetActive(false);
@@ -113,9 +74,8 @@ public class DimsumTests
 		list.AddComponent<ScrollRect>();
 		view = list.AddComponent<DragItemScrollViewController>();
 		view.m_content = Shell.UIObject("Content", list.transform);
-		view.m_prefab = Shell.UIObject("Bottle", null);
+		view.m_prefab = Shell.UIObject("Bottle", null, typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool));
 		view.m_prefab.transform.position = new Vector3(50, 0);
-		foreach (Type t in new[] { typeof(Image), typeof(DynamicAsset), typeof(BaseObject), typeof(UGUIDrag), typeof(DragTool) }) view.m_prefab.AddComponent(t);
 		view.m_actionTarget = machine;
 		view.m_decType = "dimsum_flavor";
 		view.m_pathPre = "dimsum/1/color";
@@ -147,12 +107,12 @@ public class DimsumTests
 		DragItemScrollViewController view;
 		var layer = WrapperStep(out next, out view);
 		GameObject machine = layer.m_machine.gameObject;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 
 		World.Run(1.5f);
 		Assert.True(layer.m_flavorScrollView.activeSelf);
 		Press(layer, 6.5f);
-		UiDrag(view.GetItem(2), machine.transform.position);
+		World.DragUI(view.GetItem(2), machine.transform.position);
 		Assert.True(layer.m_flavorBottle.activeSelf);
 		Tilt();
 		Assert.Contains(AppConfigs.RootPath + "dimsum/1/dough3.png", Urls(machine));
@@ -173,21 +133,21 @@ public class DimsumTests
 		DragItemScrollViewController view;
 		var layer = WrapperStep(out next, out view);
 		Vector3 machine = layer.m_machine.transform.position;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 		World.Run(7.5f);
 
 		Press(layer, 1f);
 		GameObject first = view.GetItem(1);
 		Vector3 slot = first.transform.position;
-		UiDrag(first, machine);
+		World.DragUI(first, machine);
 		World.Run(3.5f);
 		Assert.False(layer.m_flavorBottle.activeSelf);
 		Assert.Equal(slot, first.transform.position);
 		Assert.Single(Urls(layer.m_board));
 
-		UiDrag(first, machine);
+		World.DragUI(first, machine);
 		Assert.False(first.activeSelf);
-		UiDrag(view.GetItem(4), machine);
+		World.DragUI(view.GetItem(4), machine);
 		World.Run(0.6f);
 		Assert.True(first.activeSelf);
 		Assert.Equal(slot, first.transform.position);
@@ -201,23 +161,22 @@ public class DimsumTests
 	static MakeDimsumLayer MakeStep(out GameObject next, params int[] pressed)
 	{
 		var layer = Step<MakeDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
-		layer.m_grayTrans = Make("Gray", L, 0, 0);
+		layer.m_grayTrans = Shell.Obj("Gray", layer.transform, Vector3.zero);
 		layer.m_grayTrans.SetActive(false);
-		layer.m_board = Make("Board", null, 2, -2.5f, typeof(Container));
+		layer.m_board = Shell.Obj("Board", null, new Vector3(2, -2.5f), typeof(Container));
 		foreach (int f in pressed) Get<Container>(layer.m_board).AddFood(AppConfigs.RootPath + "dimsum/1/wrapper" + (f + 1) + ".png");
-		layer.m_bowl = Make("Bowl", L, -4, -1, typeof(BoxCollider2D));
-		layer.m_plate = Make("Plate", L, 3, -1);
+		layer.m_bowl = Shell.Obj("Bowl", layer.transform, new Vector3(-4, -1), typeof(BoxCollider2D));
+		layer.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(3, -1));
 		layer.m_plate.SetActive(false);
-		GameObject spoon = layer.m_spoon = Make("Spoon", L, 4, 1.5f, typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
+		GameObject spoon = layer.m_spoon = Shell.Obj("Spoon", layer.transform, new Vector3(4, 1.5f), typeof(BoxCollider2D), typeof(SpriteRenderer), typeof(SpriteDrag), typeof(CollisionSpriteTool), typeof(UIEffect), typeof(SortLayerManager), typeof(BaseObject), typeof(Container));
 		Get<CollisionSpriteTool>(spoon).collidersContainer = layer.m_bowl.transform;
 		spoon.SetActive(false);
-		GameObject wrapper = layer.m_wrapper = Make("Wrapper", L, 0, 1.5f, typeof(SpriteRenderer), typeof(DynamicAsset), typeof(BoxCollider2D));
-		Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
+		GameObject wrapper = layer.m_wrapper = Shell.Sprite("Wrapper", layer.transform, new Vector3(0, 1.5f), typeof(BoxCollider2D));
+		Shell.Touch(wrapper).onUp.AddListener(go => layer.OnWrapperClickUp());
 		Get<SpriteTouchEvent>(wrapper).enabled = false;
 		wrapper.SetActive(false);
-		layer.m_starParticle = Make("Star", L, 0, 0, typeof(Particle2DSystem));
-		Play(L, next);
+		layer.m_starParticle = Shell.Obj("Star", layer.transform, Vector3.zero, typeof(Particle2DSystem));
+		Play(layer, next);
 		World.Run(4.5f);
 		return layer;
 	}
@@ -263,14 +222,12 @@ public class DimsumTests
 	static PositionDimsumLayer PositionStep(out GameObject next)
 	{
 		var layer = Step<PositionDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
-		layer.m_steamer = Make("Steamer", L, -2.5f, 0, typeof(BoxCollider2D), typeof(UIEffect));
-		Get<BoxCollider2D>(layer.m_steamer).size = new Vector2(3, 2);
-		layer.m_steamerCover = Make("Cover", L, -2.5f, 0);
+		layer.m_steamer = Shell.Box(Shell.Obj("Steamer", layer.transform, new Vector3(-2.5f, 0), typeof(UIEffect)), 3, 2);
+		layer.m_steamerCover = Shell.Obj("Cover", layer.transform, new Vector3(-2.5f, 0));
 		layer.m_steamerCover.SetActive(false);
-		layer.m_plate = Make("Plate", L, 3, -1, typeof(UIEffect));
-		Play(L, next);
+		layer.m_plate = Shell.Obj("Plate", layer.transform, new Vector3(3, -1), typeof(UIEffect));
+		Play(layer, next);
 		World.Run(1.5f);
 		return layer;
 	}
@@ -281,7 +238,7 @@ public class DimsumTests
 		World.Fresh();
 		GameObject next;
 		var layer = PositionStep(out next);
-		GameObject steamer = layer.m_steamer, plate = layer.m_plate, L = layer.gameObject;
+		GameObject steamer = layer.m_steamer, plate = layer.m_plate;
 
 		Assert.Equal(4, plate.transform.childCount);
 		for (int i = 3; i >= 0; i--)
@@ -332,25 +289,23 @@ public class DimsumTests
 	public void SteamDimsumRunsTheSteamingOnceTheTimerIsWoundAndReleased()
 	{
 		World.Fresh();
-		GameObject next;
-		var layer = Step<SteamDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
-		GameObject frame = Make("TimeFrame", L, 4, 3, typeof(SpriteRenderer), typeof(TimeFrame));
+		var layer = Step<SteamDimsumLayer>(out GameObject next);
+		GameObject frame = Shell.Obj("TimeFrame", layer.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(TimeFrame));
 		frame.transform.localScale = Vector3.one * 0.5f;
 		var timer = layer.m_timeFrame = Get<TimeFrame>(frame);
-		timer.m_time = Make("Time", frame, 4, 3, typeof(SpriteRenderer), typeof(BoxCollider2D));
-		timer.m_timePoint = Make("Point", timer.m_time, 4, 3, typeof(SpriteRenderer));
+		timer.m_time = Shell.Obj("Time", frame.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(BoxCollider2D));
+		timer.m_timePoint = Shell.Obj("Point", timer.m_time.transform, new Vector3(4, 3), typeof(SpriteRenderer));
 		var smokes = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
-			smokes[i] = Make("Smoke" + i, L, -2, 1, typeof(Particle2DSystem));
+			smokes[i] = Shell.Obj("Smoke" + i, layer.transform, new Vector3(-2, 1), typeof(Particle2DSystem));
 			smokes[i].SetActive(false);
 		}
 		layer.m_smoke0 = Get<Particle2DSystem>(smokes[0]);
 		layer.m_smoke1 = Get<Particle2DSystem>(smokes[1]);
 		layer.m_smoke2 = Get<Particle2DSystem>(smokes[2]);
-		layer.m_steamerCover = Make("Cover", L, -2, 0);
-		Play(L, next);
+		layer.m_steamerCover = Shell.Obj("Cover", layer.transform, new Vector3(-2, 0));
+		Play(layer, next);
 
 		World.Run(2.2f);
 		Assert.Equal(Vector3.zero, frame.transform.position);
@@ -365,7 +320,7 @@ public class DimsumTests
 		World.Run(11f);
 
 		Assert.True(next.activeSelf);
-		Assert.False(L.activeSelf);
+		Assert.False(layer.gameObject.activeSelf);
 	}
 
 	static bool Shown(string button) { return Shell.Button(button).activeSelf; }
@@ -374,30 +329,25 @@ public class DimsumTests
 	public void DecorateDimsumKeepsTheTappedSauceHidesItOnResetAndGoesOnWithNext()
 	{
 		World.Fresh();
-		GameObject next;
-		var layer = Step<DecorateDimsumLayer>(out next);
-		GameObject L = layer.gameObject;
+		var layer = Step<DecorateDimsumLayer>(out GameObject next);
 		GameDatas.Instance.m_flavorsIndex = new[] { 0, 1, 2, 3 };
-		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		layer.m_steamer.SetActive(false);
-		layer.m_steamerFront = Make("Front", L, -2.5f, 0);
-		layer.m_saucePlate = Make("SaucePlate", L, 2, -2);
+		layer.m_steamerFront = Shell.Obj("Front", layer.transform, new Vector3(-2.5f, 0));
+		layer.m_saucePlate = Shell.Obj("SaucePlate", layer.transform, new Vector3(2, -2));
 		layer.m_saucePlate.SetActive(false);
-		layer.m_sauce = Make("Sauce", layer.m_saucePlate, 2, -2, typeof(SpriteRenderer), typeof(DynamicAsset));
+		layer.m_sauce = Shell.Sprite("Sauce", layer.m_saucePlate.transform, new Vector3(2, -2));
 		GameObject list = layer.m_sauceScrollView = Shell.UIObject("SauceList", Shell.Canvas.transform);
 		list.SetActive(false);
 		list.AddComponent<ScrollRect>();
 		var view = list.AddComponent<ScrollViewController>();
-		view.m_content = Shell.UIObject("Content", list.transform);
-		view.m_content.AddComponent<GridLayoutGroup>();
+		view.m_content = Shell.UIObject("Content", list.transform, typeof(GridLayoutGroup));
 		view.m_decType = "dimsum_saucedec";
 		GameObject cell = view.m_itemPrefab = Shell.UIObject("Cell", null);
 		var itemCell = cell.AddComponent<ItemCell>();
 		itemCell.m_Bg = Shell.UIObject("Bg", cell.transform);
-		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform);
-		itemCell.m_Btn.AddComponent<Image>();
-		itemCell.m_Btn.AddComponent<DynamicAsset>();
-		Play(L, next);
+		itemCell.m_Btn = Shell.UIObject("Btn", cell.transform, typeof(Image), typeof(DynamicAsset));
+		Play(layer, next);
 
 		World.Run(1f);
 		Assert.Equal(AppConfigs.RootPath + "dimsum/3/dumpling4_5.png", layer.m_steamer.transform.Find("Dimsum0").GetComponent<DynamicAsset>().url);
@@ -424,29 +374,15 @@ public class DimsumTests
 	static DimsumEatLayer EatStep(out GameObject next)
 	{
 		var layer = Step<DimsumEatLayer>(out next);
-		GameObject L = layer.gameObject;
-		layer.m_steamer = Make("Steamer", null, -2.5f, 0);
+		layer.m_steamer = Shell.Obj("Steamer", null, new Vector3(-2.5f, 0));
 		for (int i = 0; i < 4; i++)
 		{
-			Make("Dimsum" + i, layer.m_steamer, -2.5f + 1 - 1.4f * (i % 2) - 0.2f * (i / 2), 0.5f - 0.5f * (i / 2), typeof(SpriteRenderer), typeof(DynamicAsset));
+			Shell.Sprite("Dimsum" + i, layer.m_steamer.transform, new Vector3(-2.5f + 1 - 1.4f * (i % 2) - 0.2f * (i / 2), 0.5f - 0.5f * (i / 2)));
 		}
 		layer.m_foods = new System.Collections.Generic.List<GameObject> { null, null, null, null };
-		layer.m_sauceCup = Make("SauceCup", null, 3, -1, typeof(BoxCollider2D), typeof(Container));
-		Get<BoxCollider2D>(layer.m_sauceCup).size = new Vector2(1.5f, 1.5f);
-		GameObject recipe = layer.m_recipy = Shell.UIObject("Recipe", Shell.Canvas.transform);
-		recipe.SetActive(false);
-		var effect = recipe.AddComponent<UIEffect>();
-		effect.autoShow = effect.showScreen = false;
-		effect.appearDirection = UIEffect.AppearDirection.Up;
-		effect.appearOffset = 10;
-		var card = recipe.AddComponent<RecipeLayer>();
-		card.m_btnNext = Shell.UIObject("Next", recipe.transform);
-		card.m_btnPhoto = Shell.UIObject("Photo", recipe.transform);
-		card.m_food = Shell.UIObject("Food", recipe.transform);
-		card.m_food.AddComponent<Image>();
-		card.m_foodFrame = Make("Frame", recipe, 0, 0, typeof(DynamicAsset));
-		card.m_mask = Shell.UIObject("Mask", recipe.transform);
-		layer.m_tapEat = Make("TapEat", L, 0, -3);
+		layer.m_sauceCup = Shell.Box(Shell.Obj("SauceCup", null, new Vector3(3, -1), typeof(Container)), 1.5f, 1.5f);
+		layer.m_recipy = Shell.Recipe().gameObject;
+		layer.m_tapEat = Shell.Obj("TapEat", layer.transform, new Vector3(0, -3));
 		layer.m_tapEat.SetActive(false);
 		return layer;
 	}
@@ -464,7 +400,7 @@ public class DimsumTests
 		GameObject next;
 		var layer = EatStep(out next);
 		GameDatas.Instance.m_sauceIndex = 2;
-		Play(layer.gameObject, next);
+		Play(layer, next);
 
 		World.Run(0.5f);
 		Assert.True(layer.m_tapEat.activeSelf);
@@ -501,7 +437,7 @@ public class DimsumTests
 		World.Fresh();
 		GameObject next;
 		var layer = EatStep(out next);
-		Play(layer.gameObject, next);
+		Play(layer, next);
 		World.Run(0.5f);
 		Vector3[] slots = layer.m_steamer.GetComponentsInChildren<SpriteDrag>().Select(d => d.transform.position).ToArray();
 		for (int i = 0; i < 4; i++)

@@ -53,14 +53,11 @@ public class ShopTests
 		view.SetActive(false);
 		view.AddComponent<ScrollRect>().vertical = false;
 		view.AddComponent<RewardManager>().m_lockSprite = Sprite.Create(new Texture2D(8, 8), new Rect(0, 0, 8, 8), Vector2.one * 0.5f);
-		GameObject content = Shell.UIObject("Content", view.transform);
-		content.AddComponent<GridLayoutGroup>();
+		GameObject content = Shell.UIObject("Content", view.transform, typeof(GridLayoutGroup));
 		GameObject cell = Shell.UIObject("Cell", null);
 		ItemCell item = cell.AddComponent<ItemCell>();
 		item.m_Bg = Shell.UIObject("Bg", cell.transform);
-		item.m_Btn = Shell.UIObject("Btn", cell.transform);
-		item.m_Btn.AddComponent<Image>();
-		item.m_Btn.AddComponent<DynamicAsset>();
+		item.m_Btn = Shell.UIObject("Btn", cell.transform, typeof(Image), typeof(DynamicAsset));
 		item.m_Lock = Shell.UIObject("LockMark", cell.transform);
 		item.m_Lock.SetActive(false);
 		if (held != null) held.transform.SetParent(cell.transform, false);
@@ -75,31 +72,13 @@ public class ShopTests
 		return scroll;
 	}
 
-	// The recipe card as an eat layer holds it (hidden above the screen until Next), with its share
-	// buttons wired to the card.
+	// The recipe card with the dishes' recipes, its mask's size and its share buttons wired to it.
 	static RecipeLayer Recipe(out GameObject share)
 	{
-		GameObject card = Shell.UIObject("Recipe", Shell.Canvas.transform);
-		card.SetActive(false);
-		UIEffect effect = card.AddComponent<UIEffect>();
-		effect.autoShow = false;
-		effect.showScreen = false;
-		effect.appearDirection = UIEffect.AppearDirection.Up;
-		effect.appearOffset = 10;
-		RecipeLayer recipe = card.AddComponent<RecipeLayer>();
+		RecipeLayer recipe = Shell.Recipe();
 		recipe.m_contentName = new[] { "springroll", "dimsum", "dumpling", "noodle", "cookie" };
-		recipe.m_btnNext = Shell.UIObject("Next", card.transform);
-		recipe.m_btnPhoto = Shell.UIObject("Photo", card.transform);
-		recipe.m_food = Shell.UIObject("Food", card.transform);
-		recipe.m_food.AddComponent<Image>();
-		recipe.m_foodFrame = Shell.UIObject("Frame", card.transform);
-		recipe.m_foodFrame.AddComponent<Image>();
-		recipe.m_foodFrame.AddComponent<DynamicAsset>();
-		recipe.m_mask = Shell.UIObject("Mask", card.transform);
 		((RectTransform)recipe.m_mask.transform).sizeDelta = new Vector2(400, 300);
-		recipe.m_photoMask = Shell.UIObject("Flash", card.transform).AddComponent<Image>();
-		recipe.m_photoMask.gameObject.SetActive(false);
-		share = Shell.UIObject("Share", card.transform);
+		share = Shell.UIObject("Share", recipe.transform);
 		EventTriggerListener.Get(Shell.UIObject("Facebook", share.transform)).OnClick += (go, data) => recipe.OnClickFB();
 		EventTriggerListener.Get(Shell.UIObject("Twitter", share.transform)).OnClick += (go, data) => recipe.OnClickTwitter();
 		EventTriggerListener.Get(Shell.UIObject("Email", share.transform)).OnClick += (go, data) => recipe.OnClickEmail();
