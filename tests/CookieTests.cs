@@ -158,15 +158,7 @@ public class CookieTests
 	[Fact]
 	public void CookieSceneShowsItsFirstLayerOnceEveryPreloadAnswered()
 	{
-		World.Fresh();
-		Shell.Build("CookieScene");
-		GameObject first = Shell.Layer("Mix"), second = Shell.Layer("Roll");
-		Shell.Controller<CookieScene>("ChooseScene", first, second);
-		Headless.Frame();
-		Assert.False(first.activeSelf);
-		World.Run(0.1f);
-		Assert.True(first.activeSelf);
-		Assert.False(second.activeSelf);
+		Shell.FirstLayerShowsAfterPreloads<CookieScene>("CookieScene");
 	}
 
 	// What both dough steps hold: the bowl, what pours into it, the sieve, the stirring tools, the bar.

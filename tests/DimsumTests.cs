@@ -34,16 +34,7 @@ public class DimsumTests
 	[Fact]
 	public void DimsumSceneShowsItsFirstLayerOnceEveryPreloadHasAnswered()
 	{
-		World.Fresh();
-		Shell.Build("DimSumScene");
-		GameObject first = Shell.Layer("First"), second = Shell.Layer("Second");
-		Shell.Controller<DimsumScene>("ChooseScene", first, second);
-
-		Headless.Frame();
-		Assert.False(first.activeSelf);
-		World.Run(0.1f);
-		Assert.True(first.activeSelf);
-		Assert.False(second.activeSelf);
+		Shell.FirstLayerShowsAfterPreloads<DimsumScene>("DimSumScene");
 		foreach (string path in new[] { "dimsum/1/color6_bottle2.png", "dimsum/1/wrapper0.png", "dimsum/3/dumpling6_5.png", "decoration/sauce/sauce_plate1.png" })
 		{
 			Assert.NotNull(ResManager.Instance.GetAsset(AppConfigs.RootPath + path, ResManager.AssetPath.StreamingAssets));

@@ -75,16 +75,7 @@ public class DumplingTests
 	[Fact]
 	public void DumplingScenePreloadsItsPicturesThenShowsTheFirstStep()
 	{
-		World.Fresh();
-		Shell.Build("DumplingScene");
-		GameObject first = Shell.Layer("ColorDough");
-		GameObject second = Shell.Layer("KneadDough");
-		Shell.Controller<DumplingScene>("ChooseScene", first, second);
-
-		Headless.Frame();
-		Assert.False(first.activeSelf);
-		Assert.True(Headless.RunUntil(() => first.activeSelf, 2f));
-		Assert.False(second.activeSelf);
+		Shell.FirstLayerShowsAfterPreloads<DumplingScene>("DumplingScene");
 		foreach (string path in new[] { "color/1/up.png", "color/2/flow5.png", "dough/dough/6.png", "tool/stick.png" })
 		{
 			Assert.NotNull(ResManager.Instance.GetAsset(Art(path), ResManager.AssetPath.StreamingAssets));

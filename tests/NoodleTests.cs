@@ -59,15 +59,7 @@ public class NoodleTests
 	[Fact]
 	public void NoodleSceneShowsItsFirstLayerOnceItsPreloadsAnswer()
 	{
-		GameObject first = Step("MakeNoodleLayer");
-		GameObject second = Shell.Layer("CookNoodleLayer");
-		Play(first, second);
-		Headless.Frame();
-
-		Assert.False(first.activeSelf);
-		World.Run(0.1f);
-		Assert.True(first.activeSelf);
-		Assert.False(second.activeSelf);
+		Shell.FirstLayerShowsAfterPreloads<NoodleScene>("NoodleScene");
 		Assert.False(World.Logged("failed"));
 		Assert.NotNull(ResManager.Instance.GetAsset("JALVETRO/noodles/dough/7.png", ResManager.AssetPath.StreamingAssets));
 	}

@@ -3,6 +3,7 @@ using System.Linq;
 using JALVETRO;
 using UnityEngine;
 using UnityEngine.UI;
+using Xunit;
 
 // The scene shell that the controllers and step layers look up, as a scene holds it: "/Canvas" with
 // "GameUILayer" (GameUIManager and its buttons) and "/GameLayer" with the scene's controller; and
@@ -51,6 +52,21 @@ static class Shell
 		controller.m_nextStepLayer = layers;
 		GameLayer.SetActive(true);
 		return controller;
+	}
+
+	// The scene's controller with two step layers in a fresh world: the first shows once every
+	// preload has answered, and the second stays hidden.
+	public static void FirstLayerShowsAfterPreloads<T>(string scene) where T : BasePageManager
+	{
+		World.Fresh();
+		Build(scene);
+		GameObject first = Layer("First"), second = Layer("Second");
+		Controller<T>("ChooseScene", first, second);
+		Headless.Frame();
+		Assert.False(first.activeSelf);
+		World.Run(0.1f);
+		Assert.True(first.activeSelf);
+		Assert.False(second.activeSelf);
 	}
 
 	public static GameObject Layer(string name)

@@ -68,13 +68,7 @@ public class SpringRollTests
 	[Fact]
 	public void SceneShowsItsFirstLayerOnceAllPreloadsAnswerEvenTwiceQueued()
 	{
-		GameObject next, first = Layer("MixFlour", out next);
-		Shell.Controller<SpringRollScene>("ChooseScene", first, next);
-		Headless.Frame();
-
-		Assert.False(first.activeSelf);
-		Assert.True(Shows(first, 1));
-		Assert.False(next.activeSelf);
+		Shell.FirstLayerShowsAfterPreloads<SpringRollScene>("SpringRollScene");
 		Assert.NotNull(ResManager.Instance.GetAsset(RP + "1springrolls/tools/baking_pan0.png", ResManager.AssetPath.StreamingAssets));
 	}
 
