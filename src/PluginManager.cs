@@ -176,6 +176,10 @@ public class PluginManager : MonoBehaviour, IAdsInterface, IIAPInterface, IInter
 		if (IsScreenAd(type) && m_screenAds > 0)
 		{
 			m_screenAds--;
+			if (m_screenAds == 0)
+			{
+				Time.timeScale = 1;
+			}
 		}
 		if (OnAdsWillRemoveHandler != null)
 		{

@@ -54,11 +54,15 @@ public class LaunchTests
 	public void LaunchLoadingAsksForAnInterstitialThenGoesHome()
 	{
 		World.Fresh();
+		Sdk.NativeSdk.adAvailable = true;
 		World.Load("LoadingPage");
 		new GameObject("LaunchLoading").AddComponent<LaunchLoading>();
 		Headless.Frame();
 
 		Assert.True(World.Logged("SDK: AdsManager.showAd(2722)"));
+		World.Run(0.2f);
+		Assert.Equal("LoadingPage", World.ActiveScene);
+		Sdk.NativeSdk.Report("OnAdsCollapsed", "{\"ad_type\":\"2722\"}");
 		World.Run(0.2f);
 		Assert.Equal("HomeScene", World.ActiveScene);
 		Assert.True(World.Logged("SDK: Analytics.setUserProperty(level, homescene)"));
