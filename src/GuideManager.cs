@@ -609,8 +609,10 @@ namespace JALVETRO
                 m_guidesListCommon.Add(name + index, guide);
             }
             guide.transform.position = pos;
+            guide.AddComponent<DynamicAsset>();
             var animation = guide.AddComponent<AnimationHelp>();
-            string[] tags = { "finger3_1", "finger3_2" };
+            string pathPre = AppConfigs.RootPath + "public/guide/";
+            string[] tags = { pathPre + "finger3_1.png", pathPre + "finger3_2.png" };
             // Frames toggled every 0.3 s; started from the sequence so it replays each loop.
             animation.SetDatas(tags, AnimationHelp.ResourceType.Resources, 0.3f);
 

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Linq;
 using JALVETRO;
 using UnityEngine;
@@ -374,6 +375,14 @@ public class NavigationTests
 		Transform click = guides.transform.Find("finger_click");
 		Assert.True(Near(new Vector3(-3, -2), click.position));
 		Assert.Equal("click", click.Find("circle").GetComponent<SpriteRenderer>().sprite.name);
+		var fingers = new List<string>();
+		for (int i = 0; i < 120; i++)
+		{
+			Headless.Frame();
+			string finger = click.GetComponent<SpriteRenderer>().sprite.name;
+			if (fingers.Count == 0 || fingers[fingers.Count - 1] != finger) fingers.Add(finger);
+		}
+		Assert.Equal(new[] { "finger3_1", "finger3_2" }, fingers);
 
 		MySceneManager.Instance.ReplaceScene("ChooseScene", 1f);
 		Headless.Frame();
