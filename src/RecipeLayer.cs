@@ -155,6 +155,7 @@ namespace JALVETRO
             else
             {
                 m_bytes = tex.EncodeToJPG();
+                System.IO.File.WriteAllBytes(m_tempPath, m_bytes);
                 Destroy(tex);
                 m_btnNext.SetActive(true);
                 m_btnPhoto.SetActive(true);

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Text.RegularExpressions;
 using JALVETRO;
 using Sdk;
 using UnityEngine;
@@ -332,6 +333,7 @@ public class ShopTests
 	public void EatLayerShowsTheDishRecipeWhosePhotoIsSavedAndSharedThenNextLeaves()
 	{
 		World.Fresh();
+		System.IO.File.Delete(Application.persistentDataPath + "/screenshot.png");
 		Shell.Build("SpringRollScene");
 		GameDatas.Instance.m_packageIndex = 0;
 		GameObject share;
@@ -357,13 +359,15 @@ public class ShopTests
 		World.Run(0.5f);
 		Assert.True(World.Logged("Play: camera"));
 		Assert.True(World.Logged("SDK: PermissionManager.requestPermission(1)"));
-		Assert.Matches("SDK: SharePlugin.saveImage\\(Chinese Food Maker, <(\\d+) bytes>, \\1\\)", string.Join("\n", World.Log));
+		Match saved = Regex.Match(string.Join("\n", World.Log), "SDK: SharePlugin.saveImage\\(Chinese Food Maker, <(\\d+) bytes>, \\1\\)");
+		Assert.True(saved.Success);
 		Assert.True(World.Logged("popAlertDialog(Saved succesfully.)"));
 		Assert.False(recipe.m_photoMask.gameObject.activeSelf);
 
 		foreach (Transform button in share.transform) World.Click(button.gameObject);
 		Headless.Frame();
 		string file = Application.persistentDataPath + "/screenshot.png)";
+		Assert.Equal(long.Parse(saved.Groups[1].Value), new System.IO.FileInfo(file.TrimEnd(')')).Length);
 		Assert.True(World.Logged("SDK: SharePlugin.shareToFacebook(, " + file));
 		Assert.Contains(World.Log, l => l.StartsWith("SDK: SharePlugin.shareToTwitter(") && l.EndsWith(file));
 		Assert.Contains(World.Log, l => l.StartsWith("SDK: SharePlugin.shareToEmail(") && l.EndsWith(file));

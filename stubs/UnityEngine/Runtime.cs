@@ -49,7 +49,7 @@ namespace UnityEngine
 		public static int targetFrameRate { get; set; }
 		public static string dataPath { get { return AppDomain.CurrentDomain.BaseDirectory; } }
 		public static string streamingAssetsPath { get { return System.IO.Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "StreamingAssets"); } }
-		public static string persistentDataPath { get { return System.IO.Path.Combine(System.IO.Path.GetTempPath(), "headless-player"); } }
+		public static string persistentDataPath { get { return System.IO.Directory.CreateDirectory(System.IO.Path.Combine(System.IO.Path.GetTempPath(), "headless-player")).FullName; } }
 		internal static void Reset() { targetFrameRate = -1; }
 		public static void OpenURL(string url) { Headless.Log("Open URL: " + url); }
 		public static void Quit() { Headless.Log("Application.Quit"); }
