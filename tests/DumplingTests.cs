@@ -327,6 +327,11 @@ public class DumplingTests
 			{
 				World.Tap(layer.m_wrapper.transform.position);
 				World.Run(0.3f);
+				if (i == 0 && filling == fillings[0])
+				{
+					World.Run(0.3f);
+					Assert.True(Vector3.Distance(new Vector3(1.2f, 1, 1), layer.m_wrapper.transform.localScale) < 0.01f);
+				}
 			}
 			World.Run(1f);
 		}

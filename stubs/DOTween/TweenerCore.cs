@@ -95,9 +95,15 @@ namespace DG.Tweening.Plugins
 			t.changeValue = e - s;
 		}
 
+		// A one-axis tween writes only its axis; the others keep what they hold now.
 		internal override Vector3 Evaluate(TweenerCore<Vector3, Vector3, VectorOptions> t, float position)
 		{
-			return Snap(t.startValue + t.changeValue * position, t.options.snapping);
+			Vector3 v = Snap(t.startValue + t.changeValue * position, t.options.snapping);
+			if (t.options.axis == Axis.All) return v;
+			Vector3 now = t.getter();
+			if (t.options.axis == Axis.X) now.x = v.x;
+			else now.y = v.y;
+			return now;
 		}
 	}
 
