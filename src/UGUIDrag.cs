@@ -155,7 +155,7 @@ namespace JALVETRO
 				m_startPos = transform.localPosition;
 			}
 			m_isDragging = true;
-			m_offset = transform.position - Camera.main.ScreenToWorldPoint(eventData.position);
+			m_offset = transform.position - Camera.main.ScreenToWorldPoint(eventData.pressPosition);
 			m_offset.z = 0;
 			Graphic graphic = GetComponent<Graphic>();
 			if (graphic)

@@ -19,7 +19,8 @@ public class ComponentPartsTests
 
 	static void PointerDown(GameObject go)
 	{
-		ExecuteEvents.Execute(go, new PointerEventData(null) { position = World.Screen(go.transform.position) }, ExecuteEvents.pointerDownHandler);
+		Vector2 at = World.Screen(go.transform.position);
+		ExecuteEvents.Execute(go, new PointerEventData(null) { position = at, pressPosition = at }, ExecuteEvents.pointerDownHandler);
 	}
 
 	// ---- AlertPopUp and PopUpManager ----

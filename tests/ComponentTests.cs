@@ -462,8 +462,9 @@ public class ComponentTests
 		GameObject item = DragItem(content);
 		Headless.Frame();
 
-		World.DragUI(item, new Vector3(0, 2, 0));
-		Assert.InRange(item.transform.position.y, 1.7f, 2f);
+		Vector3 start = item.transform.position;
+		World.DragUI(item, start + new Vector3(0, 2, 0));
+		Assert.Equal(2f, item.transform.position.y - start.y, 3);
 		Assert.Equal(Vector2.zero, content.anchoredPosition);
 
 		World.DragUI(item, item.transform.position + new Vector3(-3, 0, 0));
@@ -488,7 +489,7 @@ public class ComponentTests
 
 		World.DragUI(item, new Vector3(2, 0.5f, 0));
 		Vector3 dropped = item.transform.position;
-		Assert.InRange(dropped.x, 1.7f, 2f);
+		Assert.Equal(2f, dropped.x, 3);
 		World.Run(0.4f);
 		Assert.Equal(0, view.currentPage);
 		Assert.Equal(Vector2.zero, view.content.anchoredPosition);

@@ -108,7 +108,7 @@ static class World
 	// A UI click as the EventSystem hands it to the object under the pointer.
 	public static void Click(GameObject target)
 	{
-		var data = new PointerEventData(null) { position = Screen(target.transform.position) };
+		var data = new PointerEventData(null) { position = Screen(target.transform.position), pressPosition = Screen(target.transform.position) };
 		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerDownHandler);
 		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerUpHandler);
 		ExecuteEvents.Execute(target, data, ExecuteEvents.pointerClickHandler);
