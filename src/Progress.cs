@@ -134,9 +134,8 @@ namespace JALVETRO
 			m_percent = (int)percent;
 			m_bar.transform.localPosition = pos;
 			if(m_curSection < m_sectionPercent.Length){
-				// Only one section can be crossed per call; jumping from 10 to 60 marks no star,
-				// because 25 is no longer >= 60.
-				if( m_sectionPercent[m_curSection] >= m_percent && m_sectionPercent[m_curSection] <(m_percent + 1)){
+				// Every section reached is marked; jumping from 10 to 60 marks the stars for 25 and 50.
+				while(m_curSection < m_sectionPercent.Length && m_sectionPercent[m_curSection] <= m_percent){
 					m_curSection++;
 					AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_magic_effect);
 					GameObject go = new GameObject("star" + m_curSection);

@@ -194,4 +194,25 @@ public class ComponentPartsTests
 		Assert.False(audios.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal(new[] { 0, 2, 0, 5, -1 }, changes);
 	}
+
+	// ---- AnimationHelp, the collision tools, Progress ----
+
+	[Fact]
+	public void AManualBarMarksEverySectionItJumpsPast()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject bar = Shell.Progress();
+		Progress progress = bar.GetComponent<Progress>();
+		progress.type = Progress.ProgressType.Manual;
+		bar.SetActive(true);
+		var sections = new List<int>();
+		progress.onProgressSectionCallback = sections.Add;
+		progress.UpdateManualPercent(10);
+		progress.UpdateManualPercent(60);
+		Assert.Equal(new[] { 1, 2 }, sections);
+		progress.UpdateManualPercent(100);
+		Assert.Equal(new[] { 1, 2, 3 }, sections);
+		Assert.Equal(3, progress.m_check.transform.childCount);
+	}
 }
