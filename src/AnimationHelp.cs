@@ -117,7 +117,7 @@ public class AnimationHelp : MonoBehaviour {
 			if(m_isStart){
 
 				// A non-looping run ends one delay after the last frame is shown. When looping,
-				// loopFinishCallback fires and the modulo wraps back to frame 0.
+				// loopFinishCallback fires and the count starts again at frame 0.
 				if(m_count == (m_animationList.Count)){
 					if(!m_loop){
 						if(m_returnFirst){
@@ -135,7 +135,7 @@ public class AnimationHelp : MonoBehaviour {
 						if(loopFinishCallback!=null){
 							loopFinishCallback();
 						}
-						
+						m_count = 0;
 					}
 
 				}

@@ -198,6 +198,20 @@ public class ComponentPartsTests
 	// ---- AnimationHelp, the collision tools, Progress ----
 
 	[Fact]
+	public void ALoopingAnimationReportsTheEndOfEveryPass()
+	{
+		World.Fresh();
+		World.Load("StoryScene");
+		AnimationHelp lion = Shell.Sprite("Lion", null, Vector3.zero, typeof(AnimationHelp)).GetComponent<AnimationHelp>();
+		lion.SetDatas(new[] { "lion1.png", "lion2.png" }, AnimationHelp.ResourceType.Resources, 0.1f, false, true);
+		int passes = 0;
+		lion.loopFinishCallback = () => passes++;
+		lion.PlayAnimation();
+		World.Run(0.95f);
+		Assert.Equal(4, passes);
+	}
+
+	[Fact]
 	public void AManualBarMarksEverySectionItJumpsPast()
 	{
 		World.Fresh();
