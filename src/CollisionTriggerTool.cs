@@ -54,11 +54,10 @@ public class CollisionTriggerTool : MonoBehaviour {
 	protected void doOnToolHover(Collider2D[] hoverObjs)
     {
 		Collider2D[] hColliders = filterColliders (hoverObjs);
-		// OnToolHover runs before the empty check, even when no target matched.
-		OnToolHover (hColliders);
         if (hColliders.Length > 0)
         {
             isHovered = true;
+            OnToolHover (hColliders);
         }
         else {
             doOnToolHoverOut();
@@ -67,8 +66,8 @@ public class CollisionTriggerTool : MonoBehaviour {
 
     //碰撞触发
     protected virtual void OnToolHover(Collider2D[] hoverObjs) {
-		// Fires with this tool's own GameObject, not the collider it touched, whenever any targets
-		// are configured and a subscriber exists.
+		// Fires with this tool's own GameObject, not the collider it touched, when a target matched
+		// and a subscriber exists.
 		if (colliders != null && colliders.Length > 0 && m_onHoverCollisions != null)
         {
             m_onHoverCollisions(this.gameObject);

@@ -212,6 +212,28 @@ public class ComponentPartsTests
 	}
 
 	[Fact]
+	public void AUIToolHoversOnlyOverItsTargets()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject targets = new GameObject("Targets");
+		Shell.Box(Shell.Obj("Bowl", targets.transform, new Vector3(3, 0, 0)), 1, 1);
+		Shell.Box(Shell.Obj("Table", null, new Vector3(-3, 0, 0)), 1, 1);
+		GameObject spoon = Shell.UIObject("Spoon", Shell.Canvas.transform, typeof(UGUIDrag), typeof(CollisionTriggerTool));
+		CollisionTriggerTool tool = spoon.GetComponent<CollisionTriggerTool>();
+		tool.collidersContainer = targets.transform;
+		int hovers = 0, outs = 0;
+		tool.m_onHoverCollisions = go => hovers++;
+		tool.m_onHoverOutCollisions = go => outs++;
+		Headless.Frame();
+		World.DragUI(spoon, new Vector3(-3, 0, 0));
+		Assert.Equal(0, hovers);
+		World.DragUI(spoon, new Vector3(3, 0, 0), new Vector3(-3, 0, 0));
+		Assert.True(hovers > 0);
+		Assert.Equal(1, outs);
+	}
+
+	[Fact]
 	public void AManualBarMarksEverySectionItJumpsPast()
 	{
 		World.Fresh();
