@@ -195,9 +195,6 @@ public class CollisionSpriteTool : MonoBehaviour
     {
     }
    
-    /// <summary>
-    /// Sets m_isToolLocked to false, though nothing shown here ever sets it to true.
-    /// </summary>
     private void Unlocked(LockIcon lockIcon)
     {
         SetUnlocked();
@@ -214,6 +211,7 @@ public class CollisionSpriteTool : MonoBehaviour
     }
     public void SetLocked()
     {
+        m_isToolLocked = true;
         if (m_spriteDrag)
         {
             m_spriteDrag.enabled = false;
