@@ -188,9 +188,7 @@ namespace JALVETRO
 							okGo.AddComponent<Image>();
 							Image image = okGo.GetComponent<Image>();
 							image.sprite = Sprite.Create(okTexture,new Rect(0,0,okTexture.width,okTexture.height),Vector2.one*0.5f);
-							// The ok image is sized from m_checkTexture, not okTexture, so
-							// m_checkTexture must be assigned whenever m_okTexture is.
-							image.GetComponent<RectTransform>().sizeDelta = new Vector2(m_checkTexture.width,m_checkTexture.height);
+							image.GetComponent<RectTransform>().sizeDelta = new Vector2(okTexture.width,okTexture.height);
 							okGo.transform.SetParent(m_check.transform, false);
 							okGo.transform.position = m_bar.transform.position;
 							Sequence seq1 = DOTween.Sequence();
@@ -236,7 +234,7 @@ namespace JALVETRO
 			Debug.Log("========="+"StopUpdate"+"========");
 			if(m_type == ProgressType.Normal){
 				StopCoroutine("UpdatePercent");
-			}else if(m_type == ProgressType.BadTime){
+			}else if(m_type == ProgressType.BadTime || m_type == ProgressType.Manual){
 				// Tweens are paused by the ids set in UpdateBadPercent; any new tween id has to be
 				// added here too.
 				m_bar.transform.DOPause();
