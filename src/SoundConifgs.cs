@@ -15,7 +15,7 @@ namespace JALVETRO
         public static string GreateChoice()
         {
             string[] strs = { Vo_great, Vo_great_choice, Vo_fabulous, Vo_nice, Vo_talented, Vo_good, Vo_yummy, Vo_delicious };
-            int rang = Random.Range(0, 7);
+            int rang = Random.Range(0, strs.Length);
             return strs[rang];
         }
         /// <summary>
@@ -25,7 +25,7 @@ namespace JALVETRO
         public static string GoodJob()
         {
             string[] strs = { Vo_great, Vo_sweet, Vo_fabulous, Vo_nice, Vo_talented, Vo_good, Vo_yummy, Vo_delicious, Vo_good_job,Vo_beautiful,Vo_great_job };
-            int rang = Random.Range(0, 10);
+            int rang = Random.Range(0, strs.Length);
             return strs[rang];
         }
 
