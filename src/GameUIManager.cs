@@ -279,12 +279,14 @@ namespace JALVETRO
 						uiEffect.delayShow (0.3f);
 					} else {
 						uiEffect.disAppear ();
-						// The button is deactivated only once the disappear effect ends. A new
-						// handler is added on every hide call, and all of them run at the next
-						// effect end.
-						uiEffect.OnDisAppearEnd += delegate{
+						// The button is deactivated only once the disappear effect ends. Each
+						// handler runs once and then removes itself.
+						System.Action onEnd = null;
+						onEnd = delegate{
+							uiEffect.OnDisAppearEnd -= onEnd;
 							btnObj.SetActive (show);
 						};
+						uiEffect.OnDisAppearEnd += onEnd;
 					}
 				} else {
 					btnObj.SetActive (show);
