@@ -16,6 +16,7 @@ namespace JALVETRO
         // Use this for initialization
         void Start()
         {
+            m_volume = AudioManager.Instance.bgMusicVolume;
             showAds();
         }
 
@@ -62,8 +63,8 @@ namespace JALVETRO
 
         void OnAdsShowHander(AdType adType)
         {
-            // Music is muted while the ad is up. removeAdsView sets it back to m_volume, which is
-            // always 1 here.
+            // Music is muted while the ad is up. removeAdsView sets it back to m_volume, the volume
+            // taken at Start.
             AudioManager.Instance.bgMusicVolume = 0;
             m_adsShowed = true;
         }

@@ -16,7 +16,7 @@ namespace JALVETRO
         // Use this for initialization
         void Start()
         {
-          
+            m_volume = AudioManager.Instance.bgMusicVolume;
             showAds();
         }
 
@@ -87,7 +87,7 @@ namespace JALVETRO
 
         private void removeAdsView()
 		{
-			// m_volume is always 1, so music returns at full volume.
+			// Music returns to the volume it had when the helper started.
 			AudioManager.Instance.bgMusicVolume = m_volume;
 			Destroy(this.gameObject);
 		}
