@@ -134,9 +134,8 @@ namespace JALVETRO
 			m_percent = (int)percent;
 			m_bar.transform.localPosition = pos;
 			if(m_curSection < m_sectionPercent.Length){
-				// Only one section can be crossed per call; jumping from 10 to 60 marks no star,
-				// because 25 is no longer >= 60.
-				if( m_sectionPercent[m_curSection] >= m_percent && m_sectionPercent[m_curSection] <(m_percent + 1)){
+				// Every section reached is marked; jumping from 10 to 60 marks the stars for 25 and 50.
+				while(m_curSection < m_sectionPercent.Length && m_sectionPercent[m_curSection] <= m_percent){
 					m_curSection++;
 					AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_magic_effect);
 					GameObject go = new GameObject("star" + m_curSection);
@@ -189,9 +188,7 @@ namespace JALVETRO
 							okGo.AddComponent<Image>();
 							Image image = okGo.GetComponent<Image>();
 							image.sprite = Sprite.Create(okTexture,new Rect(0,0,okTexture.width,okTexture.height),Vector2.one*0.5f);
-							// The ok image is sized from m_checkTexture, not okTexture, so
-							// m_checkTexture must be assigned whenever m_okTexture is.
-							image.GetComponent<RectTransform>().sizeDelta = new Vector2(m_checkTexture.width,m_checkTexture.height);
+							image.GetComponent<RectTransform>().sizeDelta = new Vector2(okTexture.width,okTexture.height);
 							okGo.transform.SetParent(m_check.transform, false);
 							okGo.transform.position = m_bar.transform.position;
 							Sequence seq1 = DOTween.Sequence();
@@ -237,7 +234,7 @@ namespace JALVETRO
 			Debug.Log("========="+"StopUpdate"+"========");
 			if(m_type == ProgressType.Normal){
 				StopCoroutine("UpdatePercent");
-			}else if(m_type == ProgressType.BadTime){
+			}else if(m_type == ProgressType.BadTime || m_type == ProgressType.Manual){
 				// Tweens are paused by the ids set in UpdateBadPercent; any new tween id has to be
 				// added here too.
 				m_bar.transform.DOPause();

@@ -194,4 +194,74 @@ public class ComponentPartsTests
 		Assert.False(audios.GetComponent<AudioSource>().isPlaying);
 		Assert.Equal(new[] { 0, 2, 0, 5, -1 }, changes);
 	}
+
+	// ---- AnimationHelp, the collision tools, Progress ----
+
+	[Fact]
+	public void ALoopingAnimationReportsTheEndOfEveryPass()
+	{
+		World.Fresh();
+		World.Load("StoryScene");
+		AnimationHelp lion = Shell.Sprite("Lion", null, Vector3.zero, typeof(AnimationHelp)).GetComponent<AnimationHelp>();
+		lion.SetDatas(new[] { "lion1.png", "lion2.png" }, AnimationHelp.ResourceType.Resources, 0.1f, false, true);
+		int passes = 0;
+		lion.loopFinishCallback = () => passes++;
+		lion.PlayAnimation();
+		World.Run(0.95f);
+		Assert.Equal(4, passes);
+	}
+
+	[Fact]
+	public void AUIToolHoversOnlyOverItsTargets()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject targets = new GameObject("Targets");
+		Shell.Box(Shell.Obj("Bowl", targets.transform, new Vector3(3, 0, 0)), 1, 1);
+		Shell.Box(Shell.Obj("Table", null, new Vector3(-3, 0, 0)), 1, 1);
+		GameObject spoon = Shell.UIObject("Spoon", Shell.Canvas.transform, typeof(UGUIDrag), typeof(CollisionTriggerTool));
+		CollisionTriggerTool tool = spoon.GetComponent<CollisionTriggerTool>();
+		tool.collidersContainer = targets.transform;
+		int hovers = 0, outs = 0;
+		tool.m_onHoverCollisions = go => hovers++;
+		tool.m_onHoverOutCollisions = go => outs++;
+		Headless.Frame();
+		World.DragUI(spoon, new Vector3(-3, 0, 0));
+		Assert.Equal(0, hovers);
+		World.DragUI(spoon, new Vector3(3, 0, 0), new Vector3(-3, 0, 0));
+		Assert.True(hovers > 0);
+		Assert.Equal(1, outs);
+	}
+
+	[Fact]
+	public void ALockedSpriteToolSaysSoUntilUnlocked()
+	{
+		World.Fresh();
+		World.Load("ChooseScene");
+		CollisionSpriteTool tool = Shell.Tool("Spoon", null, Vector3.zero, 0, null).GetComponent<CollisionSpriteTool>();
+		Headless.Frame();
+		tool.SetLocked();
+		Assert.True(tool.Islocked());
+		tool.SetUnlocked();
+		Assert.False(tool.Islocked());
+	}
+
+	[Fact]
+	public void AManualBarMarksEverySectionItJumpsPast()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject bar = Shell.Progress();
+		Progress progress = bar.GetComponent<Progress>();
+		progress.type = Progress.ProgressType.Manual;
+		bar.SetActive(true);
+		var sections = new List<int>();
+		progress.onProgressSectionCallback = sections.Add;
+		progress.UpdateManualPercent(10);
+		progress.UpdateManualPercent(60);
+		Assert.Equal(new[] { 1, 2 }, sections);
+		progress.UpdateManualPercent(100);
+		Assert.Equal(new[] { 1, 2, 3 }, sections);
+		Assert.Equal(3, progress.m_check.transform.childCount);
+	}
 }
