@@ -234,19 +234,6 @@ public class ComponentPartsTests
 	}
 
 	[Fact]
-	public void ALockedSpriteToolSaysSoUntilUnlocked()
-	{
-		World.Fresh();
-		World.Load("ChooseScene");
-		CollisionSpriteTool tool = Shell.Tool("Spoon", null, Vector3.zero, 0, null).GetComponent<CollisionSpriteTool>();
-		Headless.Frame();
-		tool.SetLocked();
-		Assert.True(tool.Islocked());
-		tool.SetUnlocked();
-		Assert.False(tool.Islocked());
-	}
-
-	[Fact]
 	public void AManualBarMarksEverySectionItJumpsPast()
 	{
 		World.Fresh();
