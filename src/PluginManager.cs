@@ -34,6 +34,7 @@ public class PluginManager : MonoBehaviour, IAdsInterface, IIAPInterface, IInter
 
 	public event Action<AdType> OnAdsShowHandler;
 	public event Action<AdType> OnAdsWillRemoveHandler;
+	public event Action<AdType> OnAdsFailedHandler;
 	public Action<bool> OnInterstitialRewardAction;
 	public Action<bool, string> OnPermissionAction;
 
@@ -160,19 +161,24 @@ public class PluginManager : MonoBehaviour, IAdsInterface, IIAPInterface, IInter
 	public void OnAdsFailed(string message)
 	{
 		AdType type = AdTypeOf(message);
+		EndScreenAd(type);
 		if (type == AdType.AdTypeInterstitialAds && OnInterstitialRewardAction != null)
 		{
 			Action<bool> action = OnInterstitialRewardAction;
 			OnInterstitialRewardAction = null;
 			action(false);
 		}
+		if (OnAdsFailedHandler != null)
+		{
+			OnAdsFailedHandler(type);
+		}
 	}
 
 	public void OnAdsWillCollapse(string message) { }
 
-	public void OnAdsCollapsed(string message)
+	// A screen ad that closes or fails after it showed gives time back once no other is up.
+	private void EndScreenAd(AdType type)
 	{
-		AdType type = AdTypeOf(message);
 		if (IsScreenAd(type) && m_screenAds > 0)
 		{
 			m_screenAds--;
@@ -181,6 +187,12 @@ public class PluginManager : MonoBehaviour, IAdsInterface, IIAPInterface, IInter
 				Time.timeScale = 1;
 			}
 		}
+	}
+
+	public void OnAdsCollapsed(string message)
+	{
+		AdType type = AdTypeOf(message);
+		EndScreenAd(type);
 		if (OnAdsWillRemoveHandler != null)
 		{
 			OnAdsWillRemoveHandler(type);

@@ -49,11 +49,13 @@ namespace JALVETRO
         void OnEnable()
         {
             PluginManager.Instance.OnAdsShowHandler += this.OnAdsShowHander;
+            PluginManager.Instance.OnAdsFailedHandler += this.OnAdsFailedHandler;
         }
 
         void OnDisable()
         {
             PluginManager.Instance.OnAdsShowHandler -= this.OnAdsShowHander;
+            PluginManager.Instance.OnAdsFailedHandler -= this.OnAdsFailedHandler;
         }
 
 

@@ -322,6 +322,15 @@ public class ShopTests
 		icon = Scroll("dimsum_saucedec", selected, held).ItemsList[9].GetComponentInChildren<LockIcon>();
 		World.Click(icon.transform.parent.gameObject);
 		World.Run(0.1f);
+		Assert.Equal(0f, Time.timeScale);
+		NativeSdk.Report("OnAdsFailed", "{\"ad_type\":\"2724\"}");
+		World.Run(0.1f);
+		Assert.Null(Shell.Canvas.GetComponentInChildren<RewardAds>());
+		Assert.Equal(1f, AudioManager.Instance.bgMusicVolume);
+		Assert.Equal(1f, Time.timeScale);
+		Assert.True(icon.isLocked);
+		World.Click(icon.transform.parent.gameObject);
+		World.Run(0.1f);
 		NativeSdk.Report("OnRewarded", "{}");
 		World.Run(0.1f);
 		Assert.False(icon.isLocked);
