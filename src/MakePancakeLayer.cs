@@ -63,7 +63,7 @@ namespace JALVETRO
             m_stickTriggerMiddleTrans = m_stick.transform.Find("Triggle2");
 
             // These handlers stay subscribed after the step ends, except onFirstTouchMoved, which
-            // is removed at the 720 mark.
+            // is removed at the 720 mark; OnDestroy removes both.
             TouchManager.Instance.enabled = true;
             TouchManager.Instance.onFirstTouchMoved += OnTouchMoving;
             TouchManager.Instance.onFirstTouchEnded += OnTouchEnd;
@@ -75,6 +75,12 @@ namespace JALVETRO
         private void Update()
         {
 
+        }
+
+        private void OnDestroy()
+        {
+            TouchManager.Instance.onFirstTouchMoved -= OnTouchMoving;
+            TouchManager.Instance.onFirstTouchEnded -= OnTouchEnd;
         }
 
         public void OnDragBegin(SpriteDrag dragSprite)

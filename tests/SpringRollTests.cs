@@ -183,10 +183,10 @@ public class SpringRollTests
 		Assert.False(next.activeSelf);
 	}
 
-	[Fact]
-	public void MakePancakeScoopsPoursAndSpreadsTheBatterWithTheStick()
+	// The pancake step with its bowl, stove, spoon and stick, shown.
+	static MakePancakeLayer Pancake(out GameObject next)
 	{
-		GameObject next, layer = Layer("MakePancake", out next);
+		GameObject layer = Layer("MakePancake", out next);
 		Transform lt = layer.transform;
 		var make = layer.AddComponent<MakePancakeLayer>();
 		make.m_bg = Shell.Obj("Bg", lt, Vector3.zero);
@@ -210,6 +210,14 @@ public class SpringRollTests
 		Hide(make.m_bgTemp, make.m_whiteTrans, make.m_stick, make.m_smoke, make.m_stick.transform.Find("Batter").gameObject);
 		Play(layer, next);
 		World.Run(1);
+		return make;
+	}
+
+	[Fact]
+	public void MakePancakeScoopsPoursAndSpreadsTheBatterWithTheStick()
+	{
+		GameObject next;
+		MakePancakeLayer make = Pancake(out next);
 
 		World.Drag(V(-6, 2), P(make.m_bowl));
 		World.Run(2);
@@ -227,6 +235,16 @@ public class SpringRollTests
 		Assert.True(World.Logged("Play: talented"));
 		Assert.True(Shows(next, 10));
 		Assert.Equal(1f, make.m_pancake.GetComponent<SpriteRenderer>().color.a, 2);
+	}
+
+	[Fact]
+	public void MakePancakeLeftMidStepLeavesNoHandlerOnTheTouches()
+	{
+		GameObject next;
+		Pancake(out next);
+		World.Load("ChooseScene");
+		Stir(V(0, 0), 10);
+		Assert.Equal("ChooseScene", World.ActiveScene);
 	}
 
 	// A shelf under the canvas as the scene holds it; item is its prefab.
