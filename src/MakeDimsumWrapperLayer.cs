@@ -94,7 +94,7 @@ namespace JALVETRO
 								m_flavorBottle.transform.localEulerAngles = Vector3.zero;
 							};
 			m_flavorScrollView.GetComponent<DragItemScrollViewController>().m_onDragEnd += (go) => {
-								if (m_flavorBottle.activeSelf) {
+								if (m_flavorBottle.activeSelf && !m_isPour) {
 									m_accEnable = true;
 									m_flavorBottle.GetComponent<SpriteTouchEvent>().enabled = true;
 								}

@@ -82,12 +82,12 @@ public class DimsumTests
 		World.Run(seconds);
 	}
 
-	static void Tilt()
+	static void Tilt(float seconds = 6f)
 	{
 		Headless.acceleration = new Vector3(-0.5f, 0, 0);
 		Headless.Frame();
 		Headless.acceleration = Vector3.zero;
-		World.Run(6f);
+		World.Run(seconds);
 	}
 
 	[Fact]
@@ -143,7 +143,14 @@ public class DimsumTests
 		Assert.True(first.activeSelf);
 		Assert.Equal(slot, first.transform.position);
 		Assert.Equal(AppConfigs.RootPath + "dimsum/1/color5_bottle2.png", Get<DynamicAsset>(layer.m_flavorBottle).url);
+		// A bottle let go beside the machine while the pour runs goes back, and a tilt once the pour is
+		// over pours nothing.
+		Tilt(1f);
+		World.DragUI(first, slot + Vector3.up);
+		World.Run(5f);
+		Assert.Equal(slot, first.transform.position);
 		Tilt();
+		Assert.False(layer.m_flavorBottle.activeSelf);
 		Press(layer);
 		Assert.Equal(new[] { -1, 4, 0, 0 }, GameDatas.Instance.m_flavorsIndex);
 	}
