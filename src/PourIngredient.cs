@@ -83,7 +83,7 @@ namespace JALVETRO
             {
 				Vector3 endPos = target.transform.position + targetOffset;
 				// Four hops of height 1 spread over pourTime.
-				seq.Append(this.gameObject.transform.DOLocalJump(endPos, 1, 4, pourTime, false));
+				seq.Append(this.gameObject.transform.DOJump(endPos, 1, 4, pourTime, false));
             }
             else if(animationType == PourAnimationType.Circle)
             {
