@@ -122,6 +122,7 @@ namespace JALVETRO {
             foreach (var item in m_foods)
             {
                 item.gameObject.GetComponent<SpriteDrag>().BackPosition();
+                item.transform.localEulerAngles = Vector3.zero;
                 item.transform.Find("Sauce").gameObject.SetActive(true);
                 item.transform.Find("Sauce").GetComponent<SpriteRenderer>().color = new Color(1,1,1,0);
                 item.gameObject.SetActive(true);
