@@ -222,6 +222,7 @@ namespace JALVETRO
 						// ends.
 						m_isPour = false;
 						m_canDragBottle = true;
+						Destroy(particle);
 						GuideManager.Instance.ShowGuideTouch(m_machine.m_button.transform.position , true);
 						m_machine.machineEnable = true;
 					});
