@@ -44,6 +44,10 @@ namespace JALVETRO
 		{
 
 		}
+		void OnDestroy()
+		{
+			Destroy(m_maskMat);
+		}
 		public void OnButtonClick()
 		{
 			machineEnable = false;
