@@ -140,20 +140,19 @@ namespace JALVETRO
 			if(baseObj.flag == 0)
 			{
 				// Only one piece may be in the bowl at a time; a second one is sent back.
-				if(m_curWrapper)
+				if(m_curWrapper && m_curWrapper != go)
 				{
 					dragSprite.BackPosition();
 					return;
 				}
 
+				m_curWrapper = go;
 				go.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie0.png";
 				go.transform.DOMove(m_bowlTrigger.transform.position, 0.3f).OnComplete( ()=>
 					{
-						// The state changes only after the move ends, so a trigger during the 0.3
-						// s tween still sees flag 0 and is held back by the m_curWrapper check
-						// only once the tween is done.
+						// The flag changes only after the move ends; m_curWrapper is set before
+						// it, so a second dough dropped during the 0.3 s tween is sent back.
 						baseObj.flag = 1;
-						m_curWrapper = go;
 						GuideManager.Instance.ShowGuideTouch(m_curWrapper.transform.position);
 						m_step = 0;
 						m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
