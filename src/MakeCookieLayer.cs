@@ -55,11 +55,11 @@ namespace JALVETRO
 					BaseObject baseObj = obj.GetComponent<BaseObject>();
 					obj.enabled = true;
 					obj.canDrag = true;
-					// flag 1 is a piece already tapped in the bowl; if it returns from a drag it
-					// must show the finished image again, because OnDragBegin swapped it.
+					// flag 1 is a piece already in the bowl; if it returns from a drag it must show
+					// its tap stage again, because OnDragBegin swapped it.
 					if(baseObj.flag == 1)
 					{
-						obj.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie2.png";
+						obj.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie" + m_step + ".png";
 					}
 				};
 			}
