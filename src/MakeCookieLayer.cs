@@ -163,6 +163,7 @@ namespace JALVETRO
 			else if(baseObj.flag == 1)
 			{
 				baseObj.flag = -1;
+				go.GetComponent<SpriteTouchEvent>().enabled = false;
 				Vector3 platePos = m_plate.transform.position;
 				// Slot grid from the count: x = -0.9, 0, 0.9 by count%3, y = 0.4 then -0.25 by
 				// count/3. Count 4 gives (0, -0.25).
@@ -225,6 +226,7 @@ namespace JALVETRO
 				// example in OnDragActionTrigger.
 				Vector3 offset = new Vector3(-0.9f + 0.9f*(m_finishCount%3), 0.4f-0.65f*(m_finishCount/3));
 				m_curWrapper.transform.SetParent(m_plate.transform);
+				m_curWrapper.GetComponent<BaseObject>().flag = -1;
 				Sequence seq = DOTween.Sequence();
 				seq.AppendInterval(0.5f);
 				seq.AppendCallback(()=>
@@ -274,7 +276,10 @@ namespace JALVETRO
 				seq.AppendInterval(0.5f);
 				seq.AppendCallback(()=>
 					{
-						m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
+						if(m_curWrapper)
+						{
+							m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
+						}
 					});
 			}
 		}
