@@ -83,9 +83,8 @@ namespace JALVETRO
                     if (collider.bounds.Contains(args.touchedPos))
                     {
                         m_tempCount += deltaRota;
-                        // Finishing the temperature dial returns before its needle is redrawn, so
-                        // the needle stays one step short of the target, and the timer dial is not
-                        // checked on that event.
+                        // Finishing the dial stops the wind-up loop; the needle is still redrawn
+                        // onto the target and the timer dial is checked on the same event.
                         if (m_tempRotate - m_tempCount <= m_tempTargetRotate)
                         {
                             m_tempReady = true;
@@ -94,7 +93,6 @@ namespace JALVETRO
                             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Vo_good, 1f, 0.3f, true);
                             GuideManager.Instance.RemoveGuideArrow(0, GuideManager.Direction.right);
                             AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_ding);
-                            return;
                         }
                         else
                         {
@@ -116,9 +114,8 @@ namespace JALVETRO
                     if (collider.bounds.Contains(args.touchedPos))
                     {
                         m_timeCount += deltaRota;
-                        // Unlike the temperature dial, this falls through to the looping sound and
-                        // the redraw, so the needle lands on the target and the wind-up loop
-                        // restarts until the touch ends.
+                        // As for the temperature dial, the wind-up loop plays only while the dial
+                        // is short of its target, and the needle is redrawn either way.
                         if (m_timeRotate - m_timeCount <= m_timeTargetRotate)
                         {
                             AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_clock_wind_up);
@@ -128,7 +125,10 @@ namespace JALVETRO
 
                             m_timeReady = true;
                         }
-                        AudioManager.Instance.PlayMusic(SoundConifgs.Sound_clock_wind_up, 1f, true);
+                        else
+                        {
+                            AudioManager.Instance.PlayMusic(SoundConifgs.Sound_clock_wind_up, 1f, true);
+                        }
                         m_timePoint.transform.localRotation = Quaternion.Euler(0, 0, m_timeRotate - m_timeCount);
                         
                         break;
