@@ -445,10 +445,10 @@ namespace JALVETRO {
             // Six fast moves before the tool leaves the bowl or the drag ends spill the batter.
             // OnDragEnd and OnToolHoverOutCollision clear the count.
             if (m_fastCount >= 6) {
+                DOTween.Kill(m_bowl.transform, true);
                 m_bowl.transform.DOShakePosition(0.3f, 0.3f, 5, 1, false, true).SetLoops(3); ;
                 m_fastCount = 0;
                 AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_failure, 1.0f, 0, true);
-                DOTween.Kill(m_bowl.transform, true);
                 GameObject particle;
                 if (go.transform.parent.Find("batter_particle")) {
                     // This looks under transform.parent although the check above uses go's parent;
