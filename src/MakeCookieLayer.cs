@@ -55,11 +55,11 @@ namespace JALVETRO
 					BaseObject baseObj = obj.GetComponent<BaseObject>();
 					obj.enabled = true;
 					obj.canDrag = true;
-					// flag 1 is a piece already tapped in the bowl; if it returns from a drag it
-					// must show the finished image again, because OnDragBegin swapped it.
+					// flag 1 is a piece already in the bowl; if it returns from a drag it must show
+					// its tap stage again, because OnDragBegin swapped it.
 					if(baseObj.flag == 1)
 					{
-						obj.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie2.png";
+						obj.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie" + m_step + ".png";
 					}
 				};
 			}
@@ -140,20 +140,19 @@ namespace JALVETRO
 			if(baseObj.flag == 0)
 			{
 				// Only one piece may be in the bowl at a time; a second one is sent back.
-				if(m_curWrapper)
+				if(m_curWrapper && m_curWrapper != go)
 				{
 					dragSprite.BackPosition();
 					return;
 				}
 
+				m_curWrapper = go;
 				go.GetComponent<DynamicAsset>().url = AppConfigs.RootPath + "cookie/dough/cookie/" + (m_flavorIndex+1) + "/cookie0.png";
 				go.transform.DOMove(m_bowlTrigger.transform.position, 0.3f).OnComplete( ()=>
 					{
-						// The state changes only after the move ends, so a trigger during the 0.3
-						// s tween still sees flag 0 and is held back by the m_curWrapper check
-						// only once the tween is done.
+						// The flag changes only after the move ends; m_curWrapper is set before
+						// it, so a second dough dropped during the 0.3 s tween is sent back.
 						baseObj.flag = 1;
-						m_curWrapper = go;
 						GuideManager.Instance.ShowGuideTouch(m_curWrapper.transform.position);
 						m_step = 0;
 						m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
@@ -164,6 +163,7 @@ namespace JALVETRO
 			else if(baseObj.flag == 1)
 			{
 				baseObj.flag = -1;
+				go.GetComponent<SpriteTouchEvent>().enabled = false;
 				Vector3 platePos = m_plate.transform.position;
 				// Slot grid from the count: x = -0.9, 0, 0.9 by count%3, y = 0.4 then -0.25 by
 				// count/3. Count 4 gives (0, -0.25).
@@ -226,6 +226,7 @@ namespace JALVETRO
 				// example in OnDragActionTrigger.
 				Vector3 offset = new Vector3(-0.9f + 0.9f*(m_finishCount%3), 0.4f-0.65f*(m_finishCount/3));
 				m_curWrapper.transform.SetParent(m_plate.transform);
+				m_curWrapper.GetComponent<BaseObject>().flag = -1;
 				Sequence seq = DOTween.Sequence();
 				seq.AppendInterval(0.5f);
 				seq.AppendCallback(()=>
@@ -275,7 +276,10 @@ namespace JALVETRO
 				seq.AppendInterval(0.5f);
 				seq.AppendCallback(()=>
 					{
-						m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
+						if(m_curWrapper)
+						{
+							m_curWrapper.GetComponent<SpriteTouchEvent>().enabled = true;
+						}
 					});
 			}
 		}
