@@ -13,10 +13,10 @@ namespace JALVETRO
     {
         public Image mask;
         /// <summary>
-        /// Hides the base Awake, so the field values set here replace the inspector ones before
-        /// positions are computed.
+        /// The field values set here replace the inspector ones before the base computes the
+        /// positions.
         /// </summary>
-        void Awake()
+        protected override void Awake()
         {
             autoShow = false;
             disAppearAffterEffect = false;
@@ -25,6 +25,7 @@ namespace JALVETRO
             targetType = TargetType.CURRENT;
             appearOffset = 9;
             tweenTime = 0.8f;
+            base.Awake();
         }
         protected override void Start()
         {
@@ -43,8 +44,7 @@ namespace JALVETRO
             {
                 mask.DOFade(0.5f, 0.25f);
             }
-            // Moves in local space to targetPos, which the base computed from world positions.
-            effectTarget.DOLocalMove(targetPos, tweenTime).SetEase(Ease.OutBack).OnComplete(() =>
+            effectTarget.DOMove(targetPos, tweenTime).SetEase(Ease.OutBack).OnComplete(() =>
             {
                 showEnd();
             });

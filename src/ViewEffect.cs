@@ -199,7 +199,7 @@ namespace JALVETRO
         public bool destoryAffterDisappear;
 
         bool inited;
-        void Awake()
+        protected virtual void Awake()
         {
             // Guards against recomputing positions once they have been taken from the starting
             // layout.

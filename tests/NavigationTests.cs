@@ -390,6 +390,23 @@ public class NavigationTests
 		Assert.Equal("NoodleScene", World.ActiveScene);
 	}
 
+	[Fact]
+	public void AnAlertShowsWhereItSitsOnTheCanvasAndShrinksAwayWhenClosed()
+	{
+		World.Fresh();
+		Shell.Build("HomeScene");
+		GameObject alert = Shell.UIObject("Alert", Shell.Canvas.transform);
+		alert.transform.localPosition = new Vector3(100, 200);
+		GameObject close = Shell.UIObject("ButtonClose", Shell.UIObject("Content", alert.transform).transform);
+		alert.AddComponent<ViewEffect>();
+		alert.AddComponent<AlertPopUp>();
+		World.Run(1f);
+		Assert.True(Near(new Vector3(1, 2), alert.transform.position));
+		World.Click(close);
+		World.Run(0.5f);
+		Assert.True(alert == null);
+	}
+
 	static void TransitionSceneHolds(Scene scene, LoadSceneMode mode)
 	{
 		if (scene.name == "TransitionScene") new GameObject("Transition").AddComponent<TransitionSceneManager>();
