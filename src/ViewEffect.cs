@@ -393,14 +393,14 @@ namespace JALVETRO
             }
         }
 
-        /// <summary>
-        /// An overload with a parameter, not an override; the parameterless disAppear called by
-        /// delayDisAppear runs the base version here.
-        /// </summary>
+        public override void disAppear()
+        {
+            disAppear(true);
+        }
+
         public void disAppear(bool animation = true)
         {
-            // Always returns to the appear point; disAppearType is not consulted.
-            Vector3 disAppearPos = m_appearPos;
+            Vector3 disAppearPos = getDisAppearPosition(m_appearPos, m_targetPos);
 
             
             if (animation)

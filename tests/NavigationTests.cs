@@ -449,9 +449,13 @@ public class NavigationTests
 		World.Load("ChooseScene");
 		int replaced = 0;
 		Messenger.AddListener(MySceneManager.EVENT_REPLACE_SCENE, () => replaced++);
+		GameObject panel = new GameObject("Panel");
+		panel.AddComponent<UIEffect>().tweenTimeDisappear = 0.3f;
+		Headless.Frame();
 		MySceneManager.Instance.replaceSceneNoAds("CookieScene", true, 0.5f);
 		World.Run(0.5f);
 		Assert.Equal(1, replaced);
+		Assert.False(panel.activeSelf);
 		var overlay = Object.FindObjectOfType<LoadingScene>();
 		Assert.Equal(0f, overlay.group.alpha);
 		World.Run(1.1f);
