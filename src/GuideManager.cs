@@ -92,7 +92,8 @@ namespace JALVETRO
             }else{
                  string pathPre = AppConfigs.RootPath + "public/guide/";
                    LoadTexute(pathPre, path , ()=>{
-                        guide.GetComponent<SpriteRenderer>().sprite = cacheSprite[path];
+                        if (guide != null)
+                            guide.GetComponent<SpriteRenderer>().sprite = cacheSprite[path];
                    });
             }
         }
@@ -148,8 +149,7 @@ namespace JALVETRO
 
         /// <summary>
         /// Counts by substring, so "display" also matches any key that merely contains it; the
-        /// count becomes the next index suffix, and a removed middle index can make the new key
-        /// collide with a live one.
+        /// count, moved past any index still live, becomes the next index suffix.
         /// </summary>
         private int GetGuideCount(string name)
         {
@@ -161,6 +161,7 @@ namespace JALVETRO
                     count++;
                 }
             }
+            while (m_guidesListCommon.ContainsKey(name + count)) count++;
             return count;
         }
 
@@ -375,7 +376,8 @@ namespace JALVETRO
             guide.transform.SetParent(transform, false);
             if (direction == Direction.left)
             {
-                // Left and up use the source images; right and down reuse them flipped on X.
+                // Left and up use the source images; right reuses it flipped on X, and down flipped
+                // on X and turned half round, which is flipped on Y.
                 CheckTexture(guide, "arrow1");
             }
             else if (direction == Direction.right)
@@ -391,6 +393,7 @@ namespace JALVETRO
             {
                 CheckTexture(guide, "arrow2");
                 guide.GetComponent<SpriteRenderer>().flipX = true;
+                guide.transform.eulerAngles = new Vector3(0, 0, 180);
             }
             if (clean)
             {

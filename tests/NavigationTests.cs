@@ -383,6 +383,15 @@ public class NavigationTests
 			if (fingers.Count == 0 || fingers[fingers.Count - 1] != finger) fingers.Add(finger);
 		}
 		Assert.Equal(new[] { "finger3_1", "finger3_2" }, fingers);
+		guides.ShowGuideArrow(new Vector3(1, 1), GuideManager.Direction.down);
+		Transform down = guides.transform.Find("arrow_down");
+		Assert.True(down.TransformPoint(Vector3.up).y < down.position.y);
+		guides.ShowGuideDisplay("arrow1", new Vector3(1, 0), false);
+		guides.ShowGuideDisplay("arrow1", new Vector3(2, 0), false);
+		guides.RemoveGuideDisplay(0);
+		guides.ShowGuideDisplay("arrow1", new Vector3(3, 0), false);
+		Headless.Frame();
+		Assert.Equal(3, guides.transform.Cast<Transform>().Count(t => t.name == "display"));
 
 		MySceneManager.Instance.ReplaceScene("ChooseScene", 1f);
 		Headless.Frame();
