@@ -383,11 +383,37 @@ public class NavigationTests
 			if (fingers.Count == 0 || fingers[fingers.Count - 1] != finger) fingers.Add(finger);
 		}
 		Assert.Equal(new[] { "finger3_1", "finger3_2" }, fingers);
+		guides.ShowGuideArrow(new Vector3(1, 1), GuideManager.Direction.down);
+		Transform down = guides.transform.Find("arrow_down");
+		Assert.True(down.TransformPoint(Vector3.up).y < down.position.y);
+		guides.ShowGuideDisplay("arrow1", new Vector3(1, 0), false);
+		guides.ShowGuideDisplay("arrow1", new Vector3(2, 0), false);
+		guides.RemoveGuideDisplay(0);
+		guides.ShowGuideDisplay("arrow1", new Vector3(3, 0), false);
+		Headless.Frame();
+		Assert.Equal(3, guides.transform.Cast<Transform>().Count(t => t.name == "display"));
 
 		MySceneManager.Instance.ReplaceScene("ChooseScene", 1f);
 		Headless.Frame();
 		Assert.Equal(0, guides.transform.childCount);
 		Assert.Equal("NoodleScene", World.ActiveScene);
+	}
+
+	[Fact]
+	public void AnAlertShowsWhereItSitsOnTheCanvasAndShrinksAwayWhenClosed()
+	{
+		World.Fresh();
+		Shell.Build("HomeScene");
+		GameObject alert = Shell.UIObject("Alert", Shell.Canvas.transform);
+		alert.transform.localPosition = new Vector3(100, 200);
+		GameObject close = Shell.UIObject("ButtonClose", Shell.UIObject("Content", alert.transform).transform);
+		alert.AddComponent<ViewEffect>();
+		alert.AddComponent<AlertPopUp>();
+		World.Run(1f);
+		Assert.True(Near(new Vector3(1, 2), alert.transform.position));
+		World.Click(close);
+		World.Run(0.5f);
+		Assert.True(alert == null);
 	}
 
 	static void TransitionSceneHolds(Scene scene, LoadSceneMode mode)
@@ -432,9 +458,13 @@ public class NavigationTests
 		World.Load("ChooseScene");
 		int replaced = 0;
 		Messenger.AddListener(MySceneManager.EVENT_REPLACE_SCENE, () => replaced++);
+		GameObject panel = new GameObject("Panel");
+		panel.AddComponent<UIEffect>().tweenTimeDisappear = 0.3f;
+		Headless.Frame();
 		MySceneManager.Instance.replaceSceneNoAds("CookieScene", true, 0.5f);
 		World.Run(0.5f);
 		Assert.Equal(1, replaced);
+		Assert.False(panel.activeSelf);
 		var overlay = Object.FindObjectOfType<LoadingScene>();
 		Assert.Equal(0f, overlay.group.alpha);
 		World.Run(1.1f);
