@@ -229,7 +229,11 @@ namespace JALVETRO {
 			// While another pour or egg crack is running, a second tool is sent back to its start
 			// position, so its callbacks never overlap the running pour.
 			if( PourIngredient.isPouring || CrackEgg.isCracking){
-				dragSprite.BackPosition();
+				// A drop over several of the pan's colliders comes here once for each; the tool
+				// whose pour the first one started keeps it and is not sent back.
+				if( dragSprite.GetComponent<PourIngredient>().onPourFinish == null ){
+					dragSprite.BackPosition();
+				}
 				return;
 			}
 			GameObject go = dragSprite.gameObject;
@@ -276,8 +280,7 @@ namespace JALVETRO {
 				pour.onPourFinish= () => {
 					particle.GetComponent<Particle2DSystem>().Stop(false);
 					// Salt, pepper and soy share this counter, and seasoning ends on the third
-					// finished pour. Pouring one of them twice also counts, so two pours of the
-					// same bottle plus one other reach 3 as well.
+					// finished pour, one for each bottle.
 					m_addCount++;
 					if( m_addCount == 3 ){
 						FinishAddIngredient(4);

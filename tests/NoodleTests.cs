@@ -347,18 +347,22 @@ public class NoodleTests
 		Assert.Equal(10, foods.Count(f => f.StartsWith("JALVETRO/noodles/dec/vegetable/1_")));
 		Assert.True(fry.m_soy.activeSelf);
 
-		World.Drag(fry.m_salt.transform.position, edge);
+		// Flicked onto a piece in the pan, the salt pours once; taken up again after, it pours no more.
+		Transform piece = fry.m_pan.GetComponent<Container>().foodRoot.transform.Cast<Transform>().First(t => t.GetComponent<CircleCollider2D>());
+		World.Drag(fry.m_salt.transform.position, piece.position, 1);
 		World.Run(1f);
 		// Dropped while the salt pours, the pepper goes back where it was taken.
 		World.Drag(fry.m_pepper.transform.position, edge);
 		Assert.Equal(new Vector3(6, 0, 0), fry.m_pepper.transform.position);
 		World.Run(4f);
+		World.Drag(fry.m_salt.transform.position, edge);
 		foreach (GameObject seasoning in new[] { fry.m_pepper, fry.m_soy })
 		{
 			World.Drag(seasoning.transform.position, edge);
 			World.Run(5f);
 		}
 		Assert.True(fry.m_spoon.activeSelf);
+		Assert.Equal(1, World.Count("Play: salt_shaker"));
 		World.Run(1.5f);
 
 		// Stirring: the spoon held and moved about in the pan.
