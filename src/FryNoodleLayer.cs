@@ -153,8 +153,8 @@ namespace JALVETRO {
 				m_gameUI.ShowButton("Btn_Next", false);
 				m_gameUI.ShowButton("Btn_Reset", false);
 
-				// Reset destroys every piece placed for the current type, but the list still holds
-				// the destroyed entries and m_insertCount is not cleared.
+				// Reset destroys every piece placed for the current type, though the list still
+				// holds the destroyed entries, and clears the choice count so Next shows again.
 				if( m_insertType == 0 ){
 					foreach(GameObject go1 in m_meatList){
 						GameObject.Destroy(go1);
@@ -165,6 +165,7 @@ namespace JALVETRO {
 						GameObject.Destroy(go1);
 					}
 				}
+				m_insertCount = 0;
 				break;
 			}
 		}
