@@ -175,6 +175,8 @@ namespace JALVETRO
 			// open.
 			if(m_buttonReady)
 			{
+				m_buttonReady = false;
+				m_buttonCount = 0;
 				SetFrameTouchEnable (false);
 				AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_clock_wind_up);
 				ShowFrame ( false);
