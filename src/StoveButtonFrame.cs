@@ -86,9 +86,6 @@ namespace JALVETRO
 						
 						break;
 					}
-					// Only the first collider in the array is tested, because the loop breaks
-					// after one pass whether or not it hit.
-					break;
 				}
 				
 			}			
