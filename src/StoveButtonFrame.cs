@@ -53,6 +53,12 @@ namespace JALVETRO
 		void Update ()
 		{
 		}
+
+		void OnDestroy ()
+		{
+			// The touch manager outlives the scene, so a frame left before its round ends lets go here.
+			SetFrameTouchEnable (false);
+		}
 		
 		void OnTouchMoved (TouchEventArgs args)
 		{

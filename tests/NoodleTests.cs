@@ -248,6 +248,25 @@ public class NoodleTests
 		Assert.True(cook.m_stove.GetComponent<Stove>().m_fire.activeSelf);
 	}
 
+	// Left for the choice of dishes before the stove is lit, the dial frame no longer answers a
+	// rub where it stood.
+	[Fact]
+	public void CookNoodleLeftBeforeTheDialIsTurnedLeavesNoDialBehind()
+	{
+		GameObject layer = Step("CookNoodleLayer");
+		CookNoodleLayer cook = Cook(layer);
+		Play(layer);
+		HeatUp(cook);
+
+		World.Click(Shell.Button(GameUIManager.sHome));
+		Headless.Frame();
+		World.Click(ConfirmPopUpController.Instance.curDialog.btnYES.gameObject);
+		Assert.True(Headless.RunUntil(() => World.ActiveScene == "ChooseScene", 3f));
+		Dial(44);
+		World.Run(1f);
+		Assert.False(World.Logged("Play: fire_loop"));
+	}
+
 	// Step 3: the pot drained through the sieve into the bowl.
 	[Fact]
 	public void FishNoodleDrainsThePotThroughTheSieve()
