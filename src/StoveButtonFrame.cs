@@ -53,6 +53,12 @@ namespace JALVETRO
 		void Update ()
 		{
 		}
+
+		void OnDestroy ()
+		{
+			// The touch manager outlives the scene, so a frame left before its round ends lets go here.
+			SetFrameTouchEnable (false);
+		}
 		
 		void OnTouchMoved (TouchEventArgs args)
 		{
@@ -67,6 +73,8 @@ namespace JALVETRO
 					{
 						m_buttonCount += count;	
 
+						AudioManager.Instance.PlayMusic ( SoundConifgs.Sound_clock_wind_up,1f,true );
+
 						if( m_buttonRotate - m_buttonCount <= m_buttonTargetRotate )
 						{
 							m_buttonReady = true;
@@ -79,16 +87,11 @@ namespace JALVETRO
 
 						}
 
-						AudioManager.Instance.PlayMusic ( SoundConifgs.Sound_clock_wind_up,1f,true );
-
 						m_buttonPoint.transform.localRotation = Quaternion.Euler (0f , 0f , m_buttonRotate - m_buttonCount);	
 
 						
 						break;
 					}
-					// Only the first collider in the array is tested, because the loop breaks
-					// after one pass whether or not it hit.
-					break;
 				}
 				
 			}			
@@ -175,6 +178,8 @@ namespace JALVETRO
 			// open.
 			if(m_buttonReady)
 			{
+				m_buttonReady = false;
+				m_buttonCount = 0;
 				SetFrameTouchEnable (false);
 				AudioManager.Instance.StopMusicByPath(SoundConifgs.Sound_clock_wind_up);
 				ShowFrame ( false);
