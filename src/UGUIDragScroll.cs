@@ -65,9 +65,9 @@ namespace JALVETRO {
                     float angleX = -Mathf.Atan2(eventData.pressPosition.y - eventData.position.y, eventData.pressPosition.x - eventData.position.x) * 180 / Mathf.PI;
                     // For a vertical list, the accepted bands are within 60 degrees of horizontal,
                     // so mostly sideways motion drags the item.
-                    if (eventData.delta.x > tolerance && (angleX < 60 || angleX > 120)) {
+                    if (eventData.delta.x > tolerance && (angleX > 120 || angleX < -120)) {
                         return true;
-                    } else if (eventData.delta.x < -tolerance && (angleX > -60 || angleX < -120)) {
+                    } else if (eventData.delta.x < -tolerance && angleX > -60 && angleX < 60) {
                         return true;
                     } else if (eventData.delta.y == 0) {
                         if (eventData.delta.magnitude > tolerance) {
@@ -95,9 +95,9 @@ namespace JALVETRO {
                     }
                 } else if (m_pageView.vertical) {
                     float angleX = -Mathf.Atan2(eventData.pressPosition.y - eventData.position.y, eventData.pressPosition.x - eventData.position.x) * 180 / Mathf.PI;
-                    if (eventData.delta.x > tolerance && (angleX < 60 || angleX > 120)) {
+                    if (eventData.delta.x > tolerance && (angleX > 120 || angleX < -120)) {
                         return true;
-                    } else if (eventData.delta.x < -tolerance && (angleX > -60 || angleX < -120)) {
+                    } else if (eventData.delta.x < -tolerance && angleX > -60 && angleX < 60) {
                         return true;
                     } else if (eventData.delta.y == 0) {
                         if (eventData.delta.magnitude > tolerance) {

@@ -495,7 +495,7 @@ public class ComponentTests
 		Assert.Equal(Vector2.zero, view.content.anchoredPosition);
 
 		Vector3 slot = item.transform.localPosition;
-		World.DragUI(item, dropped + new Vector3(0, 2, 0));
+		World.DragUI(item, dropped + new Vector3(0, 2.6f, 0), dropped + new Vector3(-1.5f, 2.9f, 0));
 		Assert.Equal(slot, item.transform.localPosition);
 		World.Run(0.4f);
 		Assert.Equal(1, view.currentPage);
