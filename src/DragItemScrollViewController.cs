@@ -110,7 +110,7 @@ namespace JALVETRO {
                     // 1 at x = 210.
                     pos = new Vector2(m_spacing.x + (m_cellSize.x * (i + 1)), -m_spacing.y - m_cellSize.y / 2);
                 } else {
-                    pos = new Vector2(-m_spacing.x - m_cellSize.x / 2, m_spacing.y + (m_cellSize.y * (i + 1)));
+                    pos = new Vector2(m_spacing.x + m_cellSize.x / 2, -m_spacing.y - (m_cellSize.y * (i + 1)));
                 }
                 GameObject item = GameObject.Instantiate(m_prefab);
                 item.name = "Image" + i;
@@ -155,6 +155,10 @@ namespace JALVETRO {
             //content size, for ScrollView
             float width = (m_cellSize.x + m_spacing.x) * m_cellCount;
             float height = m_spacing.y * 2 + m_cellSize.y;
+            if (!this.gameObject.GetComponent<ScrollRect>().horizontal) {
+                width = m_spacing.x * 2 + m_cellSize.x;
+                height = (m_cellSize.y + m_spacing.y) * m_cellCount;
+            }
             m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
             m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);            
             Vector2 mainScreenSize = UnityHelp.GetMainCameraSize();

@@ -473,6 +473,46 @@ public class ComponentTests
 	}
 
 	[Fact]
+	public void AVerticalItemListStacksItsItemsDownTheContentAndADragAlongItScrollsTheList()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject list = Shell.UIObject("List", Shell.Canvas.transform);
+		list.SetActive(false);
+		ScrollRect scroll = list.AddComponent<ScrollRect>();
+		scroll.horizontal = false;
+		var content = (RectTransform)Shell.UIObject("Content", list.transform).transform;
+		content.pivot = new Vector2(0, 1);
+		scroll.content = content;
+		var view = list.AddComponent<DragItemScrollViewController>();
+		view.m_prefab = DragItem(Shell.Prefabs());
+		foreach (System.Type t in new[] { typeof(DynamicAsset), typeof(BaseObject), typeof(DragTool) }) view.m_prefab.AddComponent(t);
+		view.m_actionTarget = new GameObject("Target");
+		view.m_cellSize = new Vector2(150, 150);
+		view.m_spacing = new Vector2(10, 10);
+		view.m_content = content.gameObject;
+		view.m_decType = "candy";
+		view.m_autoLoad = true;
+		list.SetActive(true);
+		World.Run(6.5f);
+
+		Assert.Equal(12 * 160f, content.rect.height);
+		Rect area = content.rect;
+		Assert.All(view.GetItemList(), item =>
+		{
+			Assert.InRange(item.transform.localPosition.x, area.xMin, area.xMax);
+			Assert.InRange(item.transform.localPosition.y, area.yMin, area.yMax);
+		});
+
+		GameObject first = view.GetItem(0);
+		Vector3 slot = first.transform.localPosition, from = first.transform.position;
+		float top = content.anchoredPosition.y;
+		World.DragUI(first, from + new Vector3(0, -3, 0), from + new Vector3(1.5f, -3.2f, 0));
+		Assert.Equal(slot, first.transform.localPosition);
+		Assert.Equal(-320f, content.anchoredPosition.y - top, 0);
+	}
+
+	[Fact]
 	public void AVerticalPageViewTurnsThePageOnADragAlongItAndSnapsBackAfterAnItemDrag()
 	{
 		World.Fresh();
