@@ -46,7 +46,7 @@ namespace JALVETRO
         int m_juiceCount;
         int m_flavorIndex = -1;
         int m_strawIndex = -1;
-        int m_cupIndex;
+        int m_cupIndex = -1;
         Vector3 m_stickPosition;
         bool m_drinkEnable = false;
         GameObject m_curentJuice;

@@ -34,7 +34,10 @@ namespace JALVETRO
         // Use this for initialization
         void Start()
         {
-            UpdateCup();
+            if (m_cupIndex >= 0)
+            {
+                UpdateCup();
+            }
         }
 
         // Update is called once per frame

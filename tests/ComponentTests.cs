@@ -176,8 +176,14 @@ public class ComponentTests
 		GameObject prefab = Cell();
 
 		GameObject drink = new GameObject("Drink");
-		drink.transform.SetParent(layer.transform, false);
 		Drink food = drink.AddComponent<Drink>();
+		food.m_cup = Sprite("Cup", drink.transform, Vector3.zero).AddComponent<UICup>();
+		food.m_cup.m_cupPath = "cup/cup";
+		food.m_cup.m_body = Sprite("Body", food.m_cup.transform, Vector3.zero);
+		food.m_cup.m_body.AddComponent<DynamicAsset>();
+		food.m_cup.m_bodyFront = Sprite("Front", food.m_cup.transform, Vector3.zero);
+		food.m_cup.m_bodyFront.AddComponent<DynamicAsset>();
+		food.m_cup.m_cupFrontSuf = "_f";
 		food.m_juice = Sprite("Juice", drink.transform, Vector3.zero);
 		food.m_top = Sprite("Top", drink.transform, Vector3.zero);
 		GameObject shape = new GameObject("Shape");
@@ -220,6 +226,9 @@ public class ComponentTests
 	{
 		BuildDecorate();
 		Assert.True(Shell.Button(GameUIManager.sNext).activeSelf);
+		UICup cup = s_decorate.m_food.GetComponent<Drink>().m_cup;
+		Assert.Equal("cup/cup1.png", cup.m_body.GetComponent<DynamicAsset>().url);
+		Assert.Equal("cup/cup1_f.png", cup.m_bodyFront.GetComponent<DynamicAsset>().url);
 
 		Pick(s_decorate.m_typeScrollView, 0);
 		Assert.Equal(12, s_decorate.m_decorateionScrollView.transform.Find("Content").childCount);
