@@ -111,7 +111,7 @@ namespace JALVETRO
             {
                 return;
             }
-            m_straw.GetComponent<DynamicAsset>().url = m_pathStrawPre + (index + 1) + ".png";
+            m_straw.GetComponent<DynamicAsset>().url = m_pathStrawPre + "straw" + (index + 1) + ".png";
             // Collider is resized to the sprite's current size, so it matches the image only once
             // that sprite has loaded.
             m_straw.GetComponent<BoxCollider2D>().size = m_straw.GetComponent<SpriteRenderer>().size;

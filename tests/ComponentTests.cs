@@ -336,6 +336,10 @@ public class ComponentTests
 		drink.m_top = new GameObject("Top");
 		drink.m_top.transform.SetParent(drinkGo.transform, false);
 		Sprite("ice0", drinkGo.transform, Vector3.zero);
+		drink.m_pathStrawPre = "";
+		drink.m_straw = Sprite("Straw", drinkGo.transform, new Vector3(0, 2, 0));
+		drink.m_straw.AddComponent<DynamicAsset>();
+		drink.m_straw.AddComponent<BoxCollider2D>();
 		Touchable(Sprite("Cup", drinkGo.transform, Vector3.zero), null, go => drink.StopDrink()).onDown.AddListener(go => drink.DoDrink());
 		s_full = s_drunk = 0;
 		drink.onAddJuiceFinish = () => s_full++;
@@ -346,6 +350,7 @@ public class ComponentTests
 		{
 			int flavor = i;
 			Touchable(Sprite("Flavor" + i, null, new Vector3(-7, 2 - 2 * i, 0)), go => machine.UpdateFlavor(flavor));
+			Touchable(Sprite("Straw" + i, null, new Vector3(-7, -2 - 2 * i, 0)), go => drink.UpdateStraw(flavor, true));
 		}
 		World.Run(0.1f);
 	}
@@ -405,6 +410,17 @@ public class ComponentTests
 		World.Click(Shell.Button(GameUIManager.sDrinkAgain));
 		Assert.Equal(0f, s_drink.m_juice.transform.localPosition.y);
 		Assert.Equal(Vector3.one, s_drink.transform.Find("ice0").localScale);
+	}
+
+	[Fact]
+	public void ASecondStrawTakesThePlaceOfTheFirstWhichFliesOff()
+	{
+		BuildJuice();
+		World.Tap(new Vector3(-7, -2, 0));
+		Assert.Equal("juice/straw1.png", s_drink.m_straw.GetComponent<DynamicAsset>().url);
+		World.Tap(new Vector3(-7, -4, 0));
+		Assert.Equal("juice/straw2.png", s_drink.m_straw.GetComponent<DynamicAsset>().url);
+		Assert.Equal("juice/straw1.png", s_drink.transform.Find("temp").GetComponent<DynamicAsset>().url);
 	}
 
 	// ---- CupScrollView ----
