@@ -299,7 +299,7 @@ namespace JALVETRO
             ItemCell cell = go.GetComponent<ItemCell>();
             if (m_allowFade) {
                 // With fade allowed, tapping the selected item again reports index -1 with the
-                // first entry, but m_curItem keeps pointing at it.
+                // first entry and clears the selection, so the next tap selects it again.
                 if (go == m_curItem) {
                     if (onItemSelected != null) {
                         onItemSelected(-1, m_decList[0]);
@@ -308,6 +308,7 @@ namespace JALVETRO
                     {
                         cell.SetItemHighlight(false);
                     }
+                    m_curItem = null;
                 } else {
                     if (!string.IsNullOrEmpty(m_hightLight))
                     {

@@ -291,6 +291,20 @@ public class ComponentTests
 		Assert.Equal(4, s_decorate.m_decorations.childCount);
 	}
 
+	[Fact]
+	public void WithFadingATypeTappedAgainIsLetGoAndATapChoosesItAgain()
+	{
+		BuildDecorate();
+		s_decorate.m_typeScrollView.GetComponent<TypeScrollViewController>().m_allowFade = true;
+		Transform items = s_decorate.m_decorateionScrollView.transform.Find("Content");
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(6, items.childCount);
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(12, items.childCount);
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(6, items.childCount);
+	}
+
 	// ---- JuiceMachine pouring into a Drink, and the Drink drunk ----
 
 	// The pointer held down on a world position for a while, then lifted.
