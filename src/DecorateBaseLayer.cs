@@ -157,6 +157,7 @@ namespace JALVETRO
                         string path2 = "decoration/" + m_curUtil.typePath + "/" + (m_curUtil.beginIndex + m_curIndex) + "_" + (i+1) + ".png";
                         GameObject objTemp2 = Instantiate(Resources.Load(AppConfigs.RootPath + "Prefab/SpriteDynamic")) as GameObject;
                         objTemp2.name = m_curUtil.typeName;
+                        objTemp2.transform.SetParent(m_decorations.transform, false);
                         // Extra pieces get a random offset around the touch: x from i*0.5-0.3 plus
                         // 0.02 to 0.18, y from -0.3 plus 0.05 to 0.45. For i=0 x is -0.28 to
                         // -0.12.
@@ -165,7 +166,6 @@ namespace JALVETRO
                         // from -18 to 18 degrees.
                         objTemp2.transform.localRotation = Quaternion.Euler(new Vector3(0, 0, -20+ Random.Range(1, 20)*2));
                         objTemp2.GetComponent<DynamicAsset>().url = path2;
-                        objTemp2.transform.SetParent(m_decorations.transform, false);
                         objTemp2.GetComponent<SpriteRenderer>().sortingOrder = 10;
                     }
                 }
