@@ -37,6 +37,10 @@ namespace JALVETRO
             }
             set
             {
+                if (!value)
+                {
+                    StopDrink();
+                }
                 m_drinkEnable = value;
             }
         }
@@ -216,7 +220,7 @@ namespace JALVETRO
 
         /// <summary>
         /// Drinking runs only when drinkEnable is set; StopDrink has the same check, so turning it
-        /// off mid-drink keeps the coroutine going.
+        /// off stops a drink in progress first.
         /// </summary>
         public void DoDrink()
         {
