@@ -159,7 +159,7 @@ namespace JALVETRO
 			if(gameObject.GetComponent<ScrollRect>().vertical){				
 				// Rows are rounded up: 7 cells in 3 columns gives (7+2)/3 = 3 rows by integer
 				// division.
-				float y = (m_cellCount + m_col_row - 1)/m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.x + grid.padding.top;
+				float y = (m_cellCount + m_col_row - 1)/m_col_row * (grid.cellSize.y + grid.spacing.y) + grid.spacing.y + grid.padding.top;
 				// The cross-axis size is 1.2 times one cell stride per column or row.
 				float x = 1.2f * (grid.cellSize.x + grid.spacing.x) * m_col_row;	
 	
