@@ -260,6 +260,9 @@ namespace JALVETRO {
             }
         }
         protected virtual void OnHoverOutCollisions(GameObject go) {
+            if (!m_isMove) {
+                return;
+            }
             if (m_onHoverOutCollisions != null) {
                 m_onHoverOutCollisions(go);
             }
