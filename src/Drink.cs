@@ -37,6 +37,10 @@ namespace JALVETRO
             }
             set
             {
+                if (!value)
+                {
+                    StopDrink();
+                }
                 m_drinkEnable = value;
             }
         }
@@ -46,7 +50,7 @@ namespace JALVETRO
         int m_juiceCount;
         int m_flavorIndex = -1;
         int m_strawIndex = -1;
-        int m_cupIndex;
+        int m_cupIndex = -1;
         Vector3 m_stickPosition;
         bool m_drinkEnable = false;
         GameObject m_curentJuice;
@@ -111,7 +115,7 @@ namespace JALVETRO
             {
                 return;
             }
-            m_straw.GetComponent<DynamicAsset>().url = m_pathStrawPre + (index + 1) + ".png";
+            m_straw.GetComponent<DynamicAsset>().url = m_pathStrawPre + "straw" + (index + 1) + ".png";
             // Collider is resized to the sprite's current size, so it matches the image only once
             // that sprite has loaded.
             m_straw.GetComponent<BoxCollider2D>().size = m_straw.GetComponent<SpriteRenderer>().size;
@@ -216,7 +220,7 @@ namespace JALVETRO
 
         /// <summary>
         /// Drinking runs only when drinkEnable is set; StopDrink has the same check, so turning it
-        /// off mid-drink keeps the coroutine going.
+        /// off stops a drink in progress first.
         /// </summary>
         public void DoDrink()
         {

@@ -176,8 +176,14 @@ public class ComponentTests
 		GameObject prefab = Cell();
 
 		GameObject drink = new GameObject("Drink");
-		drink.transform.SetParent(layer.transform, false);
 		Drink food = drink.AddComponent<Drink>();
+		food.m_cup = Sprite("Cup", drink.transform, Vector3.zero).AddComponent<UICup>();
+		food.m_cup.m_cupPath = "cup/cup";
+		food.m_cup.m_body = Sprite("Body", food.m_cup.transform, Vector3.zero);
+		food.m_cup.m_body.AddComponent<DynamicAsset>();
+		food.m_cup.m_bodyFront = Sprite("Front", food.m_cup.transform, Vector3.zero);
+		food.m_cup.m_bodyFront.AddComponent<DynamicAsset>();
+		food.m_cup.m_cupFrontSuf = "_f";
 		food.m_juice = Sprite("Juice", drink.transform, Vector3.zero);
 		food.m_top = Sprite("Top", drink.transform, Vector3.zero);
 		GameObject shape = new GameObject("Shape");
@@ -220,6 +226,9 @@ public class ComponentTests
 	{
 		BuildDecorate();
 		Assert.True(Shell.Button(GameUIManager.sNext).activeSelf);
+		UICup cup = s_decorate.m_food.GetComponent<Drink>().m_cup;
+		Assert.Equal("cup/cup1.png", cup.m_body.GetComponent<DynamicAsset>().url);
+		Assert.Equal("cup/cup1_f.png", cup.m_bodyFront.GetComponent<DynamicAsset>().url);
 
 		Pick(s_decorate.m_typeScrollView, 0);
 		Assert.Equal(12, s_decorate.m_decorateionScrollView.transform.Find("Content").childCount);
@@ -282,6 +291,20 @@ public class ComponentTests
 		Assert.Equal(4, s_decorate.m_decorations.childCount);
 	}
 
+	[Fact]
+	public void WithFadingATypeTappedAgainIsLetGoAndATapChoosesItAgain()
+	{
+		BuildDecorate();
+		s_decorate.m_typeScrollView.GetComponent<TypeScrollViewController>().m_allowFade = true;
+		Transform items = s_decorate.m_decorateionScrollView.transform.Find("Content");
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(6, items.childCount);
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(12, items.childCount);
+		Pick(s_decorate.m_typeScrollView, 3);
+		Assert.Equal(6, items.childCount);
+	}
+
 	// ---- JuiceMachine pouring into a Drink, and the Drink drunk ----
 
 	// The pointer held down on a world position for a while, then lifted.
@@ -327,6 +350,10 @@ public class ComponentTests
 		drink.m_top = new GameObject("Top");
 		drink.m_top.transform.SetParent(drinkGo.transform, false);
 		Sprite("ice0", drinkGo.transform, Vector3.zero);
+		drink.m_pathStrawPre = "";
+		drink.m_straw = Sprite("Straw", drinkGo.transform, new Vector3(0, 2, 0));
+		drink.m_straw.AddComponent<DynamicAsset>();
+		drink.m_straw.AddComponent<BoxCollider2D>();
 		Touchable(Sprite("Cup", drinkGo.transform, Vector3.zero), null, go => drink.StopDrink()).onDown.AddListener(go => drink.DoDrink());
 		s_full = s_drunk = 0;
 		drink.onAddJuiceFinish = () => s_full++;
@@ -337,6 +364,7 @@ public class ComponentTests
 		{
 			int flavor = i;
 			Touchable(Sprite("Flavor" + i, null, new Vector3(-7, 2 - 2 * i, 0)), go => machine.UpdateFlavor(flavor));
+			Touchable(Sprite("Straw" + i, null, new Vector3(-7, -2 - 2 * i, 0)), go => drink.UpdateStraw(flavor, true));
 		}
 		World.Run(0.1f);
 	}
@@ -396,6 +424,17 @@ public class ComponentTests
 		World.Click(Shell.Button(GameUIManager.sDrinkAgain));
 		Assert.Equal(0f, s_drink.m_juice.transform.localPosition.y);
 		Assert.Equal(Vector3.one, s_drink.transform.Find("ice0").localScale);
+	}
+
+	[Fact]
+	public void ASecondStrawTakesThePlaceOfTheFirstWhichFliesOff()
+	{
+		BuildJuice();
+		World.Tap(new Vector3(-7, -2, 0));
+		Assert.Equal("juice/straw1.png", s_drink.m_straw.GetComponent<DynamicAsset>().url);
+		World.Tap(new Vector3(-7, -4, 0));
+		Assert.Equal("juice/straw2.png", s_drink.m_straw.GetComponent<DynamicAsset>().url);
+		Assert.Equal("juice/straw1.png", s_drink.transform.Find("temp").GetComponent<DynamicAsset>().url);
 	}
 
 	// ---- CupScrollView ----
@@ -473,6 +512,46 @@ public class ComponentTests
 	}
 
 	[Fact]
+	public void AVerticalItemListStacksItsItemsDownTheContentAndADragAlongItScrollsTheList()
+	{
+		World.Fresh();
+		Shell.Build("ChooseScene");
+		GameObject list = Shell.UIObject("List", Shell.Canvas.transform);
+		list.SetActive(false);
+		ScrollRect scroll = list.AddComponent<ScrollRect>();
+		scroll.horizontal = false;
+		var content = (RectTransform)Shell.UIObject("Content", list.transform).transform;
+		content.pivot = new Vector2(0, 1);
+		scroll.content = content;
+		var view = list.AddComponent<DragItemScrollViewController>();
+		view.m_prefab = DragItem(Shell.Prefabs());
+		foreach (System.Type t in new[] { typeof(DynamicAsset), typeof(BaseObject), typeof(DragTool) }) view.m_prefab.AddComponent(t);
+		view.m_actionTarget = new GameObject("Target");
+		view.m_cellSize = new Vector2(150, 150);
+		view.m_spacing = new Vector2(10, 10);
+		view.m_content = content.gameObject;
+		view.m_decType = "candy";
+		view.m_autoLoad = true;
+		list.SetActive(true);
+		World.Run(6.5f);
+
+		Assert.Equal(12 * 160f, content.rect.height);
+		Rect area = content.rect;
+		Assert.All(view.GetItemList(), item =>
+		{
+			Assert.InRange(item.transform.localPosition.x, area.xMin, area.xMax);
+			Assert.InRange(item.transform.localPosition.y, area.yMin, area.yMax);
+		});
+
+		GameObject first = view.GetItem(0);
+		Vector3 slot = first.transform.localPosition, from = first.transform.position;
+		float top = content.anchoredPosition.y;
+		World.DragUI(first, from + new Vector3(0, -3, 0), from + new Vector3(1.5f, -3.2f, 0));
+		Assert.Equal(slot, first.transform.localPosition);
+		Assert.Equal(-320f, content.anchoredPosition.y - top, 0);
+	}
+
+	[Fact]
 	public void AVerticalPageViewTurnsThePageOnADragAlongItAndSnapsBackAfterAnItemDrag()
 	{
 		World.Fresh();
@@ -495,7 +574,7 @@ public class ComponentTests
 		Assert.Equal(Vector2.zero, view.content.anchoredPosition);
 
 		Vector3 slot = item.transform.localPosition;
-		World.DragUI(item, dropped + new Vector3(0, 2, 0));
+		World.DragUI(item, dropped + new Vector3(0, 2.6f, 0), dropped + new Vector3(-1.5f, 2.9f, 0));
 		Assert.Equal(slot, item.transform.localPosition);
 		World.Run(0.4f);
 		Assert.Equal(1, view.currentPage);
