@@ -139,8 +139,8 @@ public class CollisionSpriteTool : MonoBehaviour
         {
             if (col.enabled)
             {
-				// Stops further dragging of this sprite. DragActionTriggerEvent then runs once for
-				// each enabled collider touched in the same frame.
+				// Stops further dragging of this sprite. DragActionTriggerEvent runs once for the
+				// drop, however many enabled colliders it touches in the same frame.
 				if (!isMove) {
 					isEmpty = true;
 					m_spriteDrag.canDrag = false;
@@ -148,6 +148,7 @@ public class CollisionSpriteTool : MonoBehaviour
 					if (DragActionTriggerEvent != null) {
 						DragActionTriggerEvent (m_spriteDrag,this);
 					}
+					break;
 				} else {
 					if (m_onHoverCollisions != null) {
 						m_onHoverCollisions(col, m_spriteDrag);

@@ -230,11 +230,7 @@ namespace JALVETRO {
 			// While another pour or egg crack is running, a second tool is sent back to its start
 			// position, so its callbacks never overlap the running pour.
 			if( PourIngredient.isPouring || CrackEgg.isCracking){
-				// A drop over several of the pan's colliders comes here once for each; the tool
-				// whose pour the first one started keeps it and is not sent back.
-				if( dragSprite.GetComponent<PourIngredient>().onPourFinish == null ){
-					dragSprite.BackPosition();
-				}
+				dragSprite.BackPosition();
 				return;
 			}
 			GameObject go = dragSprite.gameObject;

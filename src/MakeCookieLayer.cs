@@ -140,7 +140,7 @@ namespace JALVETRO
 			if(baseObj.flag == 0)
 			{
 				// Only one piece may be in the bowl at a time; a second one is sent back.
-				if(m_curWrapper && m_curWrapper != go)
+				if(m_curWrapper)
 				{
 					dragSprite.BackPosition();
 					return;
