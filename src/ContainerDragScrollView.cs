@@ -66,7 +66,7 @@ namespace JALVETRO
                 }
                 else
                 {
-                    pos = new Vector2(-m_spacing.x - m_cellSize.x / 2, m_spacing.y + m_cellSize.y * (i + 1));
+                    pos = new Vector2(m_spacing.x + m_cellSize.x / 2, -m_spacing.y - m_cellSize.y * (i + 1));
                 }
 
                 GameObject item = Instantiate(m_prefab);
@@ -103,7 +103,11 @@ namespace JALVETRO
             // For example, 10 cells of width 100 with spacing 10 give a content width of 1100.
             float width = m_cellCount * (m_cellSize.x + m_spacing.x);
             float height = m_spacing.y * 2 + m_cellSize.y;
-
+            if (!gameObject.GetComponent<ScrollRect>().horizontal)
+            {
+                width = m_spacing.x * 2 + m_cellSize.x;
+                height = (m_cellSize.y + m_spacing.y) * m_cellCount;
+            }
 
             m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Horizontal, width);
             m_content.GetComponent<RectTransform>().SetSizeWithCurrentAnchors(RectTransform.Axis.Vertical, height);
