@@ -65,6 +65,12 @@ namespace JALVETRO
             
         }
 
+        void OnDestroy()
+        {
+            // The touch manager outlives the scene, so a frame left before its round ends lets go here.
+            SetFrameTouchEnable(false);
+        }
+
         /// <summary>
         /// Each move event that lands on a dial's collider turns that dial 3 degrees. Both dials
         /// are checked on the same event, and a dial that has reached its target ignores further

@@ -35,6 +35,12 @@ namespace JALVETRO
 		{
 
 		}
+
+		void OnDestroy()
+		{
+			// The touch manager outlives the scene, so a frame left before its round ends lets go here.
+			SetFrameTouchEnable(false);
+		}
 		void OnTouchMoved(TouchEventArgs args)
 		{
 			// Each move over a collider adds 3 degrees. With the defaults (100 down to -32), that
@@ -58,12 +64,12 @@ namespace JALVETRO
 							GuideManager.Instance.RemoveGuideArrow(0, GuideManager.Direction.right);
 							AudioManager.Instance.PlaySoundEffect(SoundConifgs.Sound_ding, 1.0f, 0, true);
 						}
-
-
-						// Called on every counted move, including the one that reaches the target,
-						// so the wind-up loop can restart right after it was stopped above.
-						// OnTouchEnd stops it again.
-						AudioManager.Instance.PlayMusic(SoundConifgs.Sound_clock_wind_up, 1.0f, true, false, true);
+						else
+						{
+							// The wind-up loop plays while the dial is short of its target; OnTouchEnd
+							// stops it.
+							AudioManager.Instance.PlayMusic(SoundConifgs.Sound_clock_wind_up, 1.0f, true, false, true);
+						}
 						m_timePoint.transform.localRotation = Quaternion.Euler(0, 0, m_timeRotate - m_timeCount);
 
 						// Only the first collider hit counts, so overlapping colliders do not add

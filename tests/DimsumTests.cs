@@ -283,16 +283,24 @@ public class DimsumTests
 		Headless.Frame();
 	}
 
-	[Fact]
-	public void SteamDimsumRunsTheSteamingOnceTheTimerIsWoundAndReleased()
+	// The steaming step's timer frame, small in the corner until the step shows it.
+	static TimeFrame Timer(SteamDimsumLayer layer)
 	{
-		World.Fresh();
-		var layer = Step<SteamDimsumLayer>(out GameObject next);
 		GameObject frame = Shell.Obj("TimeFrame", layer.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(TimeFrame));
 		frame.transform.localScale = Vector3.one * 0.5f;
 		var timer = layer.m_timeFrame = Get<TimeFrame>(frame);
 		timer.m_time = Shell.Obj("Time", frame.transform, new Vector3(4, 3), typeof(SpriteRenderer), typeof(BoxCollider2D));
 		timer.m_timePoint = Shell.Obj("Point", timer.m_time.transform, new Vector3(4, 3), typeof(SpriteRenderer));
+		return timer;
+	}
+
+	[Fact]
+	public void SteamDimsumRunsTheSteamingOnceTheTimerIsWoundAndReleased()
+	{
+		World.Fresh();
+		var layer = Step<SteamDimsumLayer>(out GameObject next);
+		TimeFrame timer = Timer(layer);
+		GameObject frame = timer.gameObject;
 		var smokes = new GameObject[3];
 		for (int i = 0; i < 3; i++)
 		{
@@ -319,6 +327,23 @@ public class DimsumTests
 
 		Assert.True(next.activeSelf);
 		Assert.False(layer.gameObject.activeSelf);
+	}
+
+	// Left for the choice of dishes before the timer is wound, the timer no longer answers a rub
+	// where it stood.
+	[Fact]
+	public void SteamDimsumLeftBeforeTheTimerIsWoundLeavesNoTimerBehind()
+	{
+		World.Fresh();
+		var layer = Step<SteamDimsumLayer>(out GameObject next);
+		Timer(layer);
+		Play(layer, next);
+		World.Run(2.2f);
+		Rub(Vector3.zero, 30);
+		World.Load("ChooseScene");
+		Rub(Vector3.zero, 20);
+		World.Run(1.5f);
+		Assert.Equal("ChooseScene", World.ActiveScene);
 	}
 
 	static bool Shown(string button) { return Shell.Button(button).activeSelf; }
