@@ -73,8 +73,6 @@ namespace JALVETRO
 					{
 						m_buttonCount += count;	
 
-						AudioManager.Instance.PlayMusic ( SoundConifgs.Sound_clock_wind_up,1f,true );
-
 						if( m_buttonRotate - m_buttonCount <= m_buttonTargetRotate )
 						{
 							m_buttonReady = true;
@@ -85,6 +83,10 @@ namespace JALVETRO
 
 							AudioManager.Instance.PlaySoundEffect (SoundConifgs.Sound_ding , 1.0f , 0f);
 
+						}
+						else
+						{
+							AudioManager.Instance.PlayMusic ( SoundConifgs.Sound_clock_wind_up,1f,true );
 						}
 
 						m_buttonPoint.transform.localRotation = Quaternion.Euler (0f , 0f , m_buttonRotate - m_buttonCount);	
